@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Graph_Item_Frame : MonoBehaviour
+{ 
+}

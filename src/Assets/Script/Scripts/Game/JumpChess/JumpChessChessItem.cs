@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class JumpChessChessItem : MonoBehaviour
+{
+    public  Vector2 _point;
+
+    public void SetChessInfo(JumpChessIdentify identify, ChessType type , Vector2 point,int chessid)
+    {
+        _point = point;
+    }
+
+
+
+
+    void Start () {
+		
+	}
+}

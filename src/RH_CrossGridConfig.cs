@@ -1,0 +1,226 @@
+using System;
+using UnityEngine;
+
+public class RH_Cross_Config : BaseConfig
+{
+	public void ReSize()
+	{
+		this.CrossSize = this.TempSize;
+	}
+
+	public void DrawTexture()
+	{
+		int crossSize = this.CrossSize;
+		int crossSize2 = this.CrossSize;
+		this.tex2dred = new Texture2D(crossSize, crossSize2, TextureFormat.ARGB32, true);
+		this.tex2dblue = new Texture2D(crossSize, crossSize2, TextureFormat.ARGB32, true);
+		this.colorred = new Color[crossSize * crossSize2];
+		this.colorblue = new Color[crossSize * crossSize2];
+		bool flag = UnityEngine.Random.Range(0, 2) == 1;
+		for (int i = 0; i < crossSize2; i += 10)
+		{
+			for (int j = 0; j < crossSize; j += 10)
+			{
+				if (flag || (float)((int)Vector2.Distance(new Vector2((float)i, (float)j), new Vector2((float)(crossSize / 2), (float)(crossSize / 2)))) < (float)(crossSize / 2))
+				{
+					if (UnityEngine.Random.Range(0, 3) % 3 == 0)
+					{
+						this.CopyDotToTex(this.colorred, j, i, crossSize, crossSize2);
+					}
+				}
+			}
+		}
+		this.CreateBlueTex(this.colorred, this.colorblue, crossSize, crossSize2);
+		if (this.offect > 0)
+		{
+			this.HebingPosition();
+		}
+		else
+		{
+			this.HebingNega();
+		}
+	}
+
+	public void SetRandowTexture(int size, UITexture tex1, UITexture tex2)
+	{
+		this.CrossSize = size;
+		tex1.height = size;
+		tex1.width = size;
+		tex2.height = size;
+		tex2.width = size;
+		this.uitexureleft = tex1;
+		this.uitextureright = tex2;
+		this.offect = 1;
+		OnKeyBoardToggle._instance.ClearDelege();
+		OnKeyBoardToggle._instance.leftArrowDown = new OnKeyBoardToggle.KeyDownDelege(this.OnRH_Cross_LeftArrowDown);
+		OnKeyBoardToggle._instance.rightArrowDown = new OnKeyBoardToggle.KeyDownDelege(this.OnRH_Cross_RightArrowDown);
+		this.colorhered = new Color[size * size];
+		this.colorheblue = new Color[size * size];
+	}
+
+	private void OnRH_Cross_LeftArrowDown()
+	{
+		this.offect--;
+		this.DrawTexture();
+	}
+
+	private void OnRH_Cross_RightArrowDown()
+	{
+		this.offect++;
+		this.DrawTexture();
+	}
+
+	public void CopyDotToTex(Color[] colorarry, int startx, int starty, int width, int height)
+	{
+		int num = width / 30;
+		int num2 = (startx + num >= width) ? width : (startx + num);
+		int num3 = (starty + num >= height) ? height : (starty + num);
+		float num4 = (float)num / 2f;
+		for (int i = starty; i < num3; i++)
+		{
+			for (int j = startx; j < num2; j++)
+			{
+				if (colorarry[i * width + j].a <= 0f)
+				{
+					Vector2 rhs = new Vector2((float)(startx + num / 2), (float)(starty + num / 2));
+					Vector2 lhs = new Vector2((float)j, (float)i);
+					float num5 = Vector2.Distance(lhs, rhs);
+					float a = (num5 <= num4) ? 1f : 0f;
+					colorarry[i * width + j] = new Color(1f, 0f, 0f, colorarry[i * width + j].a + a);
+				}
+			}
+		}
+	}
+
+	public void CreateBlueTex(Color[] colorarry, Color[] colorarry2, int width, int height)
+	{
+		int num = 2;
+		int num2 = 2;
+		float b = (float)height / 2f;
+		for (int i = num; i < height; i++)
+		{
+			for (int j = num2; j < width; j++)
+			{
+				float num3 = Vector2.Distance(new Vector2((float)i, (float)j), new Vector2(b, b));
+				if (num3 > (float)(width / 3))
+				{
+					if (colorarry[(i - num) * width + (j - num2)].a > 0f)
+					{
+						colorarry2[i * width + j] = new Color(0f, 128f / 255f, 1f, 1f);
+					}
+				}
+				else if ((i - num - 4) * width + (j - num2 - 4) >= 0 && colorarry[(i - num - 4) * width + (j - num2 - 4)].a > 0f)
+				{
+					colorarry2[i * width + j] = new Color(0f, 128f / 255f, 1f, 1f);
+				}
+			}
+		}
+	}
+
+	public void HebingNega()
+	{
+		if (this.uitexureleft == null || this.uitextureright == null)
+		{
+			return;
+		}
+		int crossSize = this.CrossSize;
+		this.uitexureleft.transform.localPosition = new Vector3((float)(-(float)this.offect), 0f, 0f);
+		this.uitextureright.transform.localPosition = new Vector3((float)this.offect, 0f, 0f);
+		int num = Mathf.Abs(this.offect);
+		for (int i = 0; i < crossSize; i++)
+		{
+			for (int j = 0; j < crossSize; j++)
+			{
+				int index = i * crossSize + j;
+				this.colorhered[index] = new Color(0f, 0f, 0f, 0f);
+				this.colorheblue[index] = new Color(0f, 0f, 0f, 0f);
+				if (j >= num * 2 && this.colorblue[index].b > 0f && this.colorblue[index].a > 0f && this.colorred[index - num * 2].r > 0f && this.colorred[index - num * 2].a > 0f)
+				{
+					this.colorheblue[index] = Color.black;
+				}
+				else if (this.colorblue[index].b > 0f && this.colorblue[index].a > 0f)
+				{
+					this.colorheblue[index] = this.colorblue[index];
+				}
+				if (j >= this.uitexureleft.width - num * 2 || this.colorred[index].r <= 0f || this.colorred[index].a <= 0f || this.colorblue[index + num * 2].b <= 0f || this.colorblue[index + num * 2].a <= 0f)
+				{
+					if (this.colorred[index].r > 0f && this.colorred[index].a > 0f)
+					{
+						this.colorhered[index] = this.colorred[index];
+					}
+				}
+			}
+		}
+		this.tex2dred.SetPixels(this.colorhered);
+		this.tex2dred.Apply();
+		this.uitexureleft.mainTexture = this.tex2dred;
+		this.tex2dblue.SetPixels(this.colorheblue);
+		this.tex2dblue.Apply();
+		this.uitextureright.mainTexture = this.tex2dblue;
+	}
+
+	public void HebingPosition()
+	{
+		if (this.uitexureleft == null || this.uitextureright == null)
+		{
+			return;
+		}
+		int crossSize = this.CrossSize;
+		this.uitexureleft.transform.localPosition = new Vector3((float)(-(float)this.offect), 0f, 0f);
+		this.uitextureright.transform.localPosition = new Vector3((float)this.offect, 0f, 0f);
+		for (int i = 0; i < crossSize; i++)
+		{
+			for (int j = 0; j < crossSize; j++)
+			{
+				int index = i * crossSize + j;
+				this.colorhered[index] = new Color(0f, 0f, 0f, 0f);
+				this.colorheblue[index] = new Color(0f, 0f, 0f, 0f);
+				if (j >= this.offect * 2 && this.colorred[index].r > 0f && this.colorred[index].a > 0f && this.colorblue[index - this.offect * 2].b > 0f && this.colorblue[index - this.offect * 2].a > 0f)
+				{
+					this.colorhered[index] = Color.black;
+					this.colorheblue[index - this.offect * 2] = Color.black;
+				}
+				else if (this.colorred[index].r > 0f && this.colorred[index].a > 0f)
+				{
+					this.colorhered[index] = this.colorred[index];
+				}
+				if (j < this.uitexureleft.width - this.offect * 2 && this.colorblue[index].r > 0f && this.colorblue[index].a > 0f && this.colorred[index + this.offect * 2].b > 0f && this.colorred[index + this.offect * 2].a > 0f)
+				{
+					this.colorheblue[index - this.offect * 2] = Color.black;
+				}
+				else if (this.colorblue[index].b > 0f && this.colorblue[index].a > 0f)
+				{
+					this.colorheblue[index] = this.colorblue[index];
+				}
+			}
+		}
+		this.tex2dred.SetPixels(this.colorhered);
+		this.tex2dred.Apply();
+		this.uitexureleft.mainTexture = this.tex2dred;
+		this.tex2dblue.SetPixels(this.colorheblue);
+		this.tex2dblue.Apply();
+		this.uitextureright.mainTexture = this.tex2dblue;
+	}
+
+	private Texture2D tex2dred;
+
+	private Texture2D tex2dblue;
+
+	private Color[] colorred;
+
+	private Color[] colorblue;
+
+	private Color[] colorhered;
+
+	private Color[] colorheblue;
+
+	private UITexture uitexureleft;
+
+	private UITexture uitextureright;
+
+	public int offect = 1;
+
+	public int CrossSize = 300;
+
+	public int TempSize = 300;
+}

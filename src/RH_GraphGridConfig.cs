@@ -1,0 +1,207 @@
+using System;
+using UnityEngine;
+
+public class RH_Graph_Config : MonoBehaviour
+{
+	public void SetRandowTexture(int size, UITexture tex1, UITexture tex2)
+	{
+		this.CrossSize = size;
+		this.TempSize = size;
+		tex1.height = size;
+		tex1.width = size;
+		tex2.height = size;
+		tex2.width = size;
+		this.uitexureleft = tex1;
+		this.uitextureright = tex2;
+		this.offect = 0;
+		OnKeyBoardToggle._instance.ClearDelege();
+		OnKeyBoardToggle._instance.leftArrowDown = new OnKeyBoardToggle.KeyDownDelege(this.OnRH_Cross_LeftArrowDown);
+		OnKeyBoardToggle._instance.rightArrowDown = new OnKeyBoardToggle.KeyDownDelege(this.OnRH_Cross_RightArrowDown);
+		OnKeyBoardToggle._instance.SetSuccessDelehe(new OnKeyBoardToggle.SuccessDelege(this.TimeUpdate));
+		this.movetime.SetTimeOverEvent(new Timer.EventHandler(this.MoveOffect));
+		this.colorhered = new Color[262144];
+		this.colorheblue = new Color[262144];
+	}
+
+	private void OnRH_Cross_LeftArrowDown()
+	{
+		this.offect--;
+		this.Hebing();
+	}
+
+	private void OnRH_Cross_RightArrowDown()
+	{
+		this.offect++;
+		this.Hebing();
+	}
+
+	private void Hebing()
+	{
+		if (this.offect > 0)
+		{
+			this.HebingPosition();
+		}
+		else
+		{
+			this.HebingNega();
+		}
+	}
+
+	public void DrawTexture()
+	{
+		this.tex2dred = new Texture2D(512, 512, TextureFormat.ARGB32, true);
+		this.tex2dblue = new Texture2D(512, 512, TextureFormat.ARGB32, true);
+		this.colorred = new Color[262144];
+		this.colorblue = new Color[262144];
+		Texture2D texture2D = Resources.Load("texture/RH_Graph/left/" + (this.GraphIndex + 1)) as Texture2D;
+		Texture2D texture2D2 = Resources.Load("texture/RH_Graph/right/" + (this.GraphIndex + 1)) as Texture2D;
+		this.colorred = texture2D.GetPixels();
+		this.colorblue = texture2D2.GetPixels();
+		this.Hebing();
+	}
+
+	private void TimeUpdate()
+	{
+		this.movetime.Update(true);
+	}
+
+	public void StartAutoUpdate()
+	{
+		this.movetime.Start();
+	}
+
+	public void StopAutoUpdate()
+	{
+		this.movetime.Stop();
+	}
+
+	private void MoveOffect()
+	{
+		if (this.offect < -(Screen.width / 2 - this.uitexureleft.width / 2))
+		{
+			this.offectfac = 1;
+		}
+		if (this.offect > Screen.width / 2 - this.uitexureleft.width / 2)
+		{
+			this.offectfac = -1;
+		}
+		this.offect += this.offectfac;
+		this.Hebing();
+	}
+
+	public void HebingPosition()
+	{
+		if (this.uitexureleft == null || this.uitextureright == null)
+		{
+			return;
+		}
+		int height = 512;
+		this.uitexureleft.transform.localPosition = new Vector3((float)(-(float)this.offect), 0f, 0f);
+		this.uitextureright.transform.localPosition = new Vector3((float)this.offect, 0f, 0f);
+		int num = Mathf.RoundToInt((float)this.offect * (512f / (float)this.CrossSize));
+		for (int i = 0; i < height; i++)
+		{
+			for (int j = 0; j < height; j++)
+			{
+				int index = i * height + j;
+				this.colorhered[index] = new Color(0f, 0f, 0f, 0f);
+				this.colorheblue[index] = new Color(0f, 0f, 0f, 0f);
+				if (j >= num * 2 && this.colorred[index].r > 0f && this.colorred[index].a > 0f && this.colorblue[index - num * 2].b > 0f && this.colorblue[index - num * 2].a > 0f)
+				{
+					this.colorhered[index] = Color.black;
+					this.colorheblue[index - num * 2] = Color.black;
+				}
+				else if (this.colorred[index].r > 0f && this.colorred[index].a > 0f)
+				{
+					this.colorhered[index] = this.colorred[index];
+				}
+				if (j < this.uitexureleft.width - num * 2 && this.colorblue[index].r > 0f && this.colorblue[index].a > 0f && this.colorred[index + num * 2].b > 0f && this.colorred[index + num * 2].a > 0f)
+				{
+					this.colorheblue[index - num * 2] = Color.black;
+				}
+				else if (this.colorblue[index].b > 0f && this.colorblue[index].a > 0f)
+				{
+					this.colorheblue[index] = this.colorblue[index];
+				}
+			}
+		}
+		this.tex2dred.SetPixels(this.colorhered);
+		this.tex2dred.Apply();
+		this.uitexureleft.mainTexture = this.tex2dred;
+		this.tex2dblue.SetPixels(this.colorheblue);
+		this.tex2dblue.Apply();
+		this.uitextureright.mainTexture = this.tex2dblue;
+	}
+
+	public void HebingNega()
+	{
+		if (this.uitexureleft == null || this.uitextureright == null)
+		{
+			return;
+		}
+		int height = 512;
+		this.uitexureleft.transform.localPosition = new Vector3((float)(-(float)this.offect), 0f, 0f);
+		this.uitextureright.transform.localPosition = new Vector3((float)this.offect, 0f, 0f);
+		int num = Mathf.RoundToInt((float)Mathf.Abs(this.offect) * (512f / (float)this.CrossSize));
+		for (int i = 0; i < height; i++)
+		{
+			for (int j = 0; j < height; j++)
+			{
+				int index = i * height + j;
+				this.colorhered[index] = new Color(0f, 0f, 0f, 0f);
+				this.colorheblue[index] = new Color(0f, 0f, 0f, 0f);
+				if (j >= num * 2 && this.colorblue[index].b > 0f && this.colorblue[index].a > 0f && this.colorred[index - num * 2].r > 0f && this.colorred[index - num * 2].a > 0f)
+				{
+					this.colorheblue[index] = Color.black;
+				}
+				else if (this.colorblue[index].b > 0f && this.colorblue[index].a > 0f)
+				{
+					this.colorheblue[index] = this.colorblue[index];
+				}
+				if (j >= this.uitexureleft.width - num * 2 || this.colorred[index].r <= 0f || this.colorred[index].a <= 0f || this.colorblue[index + num * 2].b <= 0f || this.colorblue[index + num * 2].a <= 0f)
+				{
+					if (this.colorred[index].r > 0f && this.colorred[index].a > 0f)
+					{
+						this.colorhered[index] = this.colorred[index];
+					}
+				}
+			}
+		}
+		this.tex2dred.SetPixels(this.colorhered);
+		this.tex2dred.Apply();
+		this.uitexureleft.mainTexture = this.tex2dred;
+		this.tex2dblue.SetPixels(this.colorheblue);
+		this.tex2dblue.Apply();
+		this.uitextureright.mainTexture = this.tex2dblue;
+	}
+
+	private Texture2D tex2dred;
+
+	private Texture2D tex2dblue;
+
+	private Color[] colorred;
+
+	private Color[] colorblue;
+
+	private Color[] colorhered;
+
+	private Color[] colorheblue;
+
+	private UITexture uitexureleft;
+
+	private UITexture uitextureright;
+
+	public int offect = 1;
+
+	public int CrossSize = 300;
+
+	public int TempSize = 300;
+
+	public int GraphIndex;
+
+	private const int TexSize = 512;
+
+	private Timer movetime = new Timer(0.5f);
+
+	private int offectfac = 1;
+}

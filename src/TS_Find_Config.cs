@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TS_Find_Config : BaseConfig
+{
+	public int CurrentValue;
+
+	public bool CanTouchAnswer;
+}

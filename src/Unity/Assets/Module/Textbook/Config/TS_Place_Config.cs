@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TS_Place_Config : BaseConfig
+{
+
+}
