@@ -32,5 +32,7 @@ namespace Globe
         ttq, //填填圈
 
         tj,  //添加训练版块
+        at,
+        bl,
     }
 }

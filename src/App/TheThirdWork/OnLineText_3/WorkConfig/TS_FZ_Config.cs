@@ -215,17 +215,3 @@ public class TS_FZ_Config: BaseConfig
     }
 }
 
-public class Line_Info
-{
-    public Vector2 startPos;
-    public Vector2 endPos;
-    public Line_Info(Vector2 st,Vector2 end)
-    {
-        startPos = st;
-        endPos = end;
-    }
-    public string Log()
-    {
-        return "start:"+startPos.ToString()+"end:"+endPos.ToString();
-    }
-}

@@ -2,10 +2,17 @@ using UnityEngine;
 
 namespace Globe
 {
-    public enum ViewGroup
+    public enum SceneType
     {
         LoginView,   //启动的页面
         ChooseView,   //界面选择
+        TrainView,
+        MoveView,
+        WeakView,
+        Train3DView,
+        ProblemView,
+        GuaidView,
+        GameView,
     }
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using Globe;
-using DG.Tweening;
 using System;
 public class GameXTDSConfig : BaseConfig
 {

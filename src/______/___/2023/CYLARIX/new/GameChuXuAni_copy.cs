@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.U2D;
 public class GameChuXuAni:MonoBehaviour
 {
     int Linewidth = 4;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Globe;
 using PathologicalGames;
-using LitJson;
 using System;
 
 

@@ -1,0 +1,139 @@
+// Stand-in for NGUI's controls: UIButton, UIInput, UIToggle, UIAnchor. They keep their values and react to the
+// clicks UICamera delivers, as NGUI does.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIWidgetContainer : MonoBehaviour { }
+
+public class UIButtonColor : UIWidgetContainer { }
+
+public class UIButton : UIButtonColor
+{
+    public static UIButton current;
+    public List<EventDelegate> onClick = new List<EventDelegate>();
+
+    protected virtual void OnClick()
+    {
+        if (current != null || !enabled) return;
+        current = this;
+        EventDelegate.Execute(onClick);
+        current = null;
+    }
+}
+
+public class UIInput : MonoBehaviour
+{
+    public enum InputType { Standard, AutoCorrect, Password }
+    public enum Validation { None, Integer, Float, Alphanumeric, Username, Name, Filename }
+
+    public static UIInput current;
+    [SerializeField] string mValue = string.Empty;
+    public InputType inputType = InputType.Standard;
+    public Validation validation = Validation.None;
+    public int characterLimit;
+    public UILabel label;
+    public string defaultText = string.Empty;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+
+    void Start() { ShowValue(); }
+
+    /// <summary>The label shows the text (as stars for a password), or the hint while it is empty.</summary>
+    void ShowValue()
+    {
+        if (label != null) label.text = mValue.Length == 0 ? defaultText : (inputType == InputType.Password ? new string('*', mValue.Length) : mValue);
+    }
+
+    /// <summary>The text typed in; setting it (as typing does) calls onChange.</summary>
+    public string value
+    {
+        get { return mValue; }
+        set
+        {
+            value = value ?? string.Empty;
+            if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
+            if (mValue == value) return;
+            mValue = value;
+            ShowValue();
+            current = this;
+            EventDelegate.Execute(onChange);
+            current = null;
+        }
+    }
+}
+
+public class UIToggle : UIWidgetContainer
+{
+    public static UIToggle current;
+    [SerializeField] bool mIsActive;
+    public int group;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+
+    public bool value { get { return mIsActive; } set { Set(value, true); } }
+
+    /// <summary>Sets the state; a toggle of a group switches the others off; onChange runs when told to notify.</summary>
+    public void Set(bool state, bool notify)
+    {
+        if (mIsActive == state) return;
+        mIsActive = state;
+        if (state && group != 0)
+            foreach (UIToggle t in FindObjectsOfType<UIToggle>())
+                if (t != this && t.group == group) t.Set(false, notify);
+        if (!notify) return;
+        current = this;
+        EventDelegate.Execute(onChange);
+        current = null;
+    }
+
+    void OnClick() { if (enabled) value = group != 0 ? true : !value; }
+}
+
+public class UIAnchor : MonoBehaviour
+{
+    public enum Side { BottomLeft, Left, TopLeft, Top, TopRight, Right, BottomRight, Bottom, Center }
+
+    public Side side = Side.Center;
+    public Vector2 relativeOffset = Vector2.zero;
+    public GameObject container;
+    public bool runOnlyOnce = true;
+
+    /// <summary>Places the object at its side of the container (or of the screen), shifted by relativeOffset;
+    /// runs once and switches itself off unless told otherwise, as NGUI's does.</summary>
+    public void Update()
+    {
+        Vector2 size = new Vector2(Screen.width, Screen.height);
+        Vector3 origin = Vector3.zero;
+        UIWidget w = container != null ? container.GetComponent<UIWidget>() : null;
+        if (w != null)
+        {
+            size = new Vector2(w.width, w.height);
+            origin = transform.parent != null ? transform.parent.InverseTransformPoint(container.transform.position) : container.transform.position;
+        }
+        float fx = side == Side.BottomLeft || side == Side.Left || side == Side.TopLeft ? -0.5f : (side == Side.TopRight || side == Side.Right || side == Side.BottomRight ? 0.5f : 0f);
+        float fy = side == Side.TopLeft || side == Side.Top || side == Side.TopRight ? 0.5f : (side == Side.BottomLeft || side == Side.Bottom || side == Side.BottomRight ? -0.5f : 0f);
+        Vector3 p = transform.localPosition;
+        transform.localPosition = new Vector3(origin.x + size.x * (fx + relativeOffset.x), origin.y + size.y * (fy + relativeOffset.y), p.z);
+        if (runOnlyOnce) enabled = false;
+    }
+}
+
+public class UIScrollView : MonoBehaviour
+{
+    public enum Movement { Horizontal, Vertical, Unrestricted }
+
+    public Movement movement = Movement.Horizontal;
+    bool mPressed;
+
+    public void Press(bool pressed) { mPressed = pressed; }
+
+    /// <summary>While pressed, moves the content by the pointer's last drag step along its movement.</summary>
+    public void Drag()
+    {
+        if (!mPressed) return;
+        Vector2 d = UICamera.dragDelta;
+        if (movement == Movement.Horizontal) d.y = 0f;
+        else if (movement == Movement.Vertical) d.x = 0f;
+        transform.localPosition += (Vector3)d;
+        UIPanel panel = GetComponent<UIPanel>();
+        if (panel != null) panel.clipOffset -= d;
+    }
+}
