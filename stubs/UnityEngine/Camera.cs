@@ -6,17 +6,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 1f;
-        public int cullingMask = -1;
-
-        public static Camera main
-        {
-            get
-            {
-                foreach (Camera c in Engine.FindAll<Camera>())
-                    if (c.enabled && c.gameObject.tag == "MainCamera") return c;
-                return null;
-            }
-        }
 
         float Scale { get { return orthographicSize * 2f / Screen.height; } }
 

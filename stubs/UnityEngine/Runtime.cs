@@ -42,7 +42,6 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime { get { return FrameLength; } }
-        public static float realtimeSinceStartup { get { return time; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance() { time += FrameLength; frameCount++; }
@@ -53,23 +52,17 @@ namespace UnityEngine
 
     public static class Debug
     {
-        static readonly List<string> lines = new List<string>();
-
-        /// <summary>Everything logged since the last Engine.Reset, one entry a message.</summary>
-        public static IList<string> Lines { get { return lines; } }
-
         /// <summary>Where each message goes as it is logged (the Player prints it).</summary>
         public static Action<string> Echo;
 
         internal static event Application.LogCallback Callbacks;
 
-        internal static void Reset() { lines.Clear(); Callbacks = null; }
+        internal static void Reset() { Callbacks = null; }
 
         static void Write(LogType type, object message, string stack)
         {
             string text = message == null ? "Null" : message.ToString();
             string line = (type == LogType.Log ? "" : "[" + type + "] ") + text;
-            lines.Add(line);
             if (Echo != null) Echo(line);
             if (Callbacks != null) Callbacks(text, stack ?? string.Empty, type);
         }

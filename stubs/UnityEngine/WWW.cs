@@ -14,13 +14,12 @@ namespace UnityEngine
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
 
         public string text { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get { return true; } }
         public override bool keepWaiting { get { return false; } }
 
         public WWW(string url, WWWForm form)
@@ -39,7 +38,5 @@ namespace UnityEngine
                 error = e.InnerException != null ? e.InnerException.Message : e.Message;
             }
         }
-
-        public void Dispose() { }
     }
 }

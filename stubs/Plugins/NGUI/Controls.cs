@@ -9,15 +9,11 @@ public class UIButtonColor : UIWidgetContainer { }
 
 public class UIButton : UIButtonColor
 {
-    public static UIButton current;
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
-    protected virtual void OnClick()
+    void OnClick()
     {
-        if (current != null || !enabled) return;
-        current = this;
-        EventDelegate.Execute(onClick);
-        current = null;
+        if (enabled) EventDelegate.Execute(onClick);
     }
 }
 
@@ -26,7 +22,6 @@ public class UIInput : MonoBehaviour
     public enum InputType { Standard, AutoCorrect, Password }
     public enum Validation { None, Integer, Float, Alphanumeric, Username, Name, Filename }
 
-    public static UIInput current;
     [SerializeField] string mValue = string.Empty;
     public InputType inputType = InputType.Standard;
     public Validation validation = Validation.None;
@@ -54,37 +49,27 @@ public class UIInput : MonoBehaviour
             if (mValue == value) return;
             mValue = value;
             ShowValue();
-            current = this;
             EventDelegate.Execute(onChange);
-            current = null;
         }
     }
 }
 
 public class UIToggle : UIWidgetContainer
 {
-    public static UIToggle current;
     [SerializeField] bool mIsActive;
-    public int group;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     public bool value { get { return mIsActive; } set { Set(value, true); } }
 
-    /// <summary>Sets the state; a toggle of a group switches the others off; onChange runs when told to notify.</summary>
+    /// <summary>Sets the state; onChange runs when told to notify.</summary>
     public void Set(bool state, bool notify)
     {
         if (mIsActive == state) return;
         mIsActive = state;
-        if (state && group != 0)
-            foreach (UIToggle t in FindObjectsOfType<UIToggle>())
-                if (t != this && t.group == group) t.Set(false, notify);
-        if (!notify) return;
-        current = this;
-        EventDelegate.Execute(onChange);
-        current = null;
+        if (notify) EventDelegate.Execute(onChange);
     }
 
-    void OnClick() { if (enabled) value = group != 0 ? true : !value; }
+    void OnClick() { if (enabled) value = !value; }
 }
 
 public class UIAnchor : MonoBehaviour
@@ -94,10 +79,9 @@ public class UIAnchor : MonoBehaviour
     public Side side = Side.Center;
     public Vector2 relativeOffset = Vector2.zero;
     public GameObject container;
-    public bool runOnlyOnce = true;
 
     /// <summary>Places the object at its side of the container (or of the screen), shifted by relativeOffset;
-    /// runs once and switches itself off unless told otherwise, as NGUI's does.</summary>
+    /// then switches itself off, as NGUI's does by default (run only once).</summary>
     public void Update()
     {
         Vector2 size = new Vector2(Screen.width, Screen.height);
@@ -112,7 +96,7 @@ public class UIAnchor : MonoBehaviour
         float fy = side == Side.TopLeft || side == Side.Top || side == Side.TopRight ? 0.5f : (side == Side.BottomLeft || side == Side.Bottom || side == Side.BottomRight ? -0.5f : 0f);
         Vector3 p = transform.localPosition;
         transform.localPosition = new Vector3(origin.x + size.x * (fx + relativeOffset.x), origin.y + size.y * (fy + relativeOffset.y), p.z);
-        if (runOnlyOnce) enabled = false;
+        enabled = false;
     }
 }
 

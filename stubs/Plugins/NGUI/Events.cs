@@ -13,7 +13,6 @@ public class EventDelegate
     [SerializeField] MonoBehaviour mTarget;
     [SerializeField] string mMethodName;
     Callback mCachedCallback;
-    public bool oneShot;
 
     public EventDelegate(Callback call)
     {
@@ -53,34 +52,21 @@ public class EventDelegate
             if (d == null) continue;
             try { d.Execute(); }
             catch (Exception e) { Debug.LogException(e); }
-            if (d.oneShot) list.Remove(d);
         }
-    }
-
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback)
-    {
-        EventDelegate d = new EventDelegate(callback);
-        list.Add(d);
-        return d;
     }
 }
 
 public class UIEventListener : MonoBehaviour
 {
     public delegate void VoidDelegate(GameObject go);
-    public delegate void BoolDelegate(GameObject go, bool state);
     public delegate void VectorDelegate(GameObject go, Vector2 delta);
 
     public VoidDelegate onClick;
     public VoidDelegate onDragStart;
     public VoidDelegate onDragEnd;
-    public BoolDelegate onPress;
-    public BoolDelegate onHover;
     public VectorDelegate onDrag;
 
     void OnClick() { if (onClick != null) onClick(gameObject); }
-    void OnPress(bool isPressed) { if (onPress != null) onPress(gameObject, isPressed); }
-    void OnHover(bool isOver) { if (onHover != null) onHover(gameObject, isOver); }
     void OnDragStart() { if (onDragStart != null) onDragStart(gameObject); }
     void OnDrag(Vector2 delta) { if (onDrag != null) onDrag(gameObject, delta); }
     void OnDragEnd() { if (onDragEnd != null) onDragEnd(gameObject); }

@@ -11,8 +11,6 @@ public abstract class UITweener : MonoBehaviour
     /// <summary>Project-added: called once with the tweened object when the tween finishes.</summary>
     public delegate void OnTweenFinished(GameObject go);
 
-    public static UITweener current;
-
     public Method method = Method.Linear;
     public Style style = Style.Once;
     public float delay;
@@ -23,8 +21,6 @@ public abstract class UITweener : MonoBehaviour
     float mAmountPerDelta = 1f;
     float mStartTime = -1f;
     OnTweenFinished mTweenFinished;
-
-    public float tweenFactor { get { return mFactor; } }
 
     public UITweener SetTweenFinished(OnTweenFinished callback)
     {
@@ -48,9 +44,7 @@ public abstract class UITweener : MonoBehaviour
             mFactor = Mathf.Clamp01(mFactor);
             Sample(mFactor, true);
             enabled = false;
-            current = this;
             EventDelegate.Execute(onFinished);
-            current = null;
             OnTweenFinished cb = mTweenFinished;
             mTweenFinished = null;
             if (cb != null) cb(gameObject);
@@ -73,20 +67,11 @@ public abstract class UITweener : MonoBehaviour
 
     protected abstract void OnUpdate(float factor, bool isFinished);
 
-    public void PlayForward() { Play(true); }
-    public void PlayReverse() { Play(false); }
     public void Play(bool forward)
     {
         mAmountPerDelta = Mathf.Abs(mAmountPerDelta) * (forward ? 1f : -1f);
         mStartTime = -1f;
         enabled = true;
-    }
-
-    public void ResetToBeginning()
-    {
-        mStartTime = -1f;
-        mFactor = mAmountPerDelta < 0f ? 1f : 0f;
-        Sample(mFactor, false);
     }
 
     /// <summary>Starts a tween of this kind on the object (reusing its tweener), as NGUI's Begin does.</summary>

@@ -1,6 +1,5 @@
 // Stand-in for NGUI's widgets (UIRect, UIWidget, UILabel, UISprite, UITexture), panels and UIRoot: they keep the
 // state the scripts set and read (text, colour, alpha, depth, size, pivot). Nothing is drawn.
-using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
@@ -37,16 +36,6 @@ public class UIWidget : UIRect
             float x0 = -mWidth * col * 0.5f, y1 = mHeight * row * 0.5f;
             float x1 = x0 + mWidth, y0 = y1 - mHeight;
             return new[] { new Vector3(x0, y0), new Vector3(x0, y1), new Vector3(x1, y1), new Vector3(x1, y0) };
-        }
-    }
-
-    public Vector3[] worldCorners
-    {
-        get
-        {
-            Vector3[] c = localCorners;
-            for (int i = 0; i < 4; i++) c[i] = transform.TransformPoint(c[i]);
-            return c;
         }
     }
 }
@@ -91,17 +80,11 @@ public class UILabel : UIWidget
 
 public class UIBasicSprite : UIWidget
 {
-    [SerializeField] float mFillAmount = 1f;
-    public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp01(value); } }
-    public void MakePixelPerfect() { }
 }
-
-public class UIAtlas : MonoBehaviour { }
 
 public class UISprite : UIBasicSprite
 {
     [SerializeField] string mSpriteName = string.Empty;
-    public UIAtlas atlas;
     public string spriteName { get { return mSpriteName; } set { mSpriteName = value; } }
 }
 
@@ -121,26 +104,18 @@ public class UIDrawCall : MonoBehaviour
 
 public class UIPanel : UIRect
 {
-    public static List<UIPanel> list = new List<UIPanel>();
-
     [SerializeField] float mAlpha = 1f;
     [SerializeField] int mDepth;
-    public UIDrawCall.Clipping clipping = UIDrawCall.Clipping.None;
-    public Vector4 baseClipRegion;
     public Vector2 clipOffset;
-    public Vector2 clipSoftness;
     public bool showInPanelTool = true;
 
     public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
     public int depth { get { return mDepth; } set { mDepth = value; } }
 
-    void OnEnable() { list.Add(this); }
-    void OnDisable() { list.Remove(this); }
     public void Refresh() { }
 }
 
 public class UIRoot : MonoBehaviour
 {
-    public int manualHeight = 1080;
-    public int activeHeight { get { return manualHeight; } }
+    public int activeHeight { get { return Screen.height; } }
 }
