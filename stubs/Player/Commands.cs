@@ -1,6 +1,7 @@
 // The Player's typed commands: what a user does at the window (click, type, press keys, move the mouse, wait) and
 // what the user sees (show). Objects are named by their path from a scene root, or by the end of it when that is
-// unique among the objects shown ("LoginBth" or "LoginView/LoginBth"); a path with spaces is quoted.
+// unique among the objects shown ("LoginBth" or "LoginView/LoginBth"), or by the text shown on them ("@返回"):
+// a click on a text goes to the clickable object under it. A path with spaces is quoted.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -112,6 +113,8 @@ namespace Player
             return parts;
         }
 
+        static bool Shown(GameObject g) { return g.activeInHierarchy && !UICamera.IsClipped(g); }
+
         public static string PathOf(GameObject go)
         {
             string p = go.name;
@@ -126,12 +129,18 @@ namespace Player
                 foreach (GameObject x in All(c.gameObject)) yield return x;
         }
 
-        /// <summary>The shown object at that path, or whose path ends with it.</summary>
+        /// <summary>The shown object at that path, or whose path ends with it, or (@text) that shows that text.</summary>
         public static GameObject Find(string path)
         {
-            List<GameObject> shown = Engine.Roots.SelectMany(All).Where(g => g.activeInHierarchy).ToList();
-            List<GameObject> hits = shown.Where(g => PathOf(g) == path).ToList();
-            if (hits.Count == 0) hits = shown.Where(g => PathOf(g).EndsWith("/" + path)).ToList();
+            List<GameObject> shown = Engine.Roots.SelectMany(All).Where(Shown).ToList();
+            List<GameObject> hits;
+            if (path.StartsWith("@"))
+                hits = shown.Where(g => g.GetComponent<UILabel>() != null && g.GetComponent<UILabel>().text == path.Substring(1)).ToList();
+            else
+            {
+                hits = shown.Where(g => PathOf(g) == path).ToList();
+                if (hits.Count == 0) hits = shown.Where(g => PathOf(g).EndsWith("/" + path)).ToList();
+            }
             if (hits.Count == 0) throw new InvalidOperationException("nothing shown at " + path);
             if (hits.Count > 1) throw new InvalidOperationException(path + " is ambiguous: " + string.Join(", ", hits.Select(PathOf)));
             return hits[0];
@@ -140,6 +149,8 @@ namespace Player
         static GameObject Touchable(string path)
         {
             GameObject go = Find(path);
+            if (path.StartsWith("@"))
+                while (UICamera.CannotTouch(go) != null && go.transform.parent != null) go = go.transform.parent.gameObject;
             string why = UICamera.CannotTouch(go);
             if (why != null) throw new InvalidOperationException("can't touch " + path + ": " + why);
             return go;
@@ -152,7 +163,7 @@ namespace Player
             IEnumerable<GameObject> objs = top != null ? All(top) : Engine.Roots.SelectMany(All);
             foreach (GameObject g in objs)
             {
-                if (!g.activeInHierarchy) continue;
+                if (!Shown(g)) continue;
                 string what = Describe(g);
                 if (what.Length > 0) sb.AppendLine(PathOf(g) + " " + what);
             }

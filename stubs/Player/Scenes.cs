@@ -101,7 +101,10 @@ namespace Player
             lod.Lab_Message = Label("Label", loading.transform, string.Empty);
             Obj("Icon", loading.transform, typeof(UISprite), typeof(RotationSelf));
 
-            Obj("TrainText", null, typeof(TrainText));
+            GameObject tip = Obj("TrainText", null, typeof(UIPanel));
+            TrainText text = tip.AddComponent<TrainText>();
+            text.Lab_Text = Label("Label", tip.transform, string.Empty);
+            Obj("CloseBtn", tip.transform, typeof(UISprite), typeof(BoxCollider));
             Obj("OnKeyBoardToggle", null, typeof(OnKeyBoardToggle));
             Obj("GameRecord", null, typeof(GameRecord));
             Obj("WriteReg", null, typeof(WriteReg));

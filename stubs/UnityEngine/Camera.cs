@@ -1,24 +1,59 @@
-// Stand-in for Unity's Camera and colliders. There is no rendering: an orthographic camera maps screen pixels to
-// world units around its position (orthographicSize = half the screen height in world units).
+// Stand-in for Unity's Camera and colliders. An orthographic camera maps its pixels to world units around its
+// position (orthographicSize = half its height in world units). Render does not rebuild Unity's renderer: it
+// fills the target with the background colour and lets each shown IPaint component on the camera's layers paint
+// itself, lowest PaintOrder first.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    /// <summary>Not a Unity type: what Camera.Render draws (Unity renders meshes; here a component paints itself).</summary>
+    public interface IPaint
+    {
+        int PaintOrder { get; }
+        void Paint(Camera cam, RenderTexture target);
+    }
+
     public class Camera : Behaviour
     {
         public bool orthographic = true;
         public float orthographicSize = 1f;
+        public int cullingMask = -1;
+        public float nearClipPlane = 0.3f;
+        public float farClipPlane = 1000f;
+        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public Color backgroundColor = Color.black;
+        public bool allowHDR;
+        public bool allowMSAA;
+        public RenderTexture targetTexture;
+        public float aspect;
 
-        float Scale { get { return orthographicSize * 2f / Screen.height; } }
+        int PixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
+        int PixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
+        float Scale { get { return orthographicSize * 2f / PixelHeight; } }
 
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
             Vector3 c = transform.position;
-            return new Vector3(c.x + (p.x - Screen.width * 0.5f) * Scale, c.y + (p.y - Screen.height * 0.5f) * Scale, c.z + p.z);
+            return new Vector3(c.x + (p.x - PixelWidth * 0.5f) * Scale, c.y + (p.y - PixelHeight * 0.5f) * Scale, c.z + p.z);
         }
 
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
             Vector3 c = transform.position;
-            return new Vector3((p.x - c.x) / Scale + Screen.width * 0.5f, (p.y - c.y) / Scale + Screen.height * 0.5f, p.z - c.z);
+            return new Vector3((p.x - c.x) / Scale + PixelWidth * 0.5f, (p.y - c.y) / Scale + PixelHeight * 0.5f, p.z - c.z);
+        }
+
+        public void Render()
+        {
+            if (targetTexture == null) return;
+            targetTexture.Fill(backgroundColor);
+            List<IPaint> list = new List<IPaint>();
+            foreach (Component c in Engine.FindAll<Component>())
+                if (c is IPaint && (cullingMask & (1 << c.gameObject.layer)) != 0) list.Add((IPaint)c);
+            list.Sort((a, b) => a.PaintOrder.CompareTo(b.PaintOrder));
+            foreach (IPaint p in list) p.Paint(this, targetTexture);
         }
     }
 

@@ -17,14 +17,41 @@ namespace Program.Tests
     {
         public readonly string DataPath = Path.Combine(Path.GetTempPath(), "vt-test-" + Guid.NewGuid().ToString("N"));
 
-        public Session()
+        /// <summary>The training server of this test (null when the test runs without one).</summary>
+        public readonly TrainServer.Server Server;
+
+        public Session(bool withServer = false)
         {
             Directory.CreateDirectory(DataPath);
             Application.persistentDataPath = DataPath;
             Globe.Constans.ServerUrl = "http://127.0.0.1:" + FreePort() + "/";
             Globe.Constans._userinfo = new UserInfo();
             Globe.Constans.isloged = false;
+            RalneNex.UserManager.ClearCache();
             UnityEngine.Random.InitState(7);
+            if (!withServer) return;
+            Server = new TrainServer.Server(FreePort(), Path.Combine(DataPath, "server.json"));
+            Server.Start();
+            Globe.Constans.ServerUrl = Server.Url;
+        }
+
+        /// <summary>Boots and logs in as the server's default account, as a user does at the login screen.</summary>
+        public void LogIn(string permissions = "")
+        {
+            Server.Grant("doctor", permissions);
+            Boot();
+            Do("wait 3");
+            Do("type Account doctor");
+            Do("type Password Train@2026");
+            Do("click LoginBth");
+            Do("wait 2");
+        }
+
+        /// <summary>A trainee of the account on the server, selected as the current one.</summary>
+        public void SelectTrainee(string name)
+        {
+            Server.Data.Trainees.Add(new TrainServer.Trainee { Id = 7, Name = name, Sex = "男", BirthDate = "2015-03-02", Creator = 1001 });
+            RalneNex.UserManager.SelectedUserId = "7";
         }
 
         public static int FreePort()
@@ -58,6 +85,7 @@ namespace Program.Tests
         public void Dispose()
         {
             Engine.Reset();
+            if (Server != null) Server.Dispose();
             try { Directory.Delete(DataPath, true); } catch (IOException) { }
         }
     }

@@ -100,14 +100,28 @@ public class UIAnchor : MonoBehaviour
     }
 }
 
+/// <summary>A scroll view moves its panel, and the content below it, against the panel's clipping: dragging it
+/// moves along its movement; after a drag a UICenterOnChild below it centres the nearest child.</summary>
 public class UIScrollView : MonoBehaviour
 {
     public enum Movement { Horizontal, Vertical, Unrestricted }
 
     public Movement movement = Movement.Horizontal;
-    bool mPressed;
+    bool mPressed, mDragged;
+    Vector3 mStart;
 
-    public void Press(bool pressed) { mPressed = pressed; }
+    void Awake() { mStart = transform.localPosition; }
+
+    public void Press(bool pressed)
+    {
+        if (!pressed && mDragged)
+        {
+            UICenterOnChild center = GetComponentInChildren<UICenterOnChild>();
+            if (center != null) center.Recenter();
+        }
+        mPressed = pressed;
+        mDragged = false;
+    }
 
     /// <summary>While pressed, moves the content by the pointer's last drag step along its movement.</summary>
     public void Drag()
@@ -116,8 +130,88 @@ public class UIScrollView : MonoBehaviour
         Vector2 d = UICamera.dragDelta;
         if (movement == Movement.Horizontal) d.y = 0f;
         else if (movement == Movement.Vertical) d.x = 0f;
-        transform.localPosition += (Vector3)d;
+        MoveRelative(d);
+        mDragged = true;
+    }
+
+    public void MoveRelative(Vector3 d)
+    {
+        transform.localPosition += d;
         UIPanel panel = GetComponent<UIPanel>();
-        if (panel != null) panel.clipOffset -= d;
+        if (panel != null) panel.clipOffset -= (Vector2)d;
+    }
+
+    /// <summary>Back to the start: the content's top (or left) edge at the panel's.</summary>
+    public void ResetPosition() { MoveRelative(mStart - transform.localPosition); }
+
+    // no bounds are kept: the content is free to move
+    public void InvalidateBounds() { }
+}
+
+/// <summary>Makes a widget with a collider drag the scroll view it belongs to.</summary>
+public class UIDragScrollView : MonoBehaviour
+{
+    public UIScrollView scrollView;
+
+    void Start() { if (scrollView == null) scrollView = NGUITools.FindInParents<UIScrollView>(gameObject); }
+    void OnPress(bool pressed) { if (scrollView != null) scrollView.Press(pressed); }
+    void OnDrag(Vector2 delta) { if (scrollView != null) scrollView.Drag(); }
+}
+
+/// <summary>Centres one of its children in the scroll view it belongs to. The project's copy of NGUI added
+/// SetUpdateDotCallBack to hear which child is centred.</summary>
+public class UICenterOnChild : MonoBehaviour
+{
+    public delegate void UpdateDotCallBack(int index);
+
+    UpdateDotCallBack mDot;
+
+    public void SetUpdateDotCallBack(UpdateDotCallBack callback) { mDot = callback; }
+
+    /// <summary>Centres the child nearest to the middle of the scroll view.</summary>
+    public void Recenter()
+    {
+        Transform best = null;
+        float bestDist = float.MaxValue;
+        Vector3 middle = Middle();
+        foreach (Transform child in transform)
+        {
+            if (!child.gameObject.activeInHierarchy) continue;
+            float d = (child.position - middle).magnitude;
+            if (d < bestDist) { bestDist = d; best = child; }
+        }
+        if (best != null) CenterOn(best);
+    }
+
+    Vector3 Middle()
+    {
+        UIScrollView sv = NGUITools.FindInParents<UIScrollView>(gameObject);
+        UIPanel panel = sv != null ? sv.GetComponent<UIPanel>() : null;
+        if (panel == null) return Vector3.zero;
+        Vector4 r = panel.baseClipRegion;
+        return panel.transform.TransformPoint(new Vector3(r.x + panel.clipOffset.x, r.y + panel.clipOffset.y, 0f));
+    }
+
+    public void CenterOn(Transform target)
+    {
+        UIScrollView sv = NGUITools.FindInParents<UIScrollView>(gameObject);
+        if (sv == null) return;
+        Vector3 d = Middle() - target.position;
+        if (sv.movement == UIScrollView.Movement.Horizontal) d.y = 0f;
+        else if (sv.movement == UIScrollView.Movement.Vertical) d.x = 0f;
+        d.z = 0f;
+        Transform p = sv.transform.parent;
+        sv.MoveRelative(p != null ? p.InverseTransformPoint(sv.transform.position + d) - sv.transform.localPosition : d);
+        if (mDot != null) mDot(target.GetSiblingIndex());
+    }
+}
+
+/// <summary>Clicking the object centres it; the project's copy of NGUI made OnClick public.</summary>
+public class UICenterOnClick : MonoBehaviour
+{
+    public void OnClick()
+    {
+        UICenterOnChild center = NGUITools.FindInParents<UICenterOnChild>(transform.parent != null ? transform.parent.gameObject : gameObject);
+        if (center != null) center.CenterOn(transform);
     }
 }

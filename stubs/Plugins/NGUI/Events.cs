@@ -102,11 +102,35 @@ public class UICamera : MonoBehaviour
         if (go != null && go.activeInHierarchy) go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
     }
 
-    /// <summary>Why an object can't take the pointer (null when it can): it must be shown and have an enabled collider.</summary>
+    /// <summary>Whether a clipping panel above the object cuts it out of sight (its centre lies outside the clip area).</summary>
+    public static bool IsClipped(GameObject go)
+    {
+        Vector3 p = go.transform.position;
+        UIWidget w = go.GetComponent<UIWidget>();
+        if (w != null)
+        {
+            Vector3[] c = w.worldCorners;
+            p = (c[0] + c[2]) * 0.5f;
+        }
+        for (Transform t = go.transform.parent; t != null; t = t.parent)
+        {
+            UIPanel panel = t.GetComponent<UIPanel>();
+            if (panel == null || panel.clipping == UIDrawCall.Clipping.None) continue;
+            Vector4 r = panel.baseClipRegion;
+            Vector3 centre = t.TransformPoint(new Vector3(r.x + panel.clipOffset.x, r.y + panel.clipOffset.y, 0f));
+            Vector3 scale = t.lossyScale;
+            if (Mathf.Abs(p.x - centre.x) > r.z * scale.x * 0.5f || Mathf.Abs(p.y - centre.y) > r.w * scale.y * 0.5f) return true;
+        }
+        return false;
+    }
+
+    /// <summary>Why an object can't take the pointer (null when it can): it must be shown, not clipped out, and
+    /// have an enabled collider.</summary>
     public static string CannotTouch(GameObject go)
     {
         if (go == null) return "no such object";
         if (!go.activeInHierarchy) return "not shown";
+        if (IsClipped(go)) return "clipped out of sight";
         Collider c = go.GetComponent<Collider>();
         if (c == null || !c.enabled) return "no collider";
         return null;

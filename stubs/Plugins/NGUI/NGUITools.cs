@@ -36,13 +36,23 @@ public static class NGUITools
     public static bool GetActive(Behaviour mb) { return mb != null && mb.enabled && mb.gameObject.activeInHierarchy; }
     public static bool GetActive(GameObject go) { return go != null && go.activeInHierarchy; }
 
-    public static T FindInParents<T>(GameObject go) where T : Component
+    public static T FindInParents<T>(GameObject go) where T : Component { return FindInParents<T>(go != null ? go.transform : null); }
+
+    public static T FindInParents<T>(Transform trans) where T : Component
     {
-        for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+        for (Transform t = trans; t != null; t = t.parent)
         {
             T c = t.GetComponent<T>();
             if (c != null) return c;
         }
+        return null;
+    }
+
+    /// <summary>The enabled camera that sees that layer.</summary>
+    public static Camera FindCameraForLayer(int layer)
+    {
+        foreach (Camera c in Object.FindObjectsOfType<Camera>())
+            if (c.enabled && (c.cullingMask & (1 << layer)) != 0) return c;
         return null;
     }
 

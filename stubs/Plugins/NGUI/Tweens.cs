@@ -22,6 +22,8 @@ public abstract class UITweener : MonoBehaviour
     float mStartTime = -1f;
     OnTweenFinished mTweenFinished;
 
+    public void AddOnFinished(EventDelegate.Callback callback) { onFinished.Add(new EventDelegate(callback)); }
+
     public UITweener SetTweenFinished(OnTweenFinished callback)
     {
         mTweenFinished = callback;
@@ -128,6 +130,8 @@ public class TweenPosition : UITweener
     public Vector3 to;
 
     protected override void OnUpdate(float factor, bool isFinished) { transform.localPosition = from * (1f - factor) + to * factor; }
+
+    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos) { return Begin(go, duration, pos, false); }
 
     public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace)
     {

@@ -1,5 +1,6 @@
 // Stand-in for NGUI's widgets (UIRect, UIWidget, UILabel, UISprite, UITexture), panels and UIRoot: they keep the
 // state the scripts set and read (text, colour, alpha, depth, size, pivot). Nothing is drawn.
+using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
@@ -27,6 +28,9 @@ public class UIWidget : UIRect
 
     public void SetDimensions(int w, int h) { mWidth = w; mHeight = h; }
 
+    /// <summary>Drawn: shown, enabled and not fully transparent.</summary>
+    public bool isVisible { get { return enabled && gameObject.activeInHierarchy && mColor.a > 0.001f; } }
+
     /// <summary>The widget's rectangle in its own space, from the pivot: bottom-left, top-left, top-right, bottom-right.</summary>
     public Vector3[] localCorners
     {
@@ -36,6 +40,16 @@ public class UIWidget : UIRect
             float x0 = -mWidth * col * 0.5f, y1 = mHeight * row * 0.5f;
             float x1 = x0 + mWidth, y0 = y1 - mHeight;
             return new[] { new Vector3(x0, y0), new Vector3(x0, y1), new Vector3(x1, y1), new Vector3(x1, y0) };
+        }
+    }
+
+    public Vector3[] worldCorners
+    {
+        get
+        {
+            Vector3[] c = localCorners;
+            for (int i = 0; i < 4; i++) c[i] = transform.TransformPoint(c[i]);
+            return c;
         }
     }
 }
@@ -78,8 +92,36 @@ public class UILabel : UIWidget
     }
 }
 
-public class UIBasicSprite : UIWidget
+/// <summary>A sprite or texture: what the stand-in's Camera.Render paints, a rectangle of its colour (a texture's
+/// pixels tinted by it), in the order of its panel's depth, then its own.</summary>
+public class UIBasicSprite : UIWidget, IPaint
 {
+    public int PaintOrder
+    {
+        get
+        {
+            UIPanel p = NGUITools.FindInParents<UIPanel>(gameObject);
+            return (p != null ? p.depth : 0) * 10000 + mDepth;
+        }
+    }
+
+    protected virtual Texture2D PaintTexture { get { return null; } }
+
+    public void Paint(Camera cam, RenderTexture target)
+    {
+        if (!isVisible) return;
+        Vector3[] c = worldCorners;
+        Vector3 a = cam.WorldToScreenPoint(c[0]), b = cam.WorldToScreenPoint(c[2]);
+        Texture2D tex = PaintTexture;
+        Color[] px = tex != null ? tex.GetPixels() : null;
+        Color tint = mColor;
+        target.FillRect(Mathf.RoundToInt(a.x), Mathf.RoundToInt(a.y), Mathf.RoundToInt(b.x), Mathf.RoundToInt(b.y), (u, v) =>
+        {
+            if (px == null) return tint;
+            Color t = px[Mathf.Min(tex.height - 1, (int)(v * tex.height)) * tex.width + Mathf.Min(tex.width - 1, (int)(u * tex.width))];
+            return new Color(t.r * tint.r, t.g * tint.g, t.b * tint.b, t.a * tint.a);
+        });
+    }
 }
 
 public class UISprite : UIBasicSprite
@@ -94,6 +136,7 @@ public class UITexture : UIBasicSprite
     [SerializeField] Material mMat;
     public Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
     public Material material { get { return mMat; } set { mMat = value; } }
+    protected override Texture2D PaintTexture { get { return mTexture as Texture2D; } }
 }
 
 public class UIDrawCall : MonoBehaviour
@@ -104,15 +147,39 @@ public class UIDrawCall : MonoBehaviour
 
 public class UIPanel : UIRect
 {
+    /// <summary>The panels shown now.</summary>
+    public static List<UIPanel> list = new List<UIPanel>();
+
     [SerializeField] float mAlpha = 1f;
     [SerializeField] int mDepth;
+    public UIDrawCall.Clipping clipping = UIDrawCall.Clipping.None;
+    public Vector4 baseClipRegion;
     public Vector2 clipOffset;
+    public Vector2 clipSoftness;
     public bool showInPanelTool = true;
 
     public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
     public int depth { get { return mDepth; } set { mDepth = value; } }
 
+    void OnEnable() { list.Add(this); }
+    void OnDisable() { list.Remove(this); }
+
+    /// <summary>The widgets this panel draws: those below it with no nearer panel.</summary>
+    public List<UIWidget> widgets
+    {
+        get
+        {
+            List<UIWidget> result = new List<UIWidget>();
+            foreach (UIWidget w in GetComponentsInChildren<UIWidget>())
+                if (NGUITools.FindInParents<UIPanel>(w.gameObject) == this) result.Add(w);
+            return result;
+        }
+    }
+
+    // nothing is drawn: draw calls have nothing to rebuild
     public void Refresh() { }
+    public void SetDirty() { }
+    public void RebuildAllDrawCalls() { }
 }
 
 public class UIRoot : MonoBehaviour

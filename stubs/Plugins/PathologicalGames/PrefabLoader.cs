@@ -161,6 +161,7 @@ namespace PathologicalGames
             float[] n = v.Split(',').Select(F).ToArray();
             if (type == typeof(Vector2)) return new Vector2(n[0], n[1]);
             if (type == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f);
+            if (type == typeof(Vector4)) return new Vector4(n[0], n[1], n[2], n[3]);
             if (type == typeof(Color)) return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1f);
             throw new FormatException("can't read a " + type.Name + " from '" + v + "'");
         }
