@@ -49,7 +49,7 @@ namespace Player
                     case "type":
                         {
                             GameObject go = Find(a[1]);
-                            UIInput input = go.GetComponent<UIInput>();
+                            UIInput input = NGUITools.FindInParents<UIInput>(go);
                             if (input == null) return "can't type into " + a[1] + ": not an input";
                             input.value = string.Join(" ", a.Skip(2));
                             Engine.Frame();

@@ -17,6 +17,9 @@ namespace Program.Tests
     {
         public readonly string DataPath = Path.Combine(Path.GetTempPath(), "vt-test-" + Guid.NewGuid().ToString("N"));
 
+        /// <summary>What the program logged during the test.</summary>
+        public readonly System.Collections.Generic.List<string> Log = new System.Collections.Generic.List<string>();
+
         /// <summary>The training server of this test (null when the test runs without one).</summary>
         public readonly TrainServer.Server Server;
 
@@ -28,6 +31,7 @@ namespace Program.Tests
             Globe.Constans._userinfo = new UserInfo();
             Globe.Constans.isloged = false;
             RalneNex.UserManager.ClearCache();
+            Debug.Echo = Log.Add;
             UnityEngine.Random.InitState(7);
             if (!withServer) return;
             Server = new TrainServer.Server(FreePort(), Path.Combine(DataPath, "server.json"));
@@ -82,9 +86,19 @@ namespace Program.Tests
 
         public string Text(string path) { return Shown(path).GetComponent<UILabel>().text; }
 
+        /// <summary>Every text shown under that object, in order.</summary>
+        public System.Collections.Generic.List<string> Texts(string path)
+        {
+            System.Collections.Generic.List<string> texts = new System.Collections.Generic.List<string>();
+            foreach (UILabel l in Shown(path).GetComponentsInChildren<UILabel>())
+                if (!UICamera.IsClipped(l.gameObject)) texts.Add(l.text);
+            return texts;
+        }
+
         public void Dispose()
         {
             Engine.Reset();
+            Debug.Echo = null;
             if (Server != null) Server.Dispose();
             try { Directory.Delete(DataPath, true); } catch (IOException) { }
         }
