@@ -31,7 +31,7 @@ public class Train_E_Config : BaseConfig
 
 	public string[] arry4_4_4_8 = new string[]
 	{
-		"0.2",
+		"0.25",
 		"0.3",
 		"0.4",
 		"0.5",

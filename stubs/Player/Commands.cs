@@ -1,6 +1,7 @@
 // The Player's typed commands: what a user does at the window (click, type, press keys, move the mouse, wait) and
 // what the user sees (show). Objects are named by their path from a scene root, or by the end of it when that is
 // unique among the objects shown ("LoginBth" or "LoginView/LoginBth"), or by the text shown on them ("@返回"):
+// siblings of one name are told apart by their place among them ("Slider_Item[2]"), as show prints them;
 // a click on a text goes to the clickable object under it. A path with spaces is quoted.
 using System;
 using System.Collections.Generic;
@@ -115,10 +116,19 @@ namespace Player
 
         static bool Shown(GameObject g) { return g.activeInHierarchy && !UICamera.IsClipped(g); }
 
+        /// <summary>The object's path from its scene root; a name that several siblings share gets its place
+        /// among them, 1 first: "grid/Slider_Item[2]/Slider".</summary>
         public static string PathOf(GameObject go)
         {
-            string p = go.name;
-            for (Transform t = go.transform.parent; t != null; t = t.parent) p = t.name + "/" + p;
+            string p = null;
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                string seg = t.name;
+                IEnumerable<Transform> siblings = t.parent != null ? t.parent.Cast<Transform>() : Engine.Roots.Select(r => r.transform);
+                List<Transform> same = siblings.Where(x => x.name == t.name).ToList();
+                if (same.Count > 1) seg += "[" + (same.IndexOf(t) + 1) + "]";
+                p = p == null ? seg : seg + "/" + p;
+            }
             return p;
         }
 
@@ -175,8 +185,15 @@ namespace Player
             List<string> parts = new List<string>();
             UILabel label = g.GetComponent<UILabel>();
             if (label != null && label.enabled && label.text.Length > 0) parts.Add("\"" + label.text.Replace("\n", "\\n") + "\"");
+            UISprite sprite = g.GetComponent<UISprite>();
+            if (sprite != null && sprite.spriteName.Length > 0)
+                parts.Add("sprite=" + sprite.spriteName + (g.transform.localEulerAngles.z != 0f ? " rotation=" + Mathf.RoundToInt(g.transform.localEulerAngles.z) : ""));
             UIInput input = g.GetComponent<UIInput>();
             if (input != null) parts.Add("input=\"" + (input.inputType == UIInput.InputType.Password ? new string('*', input.value.Length) : input.value) + "\"");
+            UISlider slider = g.GetComponent<UISlider>();
+            if (slider != null) parts.Add("slider=" + slider.value.ToString("0.00", CultureInfo.InvariantCulture));
+            UIPopupList popup = g.GetComponent<UIPopupList>();
+            if (popup != null) parts.Add("popup=" + popup.value);
             UIToggle toggle = g.GetComponent<UIToggle>();
             if (toggle != null) parts.Add("toggle=" + (toggle.value ? "on" : "off"));
             if (UICamera.CannotTouch(g) == null) parts.Add("[clickable]");

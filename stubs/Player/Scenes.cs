@@ -105,6 +105,7 @@ namespace Player
             TrainText text = tip.AddComponent<TrainText>();
             text.Lab_Text = Label("Label", tip.transform, string.Empty);
             Obj("CloseBtn", tip.transform, typeof(UISprite), typeof(BoxCollider));
+            Obj("ColorManager", null, typeof(UIPanel), typeof(ColorManager));
             Obj("OnKeyBoardToggle", null, typeof(OnKeyBoardToggle));
             Obj("GameRecord", null, typeof(GameRecord));
             Obj("WriteReg", null, typeof(WriteReg));

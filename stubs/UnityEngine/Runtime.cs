@@ -42,6 +42,7 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime { get { return FrameLength; } }
+        public static float realtimeSinceStartup { get { return time; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance() { time += FrameLength; frameCount++; }

@@ -2,6 +2,7 @@
 // bottom, as in Unity), ImageConversion writes a real PNG; Resources.Load of art, which is not in this project,
 // returns a blank placeholder texture.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 
@@ -156,12 +157,22 @@ namespace UnityEngine
 
     public static class Resources
     {
-        /// <summary>The project's art is not here: every load gives a blank placeholder texture of that name.</summary>
+        static readonly Dictionary<string, Texture2D> loaded = new Dictionary<string, Texture2D>();
+
+        /// <summary>The project's art is not here: a load gives a blank (transparent) 512×512 placeholder texture of
+        /// that name, the same one for the same path, as Unity gives the same asset.</summary>
         public static Object Load(string path)
         {
-            Texture2D t = new Texture2D(64, 64);
-            t.name = path;
+            Texture2D t;
+            if (!loaded.TryGetValue(path, out t))
+            {
+                loaded[path] = t = new Texture2D(512, 512);
+                t.name = path;
+            }
             return t;
         }
+
+        /// <summary>A folder of art: one blank placeholder.</summary>
+        public static Object[] LoadAll(string path) { return new[] { Load(path + "placeholder") }; }
     }
 }

@@ -79,7 +79,7 @@ public class SettigInfo {
    //根据Bright计算slider初始化
    public float GetSliderBrightValue()
    {
-       return Bright;
+       return ValueConvertSlider(0.1f, 1f, Bright);
    }
    //根据MaxMove计算slider初始化
    public float GetSliderMaxMoveValue()

@@ -215,3 +215,128 @@ public class UICenterOnClick : MonoBehaviour
         if (center != null) center.CenterOn(transform);
     }
 }
+
+/// <summary>A value from 0 to 1. The project's copy of NGUI hands each change to one callback with the bar's
+/// transform (OnChangeValue), set through UISlider.SetOnChange; it also fires when code sets the value.</summary>
+public class UIProgressBar : UIWidgetContainer
+{
+    public delegate void OnChangeValue(Transform t, float value);
+
+    [SerializeField] protected float mValue = 1f;
+    protected OnChangeValue mOnChange;
+
+    public float value
+    {
+        get { return mValue; }
+        set
+        {
+            float v = Mathf.Clamp01(value);
+            if (Mathf.Abs(mValue - v) < 1e-6f) return;
+            mValue = v;
+            if (mOnChange != null) mOnChange(transform, v);
+        }
+    }
+}
+
+/// <summary>A slider: pressing it sets the value where the pointer is along its width; dragging moves it.</summary>
+public class UISlider : UIProgressBar
+{
+    public void SetOnChange(OnChangeValue callback) { mOnChange = callback; }
+
+    // nothing is drawn: the thumb has no place to update
+    public void ForceUpdate() { }
+
+    float Width
+    {
+        get
+        {
+            UIWidget w = GetComponent<UIWidget>();
+            return w != null && w.width > 0 ? w.width : 200f;
+        }
+    }
+
+    void OnPress(bool pressed)
+    {
+        Camera cam = UICamera.mainCamera;
+        if (!pressed || cam == null) return;
+        Vector3 p = transform.InverseTransformPoint(cam.ScreenToWorldPoint(Input.mousePosition));
+        value = 0.5f + p.x / Width;
+    }
+
+    void OnDrag(Vector2 delta) { value = mValue + delta.x / Width; }
+}
+
+/// <summary>A drop-down list: a click opens its items (a child "List" of labels), a click on one picks it. The
+/// project's copy of NGUI hands the picked index to one callback, set through SetOnChange.</summary>
+public class UIPopupList : UIWidgetContainer
+{
+    public delegate void OnChangeValue(int index);
+
+    public List<string> items = new List<string>();
+    [SerializeField] string mSelectedItem;
+    OnChangeValue mOnChange;
+    GameObject mList;
+
+    public string value
+    {
+        get { return mSelectedItem; }
+        set
+        {
+            if (mSelectedItem == value) return;
+            mSelectedItem = value;
+            UILabel label = GetComponentInChildren<UILabel>();
+            if (label != null && mList == null) label.text = value;
+            if (mOnChange != null) mOnChange(items.IndexOf(value));
+        }
+    }
+
+    public void SetOnChange(OnChangeValue callback) { mOnChange = callback; }
+
+    void OnClick()
+    {
+        if (mList != null) { Close(); return; }
+        mList = NGUITools.AddChild(gameObject);
+        mList.name = "List";
+        for (int i = 0; i < items.Count; i++)
+        {
+            GameObject item = NGUITools.AddChild(mList);
+            item.name = "Item" + i;
+            item.transform.localPosition = new Vector3(0f, -40f * (i + 1), 0f);
+            item.AddComponent<UILabel>().text = items[i];
+            NGUITools.AddWidgetCollider(item);
+            string picked = items[i];
+            UIEventListener.Get(item).onClick = go => { Close(); value = picked; };
+        }
+    }
+
+    void Close()
+    {
+        NGUITools.Destroy(mList);
+        mList = null;
+    }
+}
+
+/// <summary>Lays its shown children out in cells, one row (or column) after another.</summary>
+public class UIGrid : UIWidgetContainer
+{
+    public enum Arrangement { Horizontal, Vertical }
+
+    public Arrangement arrangement = Arrangement.Horizontal;
+    public float cellWidth = 200f;
+    public float cellHeight = 200f;
+    public int maxPerLine;
+
+    public void Reposition()
+    {
+        int i = 0;
+        foreach (Transform child in transform)
+        {
+            if (!child.gameObject.activeSelf) continue;
+            int line = maxPerLine > 0 ? i / maxPerLine : 0, cell = maxPerLine > 0 ? i % maxPerLine : i;
+            child.localPosition = arrangement == Arrangement.Horizontal
+                ? new Vector3(cell * cellWidth, -line * cellHeight, 0f)
+                : new Vector3(line * cellWidth, -cell * cellHeight, 0f);
+            i++;
+        }
+    }
+}

@@ -15,6 +15,26 @@ public static class NGUITools
         return go;
     }
 
+    /// <summary>Adds an empty child under the parent, on the parent's layer.</summary>
+    public static GameObject AddChild(GameObject parent)
+    {
+        GameObject go = new GameObject("GameObject");
+        go.layer = parent.layer;
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    /// <summary>Project-added: puts an existing object (not a copy) under the parent, reset to its origin.</summary>
+    public static GameObject AddChildNew(GameObject parent, GameObject go)
+    {
+        go.layer = parent.layer;
+        go.transform.SetParent(parent.transform, false);
+        go.transform.localPosition = Vector3.zero;
+        go.transform.localRotation = Quaternion.identity;
+        go.transform.localScale = Vector3.one;
+        return go;
+    }
+
     public static void Destroy(Object obj)
     {
         if (obj == null) return;

@@ -143,6 +143,23 @@ public class TweenPosition : UITweener
     }
 }
 
+public class TweenRotation : UITweener
+{
+    public Vector3 from;
+    public Vector3 to;
+
+    protected override void OnUpdate(float factor, bool isFinished) { transform.localRotation = Quaternion.Euler(from * (1f - factor) + to * factor); }
+
+    public static TweenRotation Begin(GameObject go, float duration, Quaternion rot)
+    {
+        TweenRotation comp = Begin<TweenRotation>(go, duration, 0f);
+        comp.from = go.transform.localRotation.eulerAngles;
+        comp.to = rot.eulerAngles;
+        Finish(comp, duration);
+        return comp;
+    }
+}
+
 public class TweenScale : UITweener
 {
     public Vector3 from = Vector3.one;

@@ -6,6 +6,9 @@ using UnityEngine;
 public abstract class UIRect : MonoBehaviour
 {
     public abstract float alpha { get; set; }
+
+    /// <summary>The nearest rect above this one.</summary>
+    public UIRect parent { get { return transform.parent != null ? NGUITools.FindInParents<UIRect>(transform.parent) : null; } }
 }
 
 public class UIWidget : UIRect
@@ -27,6 +30,12 @@ public class UIWidget : UIRect
     public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
 
     public void SetDimensions(int w, int h) { mWidth = w; mHeight = h; }
+
+    public virtual Texture mainTexture
+    {
+        get { return null; }
+        set { throw new System.NotImplementedException(GetType() + " has no mainTexture setter"); }
+    }
 
     /// <summary>Drawn: shown, enabled and not fully transparent.</summary>
     public bool isVisible { get { return enabled && gameObject.activeInHierarchy && mColor.a > 0.001f; } }
@@ -107,6 +116,13 @@ public class UIBasicSprite : UIWidget, IPaint
 
     protected virtual Texture2D PaintTexture { get { return null; } }
 
+    /// <summary>Sizes the widget to its art: a texture's own size (a sprite's art is not here, so it keeps its size).</summary>
+    public void MakePixelPerfect()
+    {
+        Texture2D tex = PaintTexture;
+        if (tex != null) SetDimensions(tex.width, tex.height);
+    }
+
     public void Paint(Camera cam, RenderTexture target)
     {
         if (!isVisible) return;
@@ -134,7 +150,7 @@ public class UITexture : UIBasicSprite
 {
     [SerializeField] Texture mTexture;
     [SerializeField] Material mMat;
-    public Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
+    public override Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
     public Material material { get { return mMat; } set { mMat = value; } }
     protected override Texture2D PaintTexture { get { return mTexture as Texture2D; } }
 }

@@ -328,7 +328,7 @@ public class SettingItem : MonoBehaviour
         }
         if (BriteChange != null)
         {
-            BriteChange(value);
+            BriteChange(settinginfo.GetBrightValue(value));
         }
   
     }

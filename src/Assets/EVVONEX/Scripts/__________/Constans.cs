@@ -107,6 +107,9 @@ namespace Globe
         }
         #endregion
 
+        //视标四个朝向的旋转角度（Graph_Rotation 为下标）
+        public static readonly float[] RotationArry = new float[] { 0f, 90f, 180f, 270f };
+
         #region 工具
         /// <summary>
         /// 打印数组

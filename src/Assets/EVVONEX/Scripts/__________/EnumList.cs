@@ -26,4 +26,18 @@ namespace Globe
         Clock,
         PointLine
     }
+
+    //视标的四个朝向，对应 Constans.RotationArry 的角度
+    public enum Graph_Rotation
+    {
+        Rotation_0,
+        Rotation_90,
+        Rotation_180,
+        Rotation_270,
+    }
+
+    public enum Game_Type
+    {
+        WeakPath,   //彩虹路径
+    }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using UnityEngine;
+using PathologicalGames;
 
 
 public class WeakCanvas : BaseCanvas
@@ -393,7 +394,7 @@ public class WeakCanvas : BaseCanvas
                         {
                             a.GetLastRecord().ClearLine();
                         }
-                        a.nowvalue = a.nowvalue - 1 < 0 ? 2 : a.nowvalue - 1;
+                        a.nowvalue = a.nowvalue - 1 < 0 ? a.LevelNum - 1 : a.nowvalue - 1;
                 }
             }
             else

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Graph_Item : MonoBehaviour
+public class WeakPathItem : MonoBehaviour
 {
     private Globe.Game_Type gametype;
     private int ItemIndex;
@@ -23,9 +23,42 @@ public class Graph_Item : MonoBehaviour
     {
         return ItemIndex;
     }
+    public int GetItemIndex()
+    {
+        return ItemIndex;
+    }
     public int GetItemValue()
     {
         return ItemValue;
+    }
+
+    private GameObject line;
+
+    /// <summary>
+    /// 画一条连到下一格的线（edgeNum 为每行格数：序号差 1 为横线，差 edgeNum 为竖线）
+    /// </summary>
+    public void InstanceLine(WeakPathItem next, int edgeNum)
+    {
+        ClearLine();
+        bool vertical = Mathf.Abs(next.GetItemIndex() - ItemIndex) == edgeNum;
+        Vector3 delta = next.transform.localPosition - transform.localPosition;
+        line = NGUITools.AddChild(transform.parent.gameObject);
+        line.name = "line";
+        UISprite sp = line.AddComponent<UISprite>();
+        sp.color = Color.black;
+        sp.depth = 12;
+        sp.SetDimensions(vertical ? 6 : Mathf.RoundToInt(Mathf.Abs(delta.x)), vertical ? Mathf.RoundToInt(Mathf.Abs(delta.y)) : 6);
+        line.transform.localPosition = transform.localPosition + delta * 0.5f;
+    }
+
+    /// <summary>
+    /// 去掉连到下一格的线
+    /// </summary>
+    public void ClearLine()
+    {
+        if (line != null)
+            Destroy(line);
+        line = null;
     }
 
     public void SetWeakPathItem(int width, int index, int value  ,UIEventListener.VoidDelegate OnClick)

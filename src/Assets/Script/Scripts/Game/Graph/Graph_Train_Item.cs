@@ -14,7 +14,7 @@ public class Graph_Train_Item : MonoBehaviour
     /// </summary>
     /// <param name="RotationAngle"></param>
     /// <param name="scale"></param>
-    public void SetItem(Globe.Graph_Rotation RotationAngle, float scale)
+    public void SetItem(Globe.Graph_Rotation RotationAngle, float scale = 1)
     {
         UISprite mSprite = transform.GetComponent<UISprite>();
         mSprite.width = (int)(mSprite.width * scale);
@@ -103,7 +103,7 @@ public class Graph_Train_Item : MonoBehaviour
         }
     }
 
-    public void SetCAS(Color color,float alpha,float scale)
+    public void SetCAS(Color color,float alpha,float scale = 1)
     {
         UISprite sprite = transform.GetComponent<UISprite>();
         UILabel lab = transform.GetComponent<UILabel>();
