@@ -56,6 +56,7 @@ public class MoveCanvas : MonoBehaviour
 	{
 		settingitem.LoadMoveSingle_DefaultSetting((int)movesingle_type);
 		SetFogBackGround(settingitem.settinginfo.FogColor);
+		SetMoveTypeChange(settingitem.settinginfo.MoveTypeIndex);
 	}
 
 	public void SetDoubleMoveCanvas(int index)
@@ -286,7 +287,7 @@ public class MoveCanvas : MonoBehaviour
 			for (int j = 0; j < config2.Horizontal_Numbers; j++)
 			{
 				GameObject obj = NGUITools.AddChild(Container.gameObject, PathologicalGames.PoolManager.Pools["Graph_Group1"].prefabs["Graph_Item_Number"].gameObject);
-				obj.transform.localPosition = new Vector3((j - (config2.Horizontal_Numbers - 1) / 2f) * config.Horizontal_Space, ((config2.Vertical_Numbers - 1) / 2f - i) * config2.Vertical_Space, 0);
+				obj.transform.localPosition = new Vector3((j - (config2.Horizontal_Numbers - 1) / 2f) * config2.Horizontal_Space, ((config2.Vertical_Numbers - 1) / 2f - i) * config2.Vertical_Space, 0);
 				obj.GetComponent<Graph_Train_Item>().SetValue("number_" + (i * config2.Horizontal_Numbers + j));
 				obj.GetComponent<Graph_Train_Item>().SetCAS(settingitem.settinginfo.FogColor, settingitem.settinginfo.Bright);
 				Graph_list.Add(obj);
@@ -308,7 +309,7 @@ public class MoveCanvas : MonoBehaviour
 			for (int j = 0; j < config2.Horizontal_Numbers; j++)
 			{
 				GameObject obj = NGUITools.AddChild(Container.gameObject, PathologicalGames.PoolManager.Pools["Graph_Group1"].prefabs["Graph_Item_Number"].gameObject);
-				obj.transform.localPosition = new Vector3((j - (config2.Horizontal_Numbers - 1) / 2f) * config.Horizontal_Space, ((config2.Vertical_Numbers - 1) / 2f - i) * config2.Vertical_Space, 0);
+				obj.transform.localPosition = new Vector3((j - (config2.Horizontal_Numbers - 1) / 2f) * config2.Horizontal_Space, ((config2.Vertical_Numbers - 1) / 2f - i) * config2.Vertical_Space, 0);
 				obj.GetComponent<Graph_Train_Item>().SetValue("text" + config2.ChangeIndex + "_" + ((i * config2.Horizontal_Numbers + j))); 
 				obj.GetComponent<Graph_Train_Item>().SetCAS(settingitem.settinginfo.FogColor, settingitem.settinginfo.Bright);
 				Graph_list.Add(obj);

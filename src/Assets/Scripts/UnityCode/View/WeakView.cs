@@ -53,7 +53,6 @@ public class WeakView : BaseView {
         else
         {
             _tiptype = (index == 6) ? Globe.TipType.bl : Globe.TipType.at;
-            InstanceTipView(canvaspanel);
             GameObject obj = NGUITools.AddChild(canvaspanel, PathologicalGames.PoolManager.Pools["CanvasPool"].prefabs["WeakCanvas"].gameObject);
             WeakCanvas cav = obj.AddComponent<WeakCanvas>();
             cav.Init();
