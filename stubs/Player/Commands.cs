@@ -1,6 +1,7 @@
 // The Player's typed commands: what a user does at the window (click, type, press keys, move the mouse, wait) and
 // what the user sees (show). Objects are named by their path from a scene root, or by the end of it when that is
-// unique among the objects shown ("LoginBth" or "LoginView/LoginBth"), or by the text shown on them ("@返回"):
+// unique among the objects shown ("LoginBth" or "LoginView/LoginBth"), or by the text shown on them ("@返回",
+// "@返回[2]" for the second of several):
 // siblings of one name are told apart by their place among them ("Slider_Item[2]"), as show prints them;
 // a click on a text goes to the clickable object under it. A path with spaces is quoted.
 using System;
@@ -145,7 +146,15 @@ namespace Player
             List<GameObject> shown = Engine.Roots.SelectMany(All).Where(Shown).ToList();
             List<GameObject> hits;
             if (path.StartsWith("@"))
-                hits = shown.Where(g => g.GetComponent<UILabel>() != null && g.GetComponent<UILabel>().text == path.Substring(1)).ToList();
+            {
+                // "@text[n]": the n-th object showing that text
+                int n = 0, open = path.LastIndexOf('[');
+                string text = path.Substring(1);
+                if (path.EndsWith("]") && open > 0 && int.TryParse(path.Substring(open + 1, path.Length - open - 2), out n))
+                    text = path.Substring(1, open - 1);
+                hits = shown.Where(g => g.GetComponent<UILabel>() != null && g.GetComponent<UILabel>().text == text).ToList();
+                if (n > 0 && n <= hits.Count) hits = new List<GameObject> { hits[n - 1] };
+            }
             else
             {
                 hits = shown.Where(g => PathOf(g) == path).ToList();

@@ -267,7 +267,7 @@ public class WeakCanvas : BaseCanvas
         res.alpha = 1;
         TweenAlpha.Begin(res.gameObject, 0.3f, 0, 0f).style = UITweener.Style.Loop;
 
-        bool clockorrect = Mathf.Abs(hourangle - weakclockconfig.HourAngle) < 5 && Mathf.Abs(minuteangle - weakclockconfig.MinuteAngle) < 5;
+        bool clockorrect = Mathf.Abs(Mathf.DeltaAngle(hourangle, weakclockconfig.HourAngle)) < 5 && Mathf.Abs(Mathf.DeltaAngle(minuteangle, weakclockconfig.MinuteAngle)) < 5;
         VJ_AddClick(clockorrect);
         VJ_Report(clockorrect ? 1f : 0f);
         if (clockorrect)
@@ -603,6 +603,7 @@ public class WeakCanvas : BaseCanvas
     }
     private void OnFindPictureLastTrain()
     {
+        VJ_Report(0f);
         weakfindpicture.LastTrain();
         OnFind_Picture_Canvas();
     }
