@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public class RH_Graph_Config : MonoBehaviour
+public class RH_Graph_Config : BaseConfig
 {
 	public void SetRandowTexture(int size, UITexture tex1, UITexture tex2)
 	{
@@ -158,7 +158,7 @@ public class RH_Graph_Config : MonoBehaviour
 				{
 					this.colorheblue[index] = this.colorblue[index];
 				}
-				if (j >= this.uitexureleft.width - num * 2 || this.colorred[index].r <= 0f || this.colorred[index].a <= 0f || this.colorblue[index + num * 2].b <= 0f || this.colorblue[index + num * 2].a <= 0f)
+				if (j >= height - num * 2 || this.colorred[index].r <= 0f || this.colorred[index].a <= 0f || this.colorblue[index + num * 2].b <= 0f || this.colorblue[index + num * 2].a <= 0f)
 				{
 					if (this.colorred[index].r > 0f && this.colorred[index].a > 0f)
 					{

@@ -172,6 +172,9 @@ namespace UnityEngine
             return t;
         }
 
+        // the placeholders take no memory worth freeing: they are kept
+        public static void UnloadUnusedAssets() { }
+
         /// <summary>A folder of art: one blank placeholder.</summary>
         public static Object[] LoadAll(string path) { return new[] { Load(path + "placeholder") }; }
     }

@@ -40,4 +40,32 @@ namespace Globe
     {
         WeakPath,   //彩虹路径
     }
+
+    //方向（八个方向，数值 0..7）
+    public enum Direction
+    {
+        Down,
+        Up,
+        Left,
+        Right,
+        DownRight,
+        DownLeft,
+        UpLeft,
+        UpRight,
+    }
+
+    //气球的运动方式
+    public enum MotionType
+    {
+        UpWard,     //往上飘
+        SMove,      //S 形飘
+        DownWard,   //往下落
+    }
+
+    //气球的颜色（qiqiu_1 / qiqiu_2）
+    public enum BallType
+    {
+        ballRed = 1,
+        ballGreen = 2,
+    }
 }

@@ -79,6 +79,8 @@ public class ThreeD_LT_Canvas : BaseThreeDCanvas
     #region LT_Connect -- Start
     public void OnLTConnectNextTrain()
     {
+        LastChooseId = -1;
+        LastChooseIndex = -1;
         ts_connectconfig.NextTrain();
         OnCreateLTConnect();
     }

@@ -84,7 +84,7 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
                 threedsettingitem.CreateTs_Num(OnTS_NumberNextTrain, OnQuit, OnTS_NumberSlider, settinginfo);
                 break;
             case Globe.Train3D_TS_Type.TS_Frame:
-                threedsettingitem.CreateTs_Frame(TS_FrameOnSuccess, OnTS_FrameNextTrain, OnQuit, OnTS_FrameSizeChange, settinginfo);
+                threedsettingitem.CreateTs_Frame(OnCreateTSFrame, OnTS_FrameNextTrain, OnQuit, OnTS_FrameSizeChange, settinginfo);
                 break;
             case Globe.Train3D_TS_Type.TS_Connect:
                 threedsettingitem.CreateTs_Connect(OnTS_ConnectStartTrain, OnQuit, OnTS_ConnectSlider, settinginfo);
@@ -197,7 +197,7 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
 
         int[] finalArry = new int[number_3d_config.EdgeNum * number_3d_config.EdgeNum];
 
-        GameObject AllContain = NGUITools.AddChild(Container.gameObject, new GameObject());
+        GameObject AllContain = NGUITools.AddChildNew(Container.gameObject, new GameObject());
         Graph_list.Add(AllContain);
         for (int i = 0; i < number_3d_config.EdgeNum; i++)
         {
@@ -362,7 +362,7 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
     {
         yield return new WaitForSeconds(1.0f);
         TS_EnsureSession(TS_Sub_Clock);
-        tsclockconfig.ClockToAngle(UnityEngine.Random.Range(1, 13), UnityEngine.Random.Range(0, 61));
+        tsclockconfig.ClockToAngle(UnityEngine.Random.Range(1, 13), UnityEngine.Random.Range(0, 60));
         if (Graph_list.Count > 0)
             Graph_list[0].GetComponent<TS_Clock_Parent>().SetArrowAngel(tsclockconfig.HourAngle, tsclockconfig.MinuteAngle);
     }
@@ -372,7 +372,7 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
         TS_EnsureSession(TS_Sub_Clock);
         TS_Clock_Parent obj = NGUITools.AddChild(Container.gameObject, PoolManager.Pools["Graph_Group1"].prefabs["TS_Clock_Parent"].gameObject).GetComponent<TS_Clock_Parent>();
         obj.Init(OnTSClockEnuser);
-        tsclockconfig.ClockToAngle(UnityEngine.Random.Range(1, 13), UnityEngine.Random.Range(0, 61));
+        tsclockconfig.ClockToAngle(UnityEngine.Random.Range(1, 13), UnityEngine.Random.Range(0, 60));
         obj.SetArrowAngel(tsclockconfig.HourAngle, tsclockconfig.MinuteAngle);
         Graph_list.Add(obj.gameObject);
     }
