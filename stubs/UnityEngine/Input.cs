@@ -8,6 +8,7 @@ namespace UnityEngine
     {
         None = 0, Backspace = 8,
         Alpha1 = 49, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, C = 99, M = 109, N = 110, X = 120, Z = 122,
         Keypad1 = 257, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
     }

@@ -202,5 +202,6 @@ namespace UnityEngine
         internal bool m_Started;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
     }
 }

@@ -47,6 +47,15 @@ namespace UnityEngine
         }
 
         public Color[] GetPixels() { return (Color[])pixels.Clone(); }
+
+        /// <summary>A block of the pixels, rows from the bottom.</summary>
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            Color[] block = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+                Array.Copy(pixels, (y + j) * width + x, block, j * blockWidth, blockWidth);
+            return block;
+        }
         public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
         public void Apply() { }
 

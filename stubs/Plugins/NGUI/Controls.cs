@@ -38,6 +38,12 @@ public class UIInput : MonoBehaviour
         if (label != null) label.text = mValue.Length == 0 ? defaultText : (inputType == InputType.Password ? new string('*', mValue.Length) : mValue);
     }
 
+    /// <summary>Whether the input has the keyboard focus.</summary>
+    public bool isSelected { get; set; }
+
+    /// <summary>Old name of value.</summary>
+    public string text { get { return value; } set { this.value = value; } }
+
     /// <summary>The text typed in; setting it (as typing does) calls onChange.</summary>
     public string value
     {
@@ -325,6 +331,14 @@ public class UIGrid : UIWidgetContainer
     public float cellWidth = 200f;
     public float cellHeight = 200f;
     public int maxPerLine;
+
+    /// <summary>The index-th child the grid lays out (active ones, in order).</summary>
+    public Transform GetChild(int index)
+    {
+        foreach (Transform child in transform)
+            if (child.gameObject.activeSelf && index-- == 0) return child;
+        return null;
+    }
 
     public void Reposition()
     {

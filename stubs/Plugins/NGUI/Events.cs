@@ -66,10 +66,12 @@ public class UIEventListener : MonoBehaviour
     public VoidDelegate onDragStart;
     public VoidDelegate onDragEnd;
     public BoolDelegate onPress;
+    public BoolDelegate onHover;
     public VectorDelegate onDrag;
 
     void OnClick() { if (onClick != null) onClick(gameObject); }
     void OnPress(bool isPressed) { if (onPress != null) onPress(gameObject, isPressed); }
+    void OnHover(bool isOver) { if (onHover != null) onHover(gameObject, isOver); }
     void OnDragStart() { if (onDragStart != null) onDragStart(gameObject); }
     void OnDrag(Vector2 delta) { if (onDrag != null) onDrag(gameObject, delta); }
     void OnDragEnd() { if (onDragEnd != null) onDragEnd(gameObject); }

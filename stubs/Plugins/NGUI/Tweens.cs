@@ -69,11 +69,22 @@ public abstract class UITweener : MonoBehaviour
 
     protected abstract void OnUpdate(float factor, bool isFinished);
 
+    public void Play() { Play(true); }
+    public void PlayReverse() { Play(false); }
+
     public void Play(bool forward)
     {
         mAmountPerDelta = Mathf.Abs(mAmountPerDelta) * (forward ? 1f : -1f);
         mStartTime = -1f;
         enabled = true;
+    }
+
+    /// <summary>Back to the start of the tween (its end when playing backwards), to be played again.</summary>
+    public void ResetToBeginning()
+    {
+        mStartTime = -1f;
+        mFactor = mAmountPerDelta < 0f ? 1f : 0f;
+        Sample(mFactor, false);
     }
 
     /// <summary>Starts a tween of this kind on the object (reusing its tweener), as NGUI's Begin does.</summary>
@@ -133,6 +144,14 @@ public class TweenPosition : UITweener
 
     public static TweenPosition Begin(GameObject go, float duration, Vector3 pos) { return Begin(go, duration, pos, false); }
 
+    /// <summary>Project-added: starts after a delay.</summary>
+    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, float delay)
+    {
+        TweenPosition comp = Begin(go, duration, pos, false);
+        comp.delay = delay;
+        return comp;
+    }
+
     public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace)
     {
         TweenPosition comp = Begin<TweenPosition>(go, duration, 0f);
@@ -150,9 +169,12 @@ public class TweenRotation : UITweener
 
     protected override void OnUpdate(float factor, bool isFinished) { transform.localRotation = Quaternion.Euler(from * (1f - factor) + to * factor); }
 
-    public static TweenRotation Begin(GameObject go, float duration, Quaternion rot)
+    public static TweenRotation Begin(GameObject go, float duration, Quaternion rot) { return Begin(go, duration, rot, 0f); }
+
+    /// <summary>Project-added: starts after a delay.</summary>
+    public static TweenRotation Begin(GameObject go, float duration, Quaternion rot, float delay)
     {
-        TweenRotation comp = Begin<TweenRotation>(go, duration, 0f);
+        TweenRotation comp = Begin<TweenRotation>(go, duration, delay);
         comp.from = go.transform.localRotation.eulerAngles;
         comp.to = rot.eulerAngles;
         Finish(comp, duration);
@@ -172,6 +194,61 @@ public class TweenScale : UITweener
         TweenScale comp = Begin<TweenScale>(go, duration, 0f);
         comp.from = go.transform.localScale;
         comp.to = scale;
+        Finish(comp, duration);
+        return comp;
+    }
+}
+
+public class TweenColor : UITweener
+{
+    public Color from = Color.white;
+    public Color to = Color.white;
+
+    protected override void OnUpdate(float factor, bool isFinished)
+    {
+        GetComponent<UIWidget>().color = new Color(Mathf.Lerp(from.r, to.r, factor), Mathf.Lerp(from.g, to.g, factor), Mathf.Lerp(from.b, to.b, factor), Mathf.Lerp(from.a, to.a, factor));
+    }
+
+    public static TweenColor Begin(GameObject go, float duration, Color color)
+    {
+        TweenColor comp = Begin<TweenColor>(go, duration, 0f);
+        comp.from = go.GetComponent<UIWidget>().color;
+        comp.to = color;
+        Finish(comp, duration);
+        return comp;
+    }
+}
+
+public class TweenFill : UITweener
+{
+    public float from = 1f;
+    public float to = 1f;
+
+    protected override void OnUpdate(float factor, bool isFinished) { GetComponent<UIBasicSprite>().fillAmount = Mathf.Lerp(from, to, factor); }
+
+    /// <summary>Project-added form with a delay.</summary>
+    public static TweenFill Begin(GameObject go, float duration, float fill, float delay)
+    {
+        TweenFill comp = Begin<TweenFill>(go, duration, delay);
+        comp.from = go.GetComponent<UIBasicSprite>().fillAmount;
+        comp.to = fill;
+        Finish(comp, duration);
+        return comp;
+    }
+}
+
+public class TweenWidth : UITweener
+{
+    public int from = 100;
+    public int to = 100;
+
+    protected override void OnUpdate(float factor, bool isFinished) { GetComponent<UIWidget>().width = Mathf.RoundToInt(from * (1f - factor) + to * factor); }
+
+    public static TweenWidth Begin(UIWidget widget, float duration, int width)
+    {
+        TweenWidth comp = Begin<TweenWidth>(widget.gameObject, duration, 0f);
+        comp.from = widget.width;
+        comp.to = width;
         Finish(comp, duration);
         return comp;
     }

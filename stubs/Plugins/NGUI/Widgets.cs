@@ -105,6 +105,9 @@ public class UILabel : UIWidget
 /// pixels tinted by it), in the order of its panel's depth, then its own.</summary>
 public class UIBasicSprite : UIWidget, IPaint
 {
+    /// <summary>How much of a filled sprite is shown, 0 to 1.</summary>
+    public float fillAmount = 1f;
+
     public int PaintOrder
     {
         get

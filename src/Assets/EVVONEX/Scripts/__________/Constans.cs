@@ -114,6 +114,13 @@ namespace Globe
         /// <summary>
         /// 打印数组
         /// </summary>
+        public static void SwapInt(ref int a, ref int b)
+        {
+            int t = a;
+            a = b;
+            b = t;
+        }
+
         public static void LogArry(int[] arry)
         {
             Debug.Log(string.Join(",", arry));

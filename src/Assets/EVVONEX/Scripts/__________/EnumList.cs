@@ -68,4 +68,35 @@ namespace Globe
         ballRed = 1,
         ballGreen = 2,
     }
+
+    //游戏分组，顺序同 GameMenue 的四个按钮
+    public enum GameGroup
+    {
+        Observe,    //观察训练
+        Memory,     //记忆训练
+        Number,     //数字训练
+        Strategy,   //博弈训练
+    }
+
+    //拼图、旋转的提示状态：提示 / 成功 / 失败
+    public enum NomalGameState
+    {
+        Tip,
+        Success,
+        Failed
+    }
+
+    //数独九宫的名字，依次为 GameShuDuParent 的九个宫格（i%3 为列，i/3 为行）
+    public enum ShuDuEnum
+    {
+        LeftTop,
+        Top,
+        RightTop,
+        Left,
+        Center,
+        Right,
+        LeftBottom,
+        Bottom,
+        RightBottom
+    }
 }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class JumpChessBoard : MonoBehaviour
+{
+    public void CreateTex(MonoBehaviour mono)
+    {
+    }
+}
