@@ -168,14 +168,18 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Texture2D> loaded = new Dictionary<string, Texture2D>();
 
+        // the game pictures that the scripts cut into pieces by their size are 1024×1024
+        static readonly string[] large = { "texture/game/pingtu/", "texture/game/xuanzhuan/" };
+
         /// <summary>The project's art is not here: a load gives a blank (transparent) 512×512 placeholder texture of
-        /// that name, the same one for the same path, as Unity gives the same asset.</summary>
+        /// that name (1024×1024 for the large pictures), the same one for the same path, as Unity gives the same asset.</summary>
         public static Object Load(string path)
         {
             Texture2D t;
             if (!loaded.TryGetValue(path, out t))
             {
-                loaded[path] = t = new Texture2D(512, 512);
+                int size = Array.Exists(large, path.StartsWith) ? 1024 : 512;
+                loaded[path] = t = new Texture2D(size, size);
                 t.name = path;
             }
             return t;

@@ -49,7 +49,7 @@ public class GameHXCPConfig:BaseConfig
 	}
 	private void SetResult(int current,int other){
 		_GameSettingItem.StopProgress();
-		string tip=current>other?"恭喜!选择成功.":"抱歉选择失败,右边数额比较大.";
+		string tip=current>other?"恭喜!选择成功.":current==leftvalue?"抱歉选择失败,右边数额比较大.":"抱歉选择失败,左边数额比较大.";
 		_parent.Find("item/leftbg/btn").gameObject.SetActive(false);
 		_parent.Find("item/rightbg/btn").gameObject.SetActive(false);
 		_parent.Find("Next").gameObject.SetActive(true);

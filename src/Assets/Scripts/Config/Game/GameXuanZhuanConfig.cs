@@ -66,6 +66,7 @@ public class GameXuanZhuanConfig : BaseConfig
         {
             return;
         }
+        obj.transform.localEulerAngles = new Vector3(0, 0, Mathf.Round(obj.transform.localEulerAngles.z / 90) * 90);//去掉每次多转的0.09度,免得累积
         iTween.RotateBy(obj, iTween.Hash(
                 "z", 0.250245f, //旋转角度(360度为1)
                 "time", 0.2f,
