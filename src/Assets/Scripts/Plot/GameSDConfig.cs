@@ -182,6 +182,9 @@ public class GameSDConfig : BaseConfig {
                         right = false;
                     }
                     else {
+                        ExistH[lie, ShuDuArry[hang, lie]] = true;
+                        ExistV[hang, ShuDuArry[hang, lie]] = true;
+                        ExistPiece[hang / 3, lie / 3, ShuDuArry[hang, lie]] = true;
                     }
                 }
             }

@@ -65,7 +65,7 @@ public class GameJYDSConfig:BaseConfig
 				UIEventListener.Get(_texarry[i].gameObject).onClick=OnClickImage;
 			}
 			var shownids=new List<int>(_disturbarry);
-			var allid=new List<int>(new int[79].Select<int,int>((x)=>(x+1)).ToArray());
+			var allid=new List<int>(new int[79].Select<int,int>((x,i)=>(i+1)).ToArray());
 			var disid=allid.Except<int>(shownids).ToList();
 			TrueIndex=Random.Range(0,16);
 			int currentindex=Random.Range(0,disid.Count);

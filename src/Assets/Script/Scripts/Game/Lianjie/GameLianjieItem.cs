@@ -27,7 +27,7 @@ public class GameLianjieItem : MonoBehaviour
     private void OverRotation()
     {
         float z = transform.Find("sp").localEulerAngles.z;
-        if (Mathf.Abs(Mathf.Abs(z) - 0) < 5)
+        if (Mathf.Abs(Mathf.Abs(z) - 0) < 5 || Mathf.Abs(z - 360) < 5)
         {
             nowRotationID = 1;
 
