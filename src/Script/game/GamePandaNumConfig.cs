@@ -236,7 +236,6 @@ public class GamePandaNumConfig : BaseConfig {
 		InitInfo ();
 		CanTouch = true;
 		ChangeBg (currentIndex);
-		OnKeyBoardToggle._instance.SetMouseLeftDelege (Changess);
 	}
 	public void OnPassTime() {
 		CanTouch = false;
@@ -324,6 +323,7 @@ public class GamePandaNumConfig : BaseConfig {
 
 	public void OnMagnifyMove() {
 		Vector3 pos = _Bg.transform.InverseTransformPoint(Camera.main.ScreenToWorldPoint (Input.mousePosition));
+		_Magnify.transform.position = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 		_Magnify.gameObject.SetActive (Mathf.Abs(pos.x) <= _Bg.width / 2 && Mathf.Abs(pos.y) <= _Bg.height / 2);
 	}
 

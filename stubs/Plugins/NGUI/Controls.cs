@@ -331,12 +331,14 @@ public class UIGrid : UIWidgetContainer
     public float cellWidth = 200f;
     public float cellHeight = 200f;
     public int maxPerLine;
+    /// <summary>Leaves inactive children out (true), or keeps their cells (false).</summary>
+    public bool hideInactive = true;
 
-    /// <summary>The index-th child the grid lays out (active ones, in order).</summary>
+    /// <summary>The index-th child the grid lays out, in order.</summary>
     public Transform GetChild(int index)
     {
         foreach (Transform child in transform)
-            if (child.gameObject.activeSelf && index-- == 0) return child;
+            if ((!hideInactive || child.gameObject.activeSelf) && index-- == 0) return child;
         return null;
     }
 
@@ -345,7 +347,7 @@ public class UIGrid : UIWidgetContainer
         int i = 0;
         foreach (Transform child in transform)
         {
-            if (!child.gameObject.activeSelf) continue;
+            if (hideInactive && !child.gameObject.activeSelf) continue;
             int line = maxPerLine > 0 ? i / maxPerLine : 0, cell = maxPerLine > 0 ? i % maxPerLine : i;
             child.localPosition = arrangement == Arrangement.Horizontal
                 ? new Vector3(cell * cellWidth, -line * cellHeight, 0f)

@@ -11,7 +11,7 @@
 //   followed by the values of its fields or properties: numbers, true/false, enum member names, text (quoted when
 //   it holds spaces), vectors and colours as comma lists ("1,0.5,0" / "r,g,b,a"), or a reference to an object
 //   of the same prefab by its path from the root: @path/to/object (the GameObject), @path/to/object:Type
-//   (that component), @ alone (the root).
+//   (that component), @ alone (the root); a Material field names its material asset.
 // - A bare key=value right after the " : " (before any component) sets the Transform: localPosition=x,y,z.
 // The prefab is kept out of the scene: it is never awoken or updated, only copied by Instantiate.
 using System;
@@ -158,6 +158,7 @@ namespace PathologicalGames
             if (type == typeof(float)) return F(v);
             if (type == typeof(bool)) return bool.Parse(v);
             if (type.IsEnum) return Enum.Parse(type, v);
+            if (type == typeof(Material)) return new Material { name = v };
             float[] n = v.Split(',').Select(F).ToArray();
             if (type == typeof(Vector2)) return new Vector2(n[0], n[1]);
             if (type == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f);

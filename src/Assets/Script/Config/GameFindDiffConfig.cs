@@ -274,7 +274,7 @@ public class GameFindDiffConfig : BaseConfig
 			UIWidget target1 = target.GetChild(i).GetComponent<UIWidget>();
 			target1.transform.localPosition = new Vector3(Rate * resultInfo.pos[i].x, HRate * resultInfo.pos[i].y, 0);
 			target1.width = Mathf.FloorToInt(Rate * resultInfo.size[i].x);
-			target1.height = Mathf.FloorToInt(Rate * resultInfo.size[i].y);
+			target1.height = Mathf.FloorToInt(HRate * resultInfo.size[i].y);
 			target1.gameObject.SetActive(true);
 		}
 		currentFindedNum = 0;
