@@ -46,6 +46,7 @@ public class GameHuaRongDaoConfig : BaseConfig
 	public void OnSuccess()
 	{
 		canTouch = false;
+		_gamesettingitem.StopProgress();
 		_parent.Find("Next").gameObject.SetActive(true);
 		_parent.Find("Next/Label").GetComponent<UILabel>().text = "恭喜成功完成,按";
 		_parent.Find("Next/Label").GetComponent<UILabel>().color = Color.white;
