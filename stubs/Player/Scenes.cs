@@ -67,7 +67,10 @@ namespace Player
             GameObject root = Obj("UIRoot", null, typeof(UIRoot));
             GameObject cam = Obj("Camera", root.transform);
             cam.tag = "MainCamera";
-            cam.AddComponent<Camera>().orthographicSize = Screen.height / 2f;
+            Camera camera = cam.AddComponent<Camera>();
+            camera.orthographicSize = Screen.height / 2f;
+            camera.nearClipPlane = -10f;    // NGUI's UI camera sees from -10 to 10 around it
+            camera.farClipPlane = 10f;
             cam.AddComponent<UICamera>();
             return root.transform;
         }

@@ -388,6 +388,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (f.FieldType.IsArray && f.FieldType.GetArrayRank() > 1) continue; // Unity does not serialize these
                     if (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) yield return f;
                 }
         }

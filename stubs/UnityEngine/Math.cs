@@ -69,6 +69,7 @@ namespace UnityEngine
         public int x, y;
         public Vector2Int(int x, int y) { this.x = x; this.y = y; }
         public static Vector2Int zero { get { return new Vector2Int(0, 0); } }
+        public static implicit operator Vector2(Vector2Int v) { return new Vector2(v.x, v.y); }
     }
 
     public struct Vector3

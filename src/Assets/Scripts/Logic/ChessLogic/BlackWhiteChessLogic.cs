@@ -310,6 +310,7 @@ public class BlackWhiteChessLogic
                         _currentValue = Item;
                     }
                 }
+                else currentMaxValue = Mathf.Max(findvalue, currentMaxValue);
                 BackColor(info, (int)Item.x, (int)Item.y, revlist, chesstype);
             }
             else
