@@ -89,6 +89,11 @@ public class UICamera : MonoBehaviour
     /// <summary>The pointer's last drag step, in screen pixels.</summary>
     internal static Vector2 dragDelta;
 
+    /// <summary>The object held pressed (null when none), where the pointer was last seen, and whether it moved since the press.</summary>
+    static GameObject mPressed;
+    static Vector3 mLastPos;
+    static bool mDragged;
+
     public static Camera mainCamera
     {
         get
@@ -152,6 +157,7 @@ public class UICamera : MonoBehaviour
     /// <summary>A full click as NGUI delivers it: OnPress(true), OnPress(false), OnClick.</summary>
     public static void Click(GameObject go)
     {
+        mPressed = null;
         Input.SetMouseButton(0, true);
         Notify(go, "OnPress", true);
         Input.SetMouseButton(0, false);
@@ -162,7 +168,23 @@ public class UICamera : MonoBehaviour
     public static void Press(GameObject go, bool pressed)
     {
         Input.SetMouseButton(0, pressed);
+        if (!pressed && mDragged && mPressed == go) Notify(go, "OnDragEnd", null);
+        mPressed = pressed ? go : null;
+        mDragged = false;
+        mLastPos = Input.mousePosition;
         Notify(go, "OnPress", pressed);
+    }
+
+    /// <summary>As NGUI does each frame: while an object is held pressed, a move of the pointer drags it
+    /// (OnDragStart at the first move, OnDrag each move, OnDragEnd when let go).</summary>
+    void Update()
+    {
+        if (mPressed == null || Input.mousePosition == mLastPos) return;
+        if (!mDragged) Notify(mPressed, "OnDragStart", null);
+        mDragged = true;
+        dragDelta = Input.mousePosition - mLastPos;
+        mLastPos = Input.mousePosition;
+        Notify(mPressed, "OnDrag", dragDelta);
     }
 
     /// <summary>A drag in steps: OnPress(true), OnDragStart, OnDrag per step (the mouse moving along), OnDragEnd, OnPress(false).</summary>

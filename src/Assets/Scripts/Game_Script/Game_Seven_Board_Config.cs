@@ -235,7 +235,7 @@ public class GameSevenBoardConfig : MonoBehaviour
         {
             var boardlist = boardinfolist[_nowLevel - 1];
             string name = _TargetChoosedObj.name;
-            Vector2 beizaioubian = obj.transform.parent.InverseTransformPoint(Camera.main.ScreenToWorldPoint(Input.mousePosition));
+            Vector2 beizaioubian = _ItemParent.InverseTransformPoint(Camera.main.ScreenToWorldPoint(Input.mousePosition));
             if (name.StartsWith("zj"))//zj1 zj2 zj3 zj4
             {
                 var zhongxinsp = _TargetChoosedObj.GetComponent<UISprite>();

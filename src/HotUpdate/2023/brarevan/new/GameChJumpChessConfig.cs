@@ -121,12 +121,11 @@ public class GameChJumpChessConfig : MonoBehaviour
 
         if (chess.chesstype == 1)
         {
-            obj.transform.Find("dot").gameObject.SetActive(true);
-
             if (_ChooseChess != null)
             {
                 _ChooseChess.transform.Find("dot").gameObject.SetActive(false);
             }
+            obj.transform.Find("dot").gameObject.SetActive(true);
             _ChooseChess = obj.transform;
         }
         if (chess.chesstype == 0 && _ChooseChess != null)
