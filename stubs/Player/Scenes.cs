@@ -16,6 +16,7 @@ namespace Player
         {
             Engine.Reset();
             Engine.SceneBuilder = Build;
+            Resources.PrefabBuilder = PathologicalGames.PrefabLoader.LoadResource;
             foreach (MethodInfo m in typeof(main).Assembly.GetTypes()
                          .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                          .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false)))

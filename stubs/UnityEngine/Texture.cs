@@ -1,6 +1,6 @@
 // Stand-in for Unity's textures and Resources: Texture2D and RenderTexture keep real pixels (row 0 at the
 // bottom, as in Unity), ImageConversion writes a real PNG; Resources.Load of art, which is not in this project,
-// returns a blank placeholder texture.
+// returns a blank placeholder texture, and of a prefab of the Resources folder the prefab built from its layout.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -166,19 +166,29 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static readonly Dictionary<string, Texture2D> loaded = new Dictionary<string, Texture2D>();
+        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
-        /// <summary>The project's art is not here: a load gives a blank (transparent) 512×512 placeholder texture of
-        /// that name, the same one for the same path, as Unity gives the same asset.</summary>
+        /// <summary>Not a Unity member: builds the prefab of the Resources folder at a path from its layout file,
+        /// or gives null when there is none; the Player sets it (the layout loader is the PoolManager stand-in's).</summary>
+        public static Func<string, GameObject> PrefabBuilder;
+
+        /// <summary>A prefab of the project's Resources folder, else (the project's art is not here) a blank
+        /// (transparent) 512×512 placeholder texture of that name; the same one for the same path, as Unity gives
+        /// the same asset.</summary>
         public static Object Load(string path)
         {
-            Texture2D t;
-            if (!loaded.TryGetValue(path, out t))
+            Object o;
+            if (!loaded.TryGetValue(path, out o))
             {
-                loaded[path] = t = new Texture2D(512, 512);
-                t.name = path;
+                o = PrefabBuilder != null ? PrefabBuilder(path) : null;
+                if (o == null)
+                {
+                    o = new Texture2D(512, 512);
+                    o.name = path;
+                }
+                loaded[path] = o;
             }
-            return t;
+            return o;
         }
 
         // the placeholders take no memory worth freeing: they are kept

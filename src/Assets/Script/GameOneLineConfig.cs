@@ -487,6 +487,7 @@ public class GameOneLineConfig : MonoBehaviour
         {
             _LevelNum--;
             isGameOver = false;
+            linerender.positionCount = 0;
             NGUITools.DestroyChildren(LineParent);
             CreateLine();
         }

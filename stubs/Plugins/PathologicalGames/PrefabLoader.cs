@@ -1,4 +1,5 @@
-// Stand-in for Unity's prefab assets: builds a prefab from its layout file, src/Assets/Prefabs/<Pool>/<Name>.txt.
+// Stand-in for Unity's prefab assets: builds a prefab from its layout file, src/Assets/Prefabs/<Pool>/<Name>.txt
+// (a prefab of the Resources folder, for Resources.Load: src/Assets/Resources/<path>.txt).
 //
 // Format, one object a line, children indented two spaces under their parent; the first line is the root:
 //
@@ -33,6 +34,14 @@ namespace PathologicalGames
             string file = Path.Combine(Folder, pool, name + ".txt");
             if (!File.Exists(file)) throw new KeyNotFoundException("PoolManager: no prefab '" + name + "' in pool '" + pool + "' (" + file + ")");
             return Build(File.ReadAllLines(file), file);
+        }
+
+        /// <summary>A prefab of Unity's Resources folder, for Resources.Load: built from its layout file
+        /// src/Assets/Resources/<path>.txt, or null when there is none.</summary>
+        public static GameObject LoadResource(string path)
+        {
+            string file = Path.Combine(Application.dataPath, "Resources", path + ".txt");
+            return File.Exists(file) ? Build(File.ReadAllLines(file), file) : null;
         }
 
         class Pending { public object target; public string key, value; }
