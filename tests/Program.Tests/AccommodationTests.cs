@@ -18,10 +18,6 @@ namespace Program.Tests
         }
 
         /// <summary>The path of the control of a settings row, found by the row's title.</summary>
-        static string Control(Session s, string title, string control)
-        {
-            return Player.Commands.PathOf(s.Shown("@" + title).transform.parent.Find(control).gameObject);
-        }
 
         static List<Transform> Items(Session s, string path)
         {
@@ -78,18 +74,18 @@ namespace Program.Tests
                 s.Do("wait 0.1");
                 Assert.DoesNotContain(Items(s, "TrainCanvas/Container"), t => first.Contains(t));
 
-                s.Do("click " + Control(s, "范围", "Popup"));
+                s.Do("click " + s.Control("范围", "Popup"));
                 s.Do("click @4.4~4.8");
                 List<Transform> wide = Items(s, "TrainCanvas/Container");
                 Assert.Equal(35 + 5, wide.Count);
                 Assert.Equal("0.25", wide.Select(t => t.GetComponent<UILabel>()).First(l => l != null).text);
 
-                s.Do("click " + Control(s, "大小", "Slider"));
+                s.Do("click " + s.Control("大小", "Slider"));
                 Assert.Equal(7.55f, s.Shown("TrainCanvas/Container").transform.localScale.x, 2);
-                s.Do("click " + Control(s, "亮度", "Slider") + " -150 0");
-                Assert.Equal("0.1", s.Text(Control(s, "亮度", "InputBg/InputLabel")));
+                s.Do("click " + s.Control("亮度", "Slider") + " -150 0");
+                Assert.Equal("0.1", s.Text(s.Control("亮度", "InputBg/InputLabel")));
                 Assert.All(Items(s, "TrainCanvas/Container"), t => Assert.Equal(0.1f, t.GetComponent<UIWidget>().alpha, 3));
-                s.Do("click " + Control(s, "前景色", "TargetSprite"));
+                s.Do("click " + s.Control("前景色", "TargetSprite"));
                 s.Do("click ColorManager/Color2");
                 Assert.False(s.IsShown("ColorManager"));
                 Assert.All(Items(s, "TrainCanvas/Container"), t =>
@@ -100,7 +96,7 @@ namespace Program.Tests
 
                 s.Do("click @重置");
                 Assert.Equal(16 + 4, Items(s, "TrainCanvas/Container").Count);
-                Assert.Equal("1.0", s.Text(Control(s, "亮度", "InputBg/InputLabel")));
+                Assert.Equal("1.0", s.Text(s.Control("亮度", "InputBg/InputLabel")));
             }
         }
 
@@ -132,7 +128,7 @@ namespace Program.Tests
                 OpenMenu(s, "TjxlSb2");
                 s.Do("click @E字标");
                 s.Do("wait 0.5");
-                s.Do("click " + Control(s, "背景色", "TargetSprite"));
+                s.Do("click " + s.Control("背景色", "TargetSprite"));
                 s.Do("click ColorManager/Color4");
                 s.Do("click @开始训练");
                 Assert.Equal(Color.blue, s.Shown("FullScreenCanvas/bg").GetComponent<UITexture>().color);

@@ -19,12 +19,7 @@ namespace Program.Tests
             s.Do("wait 0.5");
         }
 
-        static string Control(Session s, string title, string control)
-        {
-            return Player.Commands.PathOf(s.Shown("@" + title).transform.parent.Find(control).gameObject);
-        }
 
-        static string PathOf(Component c) { return "\"" + Player.Commands.PathOf(c.gameObject) + "\""; }
 
         static T[] Board<T>(Session s) where T : Component
         {
@@ -54,19 +49,19 @@ namespace Program.Tests
                 OpenWeak(s, "精细视力训练1", "CtrsxlCtrsxl1");
                 Assert.Equal(36, Board<WeakNumberItem>(s).Length);
                 Assert.All(Board<UILabel>(s), l => Assert.Equal("", l.text));
-                s.Do("click " + Control(s, "难度", "Popup"));
+                s.Do("click " + s.Control("难度", "Popup"));
                 s.Do("click @中级");
                 Assert.Equal(60, Board<WeakNumberItem>(s).Length);
-                s.Do("click " + Control(s, "难度", "Popup"));
+                s.Do("click " + s.Control("难度", "Popup"));
                 s.Do("click @初级");
 
                 s.Do("click @开始训练");
                 s.Do("wait 1");
                 WeakNumberItem[] cells = Board<WeakNumberItem>(s);
                 Assert.InRange(cells[0].transform.parent.localEulerAngles.z, 28f, 33f);
-                s.Do("click " + PathOf(cells.First(c => c.GetNumber() == 2)));
+                s.Do("click " + Session.PathOf(cells.First(c => c.GetNumber() == 2)));
                 for (int n = 1; n <= cells.Length; n++)
-                    s.Do("click " + PathOf(cells.First(c => c.GetNumber() == n)));
+                    s.Do("click " + Session.PathOf(cells.First(c => c.GetNumber() == n)));
                 s.Do("wait 0.1");
                 Assert.Equal("训练完成", s.Text("MessageDlg/Label"));
                 TrainServer.CollectRecord r = Assert.Single(s.Server.Data.Records);
@@ -79,7 +74,7 @@ namespace Program.Tests
                 s.Do("click @开始训练");
                 cells = Board<WeakNumberItem>(s);
                 for (int n = 1; n <= 9; n++)
-                    s.Do("click " + PathOf(cells.First(c => c.GetNumber() == n)));
+                    s.Do("click " + Session.PathOf(cells.First(c => c.GetNumber() == n)));
                 s.Do("click @结束训练");
                 s.Do("wait 0.1");
                 Assert.Equal(0.25, s.Server.Data.Records[1].CompletionRate, 3);
@@ -94,7 +89,7 @@ namespace Program.Tests
                 OpenWeak(s, "精细视力训练2", "CtrsxlCtrsxl2");
                 Assert.Equal(9, Board<WeakFindItem>(s).Length);
                 Assert.False(s.IsShown("Find_Item/bg/TargetSprite"));
-                s.Do("click " + Control(s, "难度", "Popup"));
+                s.Do("click " + s.Control("难度", "Popup"));
                 s.Do("click @高级");
                 Assert.Equal(25, Board<WeakFindItem>(s).Length);
 
@@ -105,8 +100,8 @@ namespace Program.Tests
                     WeakFindItem[] grid = Board<WeakFindItem>(s);
                     Assert.Single(grid, g => Mathf.Abs(Mathf.DeltaAngle(g.transform.Find("Graph").localEulerAngles.z, target)) < 1);
                     if (k == 0)
-                        s.Do("click " + PathOf(grid.First(g => Mathf.Abs(Mathf.DeltaAngle(g.transform.Find("Graph").localEulerAngles.z, target)) > 1)));
-                    s.Do("click " + PathOf(grid.First(g => Mathf.Abs(Mathf.DeltaAngle(g.transform.Find("Graph").localEulerAngles.z, target)) < 1)));
+                        s.Do("click " + Session.PathOf(grid.First(g => Mathf.Abs(Mathf.DeltaAngle(g.transform.Find("Graph").localEulerAngles.z, target)) > 1)));
+                    s.Do("click " + Session.PathOf(grid.First(g => Mathf.Abs(Mathf.DeltaAngle(g.transform.Find("Graph").localEulerAngles.z, target)) < 1)));
                     s.Do("wait 0.1");
                 }
                 Assert.Equal("训练完成", s.Text("MessageDlg/Label"));
@@ -171,7 +166,7 @@ namespace Program.Tests
             using (Session s = new Session(true))
             {
                 OpenWeak(s, "精细视力训练4", "CtrsxlCtrsxl4");
-                s.Do("click " + Control(s, "难度", "Popup"));
+                s.Do("click " + s.Control("难度", "Popup"));
                 s.Do("click @中级");
                 s.Do("click @开始训练");
                 UISprite[] legend = s.Shown("LuBiao_Item/grid").GetComponentsInChildren<UISprite>();
@@ -181,16 +176,16 @@ namespace Program.Tests
                 Assert.Equal(36, cells.Length);
                 List<WeakPathItem> route = Route(cells, 6, answer);
 
-                s.Do("click " + PathOf(route[0]));
-                s.Do("click " + PathOf(route[1]));
+                s.Do("click " + Session.PathOf(route[0]));
+                s.Do("click " + Session.PathOf(route[1]));
                 Assert.True(route[1].isChoosed);
                 Assert.True(s.IsShown("BgItem/line"));
-                s.Do("click " + PathOf(route[1]));
+                s.Do("click " + Session.PathOf(route[1]));
                 Assert.False(route[1].isChoosed);
                 s.Do("wait 0.1");
                 Assert.False(s.IsShown("BgItem/line"));
                 foreach (WeakPathItem cell in route.Skip(1))
-                    s.Do("click " + PathOf(cell));
+                    s.Do("click " + Session.PathOf(cell));
                 s.Do("wait 0.1");
                 Assert.Equal("训练完成", s.Text("MessageDlg/Label"));
                 Assert.Equal(1, Assert.Single(s.Server.Data.Records).CompletionRate);
@@ -248,10 +243,10 @@ namespace Program.Tests
                 s.Do("wait 0.5");
 
                 Texture before = s.Shown("JingXiItem/cj").GetComponent<UITexture>().mainTexture;
-                s.Do("click " + Control(s, "刺激类型", "Popup"));
+                s.Do("click " + s.Control("刺激类型", "Popup"));
                 s.Do("click @扩散圆环");
                 Assert.NotSame(before, s.Shown("JingXiItem/cj").GetComponent<UITexture>().mainTexture);
-                s.Do("click " + Control(s, "刺激类型", "Popup"));
+                s.Do("click " + s.Control("刺激类型", "Popup"));
                 s.Do("click @条纹");
 
                 s.Do("click @开始训练");

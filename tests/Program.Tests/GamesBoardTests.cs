@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -59,8 +58,7 @@ namespace Program.Tests
         static void Solve(Session s, Vector2 off, int offPiece)
         {
             GameSevenBoardConfig game = s.Shown("GameSevenBoardParent").GetComponent<GameSevenBoardConfig>();
-            List<List<sevenboardinfo>> levels = (List<List<sevenboardinfo>>)typeof(GameSevenBoardConfig)
-                .GetField("boardinfolist", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+            List<List<sevenboardinfo>> levels = Session.Field<List<List<sevenboardinfo>>>(game, "boardinfolist");
             Transform items = s.Shown("Board/itemparent").transform;
             List<sevenboardinfo> level = levels[int.Parse(s.Text("Clock/Label").Trim('第', '关')) - 1];
             for (int i = 0; i < items.childCount; i++)

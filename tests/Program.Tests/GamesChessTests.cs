@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,10 +7,6 @@ namespace Program.Tests
     /// <summary>黑白棋 and 英国跳棋 against the computer.</summary>
     public class GamesChessTests
     {
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
 
         static string At(Vector3 local) { return " " + local.x + " " + local.y; }
 
@@ -63,7 +58,7 @@ namespace Program.Tests
             {
                 GameTests.OpenGame(s, 4, "英国跳棋");
                 JumpChessBoard board = s.Shown("GameJumpChessParent/Board").GetComponent<JumpChessBoard>();
-                JumpChessLogic logic = Field<JumpChessLogic>(board, "_logic");
+                JumpChessLogic logic = Session.Field<JumpChessLogic>(board, "_logic");
                 Assert.Equal(24, s.Shown("GameJumpChessParent/Board").GetComponentsInChildren<JumpChessChessItem>().Length);
                 s.Do(Cell(2, 5));
                 s.Do(Cell(2, 4));
@@ -97,7 +92,7 @@ namespace Program.Tests
                         from += eat.Count > 0 ? eat[0] : logic.GetCanGoPoint((int)from.x, (int)from.y)[0];
                         s.Do(Cell((int)from.x, (int)from.y));
                     }
-                    while (Field<bool>(board, "_jumping"));
+                    while (Session.Field<bool>(board, "_jumping"));
                     s.Do("wait 1.5");
                 }
                 Assert.True(refused);

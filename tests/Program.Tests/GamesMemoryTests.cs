@@ -9,7 +9,6 @@ namespace Program.Tests
     /// <summary>色彩大师, 数字猎人, 记忆大师, 数独 and 连接 on the GameCanvas.</summary>
     public class GamesMemoryTests
     {
-        static string PathOf(Component c) { return "\"" + Player.Commands.PathOf(c.gameObject) + "\""; }
 
         static float Countdown(Session s) { return s.Shown("Progress_Item/Progress").GetComponent<UISlider>().value; }
 
@@ -36,7 +35,7 @@ namespace Program.Tests
         {
             foreach (UISprite lamp in order)
             {
-                s.Do("click " + PathOf(lamp));
+                s.Do("click " + Session.PathOf(lamp));
                 s.Do("wait 0.7");
             }
         }
@@ -118,7 +117,7 @@ namespace Program.Tests
                     UITexture swapped = Assert.Single(Pictures(s), t => !shown.Contains(t.mainTexture.name));
                     swappedIn.Add(swapped.mainTexture.name);
                     UITexture pick = round == 1 ? Pictures(s).First(t => t != swapped) : swapped;
-                    s.Do("click " + PathOf(pick));
+                    s.Do("click " + Session.PathOf(pick));
                     Assert.Equal(round == 1 ? "太遗憾了,你做错了" : "恭喜,你做对了", s.Text("GameJiYiParent/Next/Label"));
                     Assert.Equal("icon_ok", Mark(swapped));
                     Assert.Equal(round == 1 ? "icon_error" : "icon_ok", Mark(pick));
@@ -184,11 +183,11 @@ namespace Program.Tests
                 int[] solution = Solution(cells);
                 ShuDuItem fixedCell = cells.First(c => Digit(c) != 0);
                 int given = Digit(fixedCell);
-                s.Do("click " + PathOf(fixedCell));
+                s.Do("click " + Session.PathOf(fixedCell));
                 s.Do("key Alpha" + (given % 9 + 1));
                 Assert.Equal(given, Digit(fixedCell));
                 ShuDuItem[] blanks = cells.Where(c => Digit(c) == 0).ToArray();
-                s.Do("click " + PathOf(blanks[0]));
+                s.Do("click " + Session.PathOf(blanks[0]));
                 s.Do("key Alpha5");
                 Assert.Equal(5, Digit(blanks[0]));
                 s.Do("key Backspace");
@@ -199,7 +198,7 @@ namespace Program.Tests
                 for (int k = 0; k < blanks.Length; k++)
                 {
                     int v = solution[Array.IndexOf(cells, blanks[k])];
-                    s.Do("click " + PathOf(blanks[k]));
+                    s.Do("click " + Session.PathOf(blanks[k]));
                     s.Do(k % 2 == 0 ? "key Alpha" + v : "click ControlPanel/grid/" + v);
                     Assert.Equal(v, Digit(blanks[k]));
                 }
@@ -251,7 +250,7 @@ namespace Program.Tests
                 for (int k = 0; k < 81; k++)
                 {
                     if (shown[k] != 0) continue;
-                    s.Do("click " + PathOf(cells[k]));
+                    s.Do("click " + Session.PathOf(cells[k]));
                     s.Do("key Alpha" + g[k]);
                 }
                 Submit(s);
@@ -267,7 +266,7 @@ namespace Program.Tests
 
         static void Rotate(Session s, GameLianjieItem t)
         {
-            s.Do("click " + PathOf(t));
+            s.Do("click " + Session.PathOf(t));
             s.Do("wait 0.3");
         }
 

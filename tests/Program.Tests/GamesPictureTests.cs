@@ -8,7 +8,6 @@ namespace Program.Tests
     /// <summary>拼图, 旋转, 图片大师, 寻图大师 and 火星钞票 on the GameCanvas.</summary>
     public class GamesPictureTests
     {
-        static string PathOf(Component c) { return "\"" + Player.Commands.PathOf(c.gameObject) + "\""; }
 
         static T[] Board<T>(Session s, string path) where T : Component
         {
@@ -26,11 +25,11 @@ namespace Program.Tests
                 System.Func<itemInfo, itemInfo, string> drop = (piece, onto) =>
                 {
                     Vector3 d = UICamera.mainCamera.WorldToScreenPoint(onto.transform.position) - UICamera.mainCamera.WorldToScreenPoint(piece.transform.position);
-                    return "drag " + PathOf(piece) + " " + d.x + " " + d.y;
+                    return "drag " + Session.PathOf(piece) + " " + d.x + " " + d.y;
                 };
                 itemInfo wrong = pieces.First(p => !p.Equel());
                 Vector3 home = wrong.transform.localPosition;
-                s.Do("drag " + PathOf(wrong) + " 0 -2000");
+                s.Do("drag " + Session.PathOf(wrong) + " 0 -2000");
                 Assert.Equal(home, wrong.transform.localPosition);
                 for (int place = 0; place < 12; place++)
                 {
@@ -60,7 +59,7 @@ namespace Program.Tests
                 {
                     for (int i = 0; i < times; i++)
                     {
-                        s.Do("click " + PathOf(tile));
+                        s.Do("click " + Session.PathOf(tile));
                         s.Do("wait 0.3");
                     }
                 };
@@ -98,11 +97,11 @@ namespace Program.Tests
                     Assert.Equal("按照前面的顺序点击以下的图片", s.Text("GameXTDSParent/Tip"));
                     itemInfo[] shuffled = Board<itemInfo>(s, "flow2/GameGrid");
                     List<string> clicks = round == 0 ? order : order.AsEnumerable().Reverse().ToList();
-                    s.Do("click " + PathOf(shuffled.First(i => Picture(i.transform) == clicks[1])));
+                    s.Do("click " + Session.PathOf(shuffled.First(i => Picture(i.transform) == clicks[1])));
                     s.Do("click flow2/FrameGrid");
                     Assert.Equal(5, Board<itemInfo>(s, "flow2/GameGrid").Length);
                     foreach (string picture in clicks)
-                        s.Do("click " + PathOf(shuffled.First(i => Picture(i.transform) == picture)));
+                        s.Do("click " + Session.PathOf(shuffled.First(i => Picture(i.transform) == picture)));
                     Assert.Equal(clicks, Board<itemInfo>(s, "flow2/FrameGrid").Select(i => Picture(i.transform)));
                     s.Do("click GameXTDSParent/Tip/btn");
                     Assert.Equal(round == 0 ? "恭喜你记忆成功!点击继续重新开始" : "抱歉,记忆失败!点击继续重新开始", s.Text("GameXTDSParent/Tip"));
@@ -121,12 +120,12 @@ namespace Program.Tests
             {
                 GameTests.OpenGame(s, 2, "寻图大师");
                 itemInfo[] cards = Board<itemInfo>(s, "GameTPDSParent/Grid");
-                s.Do("click " + PathOf(cards[0]));
-                s.Do("click " + PathOf(cards.First(c => c._id != cards[0]._id)));
+                s.Do("click " + Session.PathOf(cards[0]));
+                s.Do("click " + Session.PathOf(cards.First(c => c._id != cards[0]._id)));
                 s.Do("wait 2");
                 Assert.All(cards, c => Assert.False(c.isShow));
                 foreach (IGrouping<int, itemInfo> pair in cards.GroupBy(c => c._id))
-                    foreach (itemInfo c in pair) s.Do("click " + PathOf(c));
+                    foreach (itemInfo c in pair) s.Do("click " + Session.PathOf(c));
                 Assert.Equal("恭喜,成功完成,点击继续可以进入下一局", s.Text("GameTPDSParent/Next/Label"));
                 s.Do("click GameTPDSParent/Next/btn");
                 s.Do("wait 0.1");

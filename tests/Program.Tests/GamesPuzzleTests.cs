@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,7 +8,6 @@ namespace Program.Tests
     /// <summary>GameView: 洗牌杯, 数字华容道, 记忆路径, 抓字母, and the rules of 黑白棋 / 英国跳棋.</summary>
     public class GamesPuzzleTests
     {
-        static string PathOf(Component c) { return "\"" + Player.Commands.PathOf(c.gameObject) + "\""; }
 
         static Transform[] Children(Session s, string path) { return s.Shown(path).transform.Cast<Transform>().ToArray(); }
 
@@ -25,7 +23,7 @@ namespace Program.Tests
                 Assert.Equal("请点击选择正确杯子", s.Text("GameGuessCupParent/TipLabel"));
                 Transform coin = s.Shown("GameGuessItem").transform, cup = coin.parent;
                 Transform other = Children(s, "GameGuessCupParent/bg").First(c => c != cup && c != coin);
-                s.Do("click " + PathOf(other));
+                s.Do("click " + Session.PathOf(other));
                 Assert.Equal("抱歉，您选错了，点击重新开始游戏", s.Text("GameGuessCupParent/TipLabel"));
                 s.Do("wait 1");
                 Assert.Equal(other.localPosition.y, cup.localPosition.y);
@@ -35,16 +33,16 @@ namespace Program.Tests
                 Assert.Equal("1", s.Text("Number_Item/Number"));
                 s.Do("wait 4");
                 cup = coin.parent;
-                s.Do("click " + PathOf(cup));
+                s.Do("click " + Session.PathOf(cup));
                 Assert.Equal("恭喜，您选对了，点击开始游戏开始下一轮游戏", s.Text("GameGuessCupParent/TipLabel"));
                 s.Do("wait 1");
                 s.Do("click @开始游戏");
                 Assert.Equal("2", s.Text("Number_Item/Number"));
                 s.Do("wait 4");
-                s.Do("click " + PathOf(coin.parent));
+                s.Do("click " + Session.PathOf(coin.parent));
                 Assert.Equal("请观察包含硬币的杯子", s.Text("GameGuessCupParent/TipLabel"));
                 s.Do("wait 1");
-                s.Do("click " + PathOf(coin.parent));
+                s.Do("click " + Session.PathOf(coin.parent));
                 Assert.Equal("恭喜，您选对了，点击开始游戏开始下一轮游戏", s.Text("GameGuessCupParent/TipLabel"));
             }
         }
@@ -102,16 +100,16 @@ namespace Program.Tests
                 int[] board = Board(s, 3, tiles);
                 int hole = System.Array.IndexOf(board, 0);
                 int far = Enumerable.Range(0, 9).First(i => Mathf.Abs(i / 3 - hole / 3) + Mathf.Abs(i % 3 - hole % 3) > 1);
-                s.Do("click " + PathOf(tiles[board[far]]));
+                s.Do("click " + Session.PathOf(tiles[board[far]]));
                 s.Do("wait 0.5");
                 Assert.Equal(board, Board(s, 3, tiles));
                 int near = hole % 3 > 0 ? hole - 1 : hole + 1;
-                s.Do("click " + PathOf(tiles[board[near]]));
+                s.Do("click " + Session.PathOf(tiles[board[near]]));
                 s.Do("wait 0.5");
                 Assert.Equal(board[near], Board(s, 3, tiles)[hole]);
 
                 foreach (int tile in Solve(Board(s, 3, tiles)))
-                    s.Do("click " + PathOf(tiles[tile]));
+                    s.Do("click " + Session.PathOf(tiles[tile]));
                 s.Do("wait 0.5");
                 Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 0 }, Board(s, 3, tiles));
                 Assert.Equal("恭喜成功完成,按", s.Text("GameHuaRongDaoParent/Next/Label"));
@@ -132,8 +130,7 @@ namespace Program.Tests
         /// <summary>The order of the houses that the demonstration's lines join (the lines are blank art here).</summary>
         static int[] Order(Session s)
         {
-            object config = typeof(GameCanvas).GetField("game_path_config", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s.Shown("GameCanvas").GetComponent<GameCanvas>());
-            return (int[])config.GetType().GetField("OrderQueen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(config);
+            return Session.Field<int[]>(Session.Field<object>(s.Shown("GameCanvas").GetComponent<GameCanvas>(), "game_path_config"), "OrderQueen");
         }
 
         static string Marker(Session s, int house) { return s.Shown("GamePathParent/bg/" + house + "/GameResultItem").GetComponent<UISprite>().spriteName; }
@@ -179,7 +176,7 @@ namespace Program.Tests
             {
                 GameTests.OpenGame(s, 1, "抓字母");
                 System.Func<Transform[]> letters = () => Children(s, "GameZiMuParent/bg").Where(t => t.name == "GameZimu_Graph").ToArray();
-                System.Func<bool, string> letter = asked => PathOf(letters().First(t => (t.GetComponentInChildren<UILabel>().text == s.Text("CurrentGraph/Label")) == asked));
+                System.Func<bool, string> letter = asked => Session.PathOf(letters().First(t => (t.GetComponentInChildren<UILabel>().text == s.Text("CurrentGraph/Label")) == asked));
                 Assert.Single(letters());
                 s.Do("click " + letter(true));
                 Assert.Equal("1", s.Text("Number_Item/Number"));

@@ -17,10 +17,6 @@ namespace Program.Tests
             s.Do("click @" + menu);
         }
 
-        static string Control(Session s, string title, string control)
-        {
-            return Player.Commands.PathOf(s.Shown("@" + title).transform.parent.Find(control).gameObject);
-        }
 
         static List<Transform> Items(Session s, string path)
         {
@@ -43,12 +39,12 @@ namespace Program.Tests
                 s.Do("wait 0.5");
                 Transform track = s.Shown("TrainCanvas/Container/Graph_Move_Tuoyuan").transform;
                 Assert.Equal("texture/Move/tuoyuan", track.GetComponent<UITexture>().mainTexture.name);
-                s.Do("click " + Control(s, "运动类型", "Popup"));
+                s.Do("click " + s.Control("运动类型", "Popup"));
                 s.Do("click @倒八字运动");
                 Assert.Equal("texture/Move/8zi", track.GetComponent<UITexture>().mainTexture.name);
                 s.Do("click @重置");
                 Assert.Equal("texture/Move/tuoyuan", track.GetComponent<UITexture>().mainTexture.name);
-                s.Do("click " + Control(s, "视标大小", "Slider") + " 150 0");
+                s.Do("click " + s.Control("视标大小", "Slider") + " 150 0");
                 Assert.Equal(10f, s.Shown("Graph_Move_Item").transform.localScale.x, 2);
 
                 s.Do("click @开始训练");

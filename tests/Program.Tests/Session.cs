@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -82,6 +83,21 @@ namespace Program.Tests
         {
             try { Commands.Find(path); return true; }
             catch (InvalidOperationException) { return false; }
+        }
+
+        /// <summary>The path of the control beside a settings-panel row's title ("Slider" beside "难度").</summary>
+        public string Control(string title, string control)
+        {
+            return Commands.PathOf(Shown("@" + title).transform.parent.Find(control).gameObject);
+        }
+
+        /// <summary>A component's object as a command names it, quoted.</summary>
+        public static string PathOf(Component c) { return "\"" + Commands.PathOf(c.gameObject) + "\""; }
+
+        /// <summary>A field the program keeps to itself: what a user reads off a picture that is blank here.</summary>
+        public static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
         }
 
         public string Text(string path) { return Shown(path).GetComponent<UILabel>().text; }

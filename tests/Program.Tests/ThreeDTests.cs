@@ -21,13 +21,7 @@ namespace Program.Tests
             s.Do("wait 0.5");
         }
 
-        /// <summary>What the training keeps to itself and a user reads off the picture.</summary>
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(o);
-        }
 
-        static string PathOf(Component c) { return "\"" + Player.Commands.PathOf(c.gameObject) + "\""; }
 
         static T[] Board<T>(Session s) where T : Component
         {
@@ -66,12 +60,12 @@ namespace Program.Tests
             using (Session s = new Session(true))
             {
                 Open3D(s, "三级视功能-同时视", "同时视1", "SjsgnxlTss1");
-                object config = Field<object>(s.Shown("3DCanvas").GetComponent<ThreeD_TS_Canvas>(), "tslineconfig");
+                object config = Session.Field<object>(s.Shown("3DCanvas").GetComponent<ThreeD_TS_Canvas>(), "tslineconfig");
                 UITexture blue = s.Shown("TSlineParent/bg").GetComponent<UITexture>();
                 System.Func<Vector2, string> at = p => "click TSlineParent/bg " + (p.x - blue.width / 2) + " " + (p.y - blue.height / 2);
-                List<Line_Info> lines = Field<List<Line_Info>>(config, "LineList").ToList();
-                IList touched = Field<IList>(config, "TouchPointList");
-                List<Vector2> dots = Field<List<Vector2>>(config, "PointList");
+                List<Line_Info> lines = Session.Field<List<Line_Info>>(config, "LineList").ToList();
+                IList touched = Session.Field<IList>(config, "TouchPointList");
+                List<Vector2> dots = Session.Field<List<Vector2>>(config, "PointList");
                 MethodInfo inAnswer = config.GetType().GetMethod("IsInAnswer", BindingFlags.NonPublic | BindingFlags.Instance);
                 Vector2 stray = dots.First(d => d != lines[0].startPos && !(bool)inAnswer.Invoke(config, new object[] { lines[0].startPos, d }));
                 s.Do(at(lines[0].startPos));
@@ -90,10 +84,10 @@ namespace Program.Tests
                     s.Do(at(line.endPos));
                     last = line.endPos;
                 }
-                Assert.NotEqual(lines.Select(l => l.Log()), Field<List<Line_Info>>(config, "LineList").Select(l => l.Log()));
+                Assert.NotEqual(lines.Select(l => l.Log()), Session.Field<List<Line_Info>>(config, "LineList").Select(l => l.Log()));
 
                 s.Do("click 3DCanvas/SettingBtn");
-                s.Do("click " + Player.Commands.PathOf(s.Shown("@难度").transform.parent.Find("Slider").gameObject) + " 150 0");
+                s.Do("click " + s.Control("难度", "Slider") + " 150 0");
                 Setting(s, "下一幅图");
                 Assert.Equal(81, dots.Count);
                 Quit(s);
@@ -112,16 +106,16 @@ namespace Program.Tests
                 Open3D(s, "三级视功能-同时视", "同时视2", "SjsgnxlTss2");
                 ThreeD_TS_Number_Item[] cells = Board<ThreeD_TS_Number_Item>(s);
                 Assert.Equal(cells.Select(c => c._value.ToString()), cells.Select(c => c.GetComponent<UILabel>().text));
-                s.Do("click " + PathOf(cells.OrderBy(c => c._value).Last()));
+                s.Do("click " + Session.PathOf(cells.OrderBy(c => c._value).Last()));
                 foreach (ThreeD_TS_Number_Item c in cells.OrderBy(c => c._value).Take(cells.Length - 1))
-                    s.Do("click " + PathOf(c));
+                    s.Do("click " + Session.PathOf(c));
                 Assert.False(cells[0].gameObject.activeSelf && cells[1].gameObject.activeSelf && cells[2].gameObject.activeSelf);
-                s.Do("click " + PathOf(cells.OrderBy(c => c._value).Last()));
+                s.Do("click " + Session.PathOf(cells.OrderBy(c => c._value).Last()));
                 Assert.Equal(cells.Length, Board<ThreeD_TS_Number_Item>(s).Length);
                 Assert.NotEqual(cells, Board<ThreeD_TS_Number_Item>(s));
 
                 s.Do("click 3DCanvas/SettingBtn");
-                s.Do("click " + Player.Commands.PathOf(s.Shown("@难度").transform.parent.Find("Slider").gameObject) + " -150 0");
+                s.Do("click " + s.Control("难度", "Slider") + " -150 0");
                 Setting(s, "下一幅图");
                 Assert.Equal(16, Board<ThreeD_TS_Number_Item>(s).Length);
                 Quit(s);
@@ -153,7 +147,7 @@ namespace Program.Tests
                 Assert.NotSame(moving, s.Shown("Graph_Item_Frame/moveTex").transform);
 
                 s.Do("click 3DCanvas/SettingBtn");
-                s.Do("click " + Player.Commands.PathOf(s.Shown("@尺寸").transform.parent.Find("Popup").gameObject));
+                s.Do("click " + s.Control("尺寸", "Popup"));
                 s.Do("click @大");
                 Setting(s, "重新开始");
                 Assert.Equal(384, s.Shown("Graph_Item_Frame/staticTex").GetComponent<UITexture>().width);
@@ -171,11 +165,11 @@ namespace Program.Tests
             {
                 Open3D(s, "三级视功能-同时视", "同时视4", "SjsgnxlTss4");
                 ThreeD_TS_Connect_Item[] items = Board<ThreeD_TS_Connect_Item>(s);
-                s.Do("click " + PathOf(items[0]));
-                s.Do("click " + PathOf(items.First(i => i._id != items[0]._id)));
+                s.Do("click " + Session.PathOf(items[0]));
+                s.Do("click " + Session.PathOf(items.First(i => i._id != items[0]._id)));
                 Assert.Equal(items.Length, Board<ThreeD_TS_Connect_Item>(s).Length);
                 foreach (IGrouping<int, ThreeD_TS_Connect_Item> pair in items.GroupBy(i => i._id))
-                    foreach (ThreeD_TS_Connect_Item i in pair) s.Do("click " + PathOf(i));
+                    foreach (ThreeD_TS_Connect_Item i in pair) s.Do("click " + Session.PathOf(i));
                 Assert.Empty(Board<ThreeD_TS_Connect_Item>(s));
                 Assert.Equal("训练完成，是否重新开始训练？", s.Text("MessageDlg/Label"));
                 TrainServer.CollectRecord r = Assert.Single(s.Server.Data.Records);
@@ -217,7 +211,7 @@ namespace Program.Tests
             using (Session s = new Session(true))
             {
                 Open3D(s, "三级视功能-同时视", "同时视6", "SjsgnxlTss6");
-                TS_FZ_Config config = Field<TS_FZ_Config>(s.Shown("3DCanvas").GetComponent<ThreeD_TS_Canvas>(), "ts_fz_config");
+                TS_FZ_Config config = Session.Field<TS_FZ_Config>(s.Shown("3DCanvas").GetComponent<ThreeD_TS_Canvas>(), "ts_fz_config");
                 s.Do("click TS_FZ_Parent/fzgroup/f" + ((config.answer[3] + 1) % 4 + 1));
                 Assert.Equal("icon_error", s.Shown("resultItem").GetComponent<UISprite>().spriteName);
                 for (int round = 0; round < 3; round++)
@@ -244,7 +238,7 @@ namespace Program.Tests
                     UITexture[] row = s.Shown("TS_Find_Parent/Grid").GetComponentsInChildren<UITexture>();
                     Assert.Single(row, t => t.mainTexture.name == shown);
                     UITexture pick = row.First(t => (t.mainTexture.name == shown) == (round > 0));
-                    s.Do("click " + PathOf(pick));
+                    s.Do("click " + Session.PathOf(pick));
                     Assert.Equal(round > 0 ? "icon_ok" : "icon_error", pick.transform.Find("resultItem").GetComponent<UISprite>().spriteName);
                     Assert.True(s.IsShown("Tv/noise"));
                 }
@@ -263,7 +257,7 @@ namespace Program.Tests
                 System.Func<itemInfo, int, string> dragTo = (item, slot) =>
                 {
                     Vector3 d = UICamera.mainCamera.WorldToScreenPoint(cupboard.GetChild(slot).position) - UICamera.mainCamera.WorldToScreenPoint(item.transform.position);
-                    return "drag " + PathOf(item) + " " + d.x + " " + d.y;
+                    return "drag " + Session.PathOf(item) + " " + d.x + " " + d.y;
                 };
                 itemInfo[] floor = s.Shown("TS_Move_Parent/floor").GetComponentsInChildren<itemInfo>();
                 Vector3 home = floor[0].transform.localPosition;
@@ -294,7 +288,7 @@ namespace Program.Tests
                     ball = Board<BallItem>(s).FirstOrDefault(b => !b.isDead && b.transform.localPosition.y > -Screen.height / 2);
                 }
                 string counter = ball.ItemType == Globe.BallType.ballGreen ? "blue" : "red";
-                s.Do("press " + PathOf(ball) + " down");
+                s.Do("press " + Session.PathOf(ball) + " down");
                 Assert.Equal("001", s.Text("panel/" + counter + "/number"));
                 s.Do("click TS_QQ_Contain/clickbg");
                 s.Do("wait 30");
@@ -322,7 +316,7 @@ namespace Program.Tests
                 s.Do("click EnterBtn");
 
                 s.Do("click 3DCanvas/SettingBtn");
-                s.Do("click " + Player.Commands.PathOf(s.Shown("@尺寸").transform.parent.Find("Popup").gameObject));
+                s.Do("click " + s.Control("尺寸", "Popup"));
                 s.Do("click @大");
                 Setting(s, "重新开始");
                 Assert.Equal(500, s.Shown("ThreeD_RH_CrossItem/left").GetComponent<UITexture>().width);
@@ -362,16 +356,16 @@ namespace Program.Tests
             {
                 Open3D(s, "三级视功能-立体视", "立体视1", "SjsgnxlLts1");
                 ThreeD_LT_Connect_Item[] items = Board<ThreeD_LT_Connect_Item>(s);
-                s.Do("click " + PathOf(items[0]));
-                s.Do("click " + PathOf(items.First(i => i._id != items[0]._id)));
-                s.Do("click " + PathOf(items[1]));
+                s.Do("click " + Session.PathOf(items[0]));
+                s.Do("click " + Session.PathOf(items.First(i => i._id != items[0]._id)));
+                s.Do("click " + Session.PathOf(items[1]));
                 Setting(s, "下一幅图");
                 for (int board = 0; board < 3; board++)
                 {
                     items = Board<ThreeD_LT_Connect_Item>(s);
                     Assert.Equal(6, items.Length);
                     foreach (IGrouping<int, ThreeD_LT_Connect_Item> pair in items.GroupBy(i => i._id))
-                        foreach (ThreeD_LT_Connect_Item i in pair) s.Do("click " + PathOf(i));
+                        foreach (ThreeD_LT_Connect_Item i in pair) s.Do("click " + Session.PathOf(i));
                 }
                 Assert.Equal("训练完成", s.Text("MessageDlg/Label"));
                 TrainServer.CollectRecord r = Assert.Single(s.Server.Data.Records);
@@ -385,7 +379,7 @@ namespace Program.Tests
             using (Session s = new Session(true))
             {
                 Open3D(s, "三级视功能-立体视", "立体视2", "SjsgnxlLts2");
-                LT_DDP_Config config = Field<LT_DDP_Config>(s.Shown("3DCanvas").GetComponent<ThreeD_LT_Canvas>(), "lt_ddp_config");
+                LT_DDP_Config config = Session.Field<LT_DDP_Config>(s.Shown("3DCanvas").GetComponent<ThreeD_LT_Canvas>(), "lt_ddp_config");
                 int w = config.Horizontal_Numbers;
                 LT_DDPItem[] cells = Board<LT_DDPItem>(s).OrderBy(c => c.Index).ToArray();
                 System.Func<int, int, bool> clears = (a, b) =>
@@ -401,14 +395,14 @@ namespace Program.Tests
 
                 (int, int) wrong = swap(false).Value;
                 int[] before = cells.Select(c => c.Type).ToArray();
-                s.Do("click " + PathOf(cells[wrong.Item1]));
-                s.Do("click " + PathOf(cells[wrong.Item2]));
+                s.Do("click " + Session.PathOf(cells[wrong.Item1]));
+                s.Do("click " + Session.PathOf(cells[wrong.Item2]));
                 Assert.Equal(before, cells.Select(c => c.Type));
                 for ((int, int)? move = swap(true); move != null && !s.IsShown("MessageDlg/Label"); move = swap(true))
                 {
                     int filled = cells.Count(c => c.Type != 0);
-                    s.Do("click " + PathOf(cells[move.Value.Item1]));
-                    s.Do("click " + PathOf(cells[move.Value.Item2]));
+                    s.Do("click " + Session.PathOf(cells[move.Value.Item1]));
+                    s.Do("click " + Session.PathOf(cells[move.Value.Item2]));
                     Assert.InRange(cells.Count(c => c.Type != 0), 0, filled - 3);
                 }
                 Assert.Equal("游戏失败是否重新开始?", s.Text("MessageDlg/Label"));
@@ -421,8 +415,8 @@ namespace Program.Tests
                 three[0] = three[1] = three[3] = 2;
                 logic.Init(config, three, canvas.OnSuccess, canvas.OnFailed, null);
                 LT_DDPItem[] row = Board<LT_DDPItem>(s).OrderBy(c => c.Index).ToArray();
-                s.Do("click " + PathOf(row[3]));
-                s.Do("click " + PathOf(row[2]));
+                s.Do("click " + Session.PathOf(row[3]));
+                s.Do("click " + Session.PathOf(row[2]));
                 Assert.Equal("训练完成", s.Text("MessageDlg/Label"));
                 TrainServer.CollectRecord r = Assert.Single(s.Server.Data.Records);
                 Assert.Equal(("立体视2", 1.0), (r.TrainSubCategory, r.CompletionRate));
@@ -437,7 +431,7 @@ namespace Program.Tests
             {
                 Open3D(s, "三级视功能-立体视", "立体视3", "SjsgnxlLts3");
                 LT_PingTuLogic logic = s.Shown("LT_PingTuItem").GetComponent<LT_PingTuLogic>();
-                int answer = Field<int>(logic, "_answerindex");
+                int answer = Session.Field<int>(logic, "_answerindex");
                 Assert.False(s.IsShown("LT_PingTuItem/mainTexture"));
                 s.Do("click LT_PingTuItem/ChooseGroup/grid/c" + (answer + 1) % 4);
                 string hint = s.Shown("LT_PingTuItem/mainTexture").GetComponent<UITexture>().mainTexture.name;
