@@ -19,8 +19,6 @@ namespace Program.Tests
             s.Do("wait 0.5");
         }
 
-
-
         static T[] Board<T>(Session s) where T : Component
         {
             return s.Shown("WeakCanvas/Container").GetComponentsInChildren<T>();

@@ -7,7 +7,6 @@ namespace Program.Tests
     /// <summary>黑白棋 and 英国跳棋 against the computer.</summary>
     public class GamesChessTests
     {
-
         static string At(Vector3 local) { return " " + local.x + " " + local.y; }
 
         static int Shown(Session s, string colour)

@@ -9,7 +9,6 @@ namespace Program.Tests
     /// <summary>色彩大师, 数字猎人, 记忆大师, 数独 and 连接 on the GameCanvas.</summary>
     public class GamesMemoryTests
     {
-
         static float Countdown(Session s) { return s.Shown("Progress_Item/Progress").GetComponent<UISlider>().value; }
 
         /// <summary>Watches the lamps until the countdown starts and returns those that lit up, in order.</summary>

@@ -8,7 +8,6 @@ namespace Program.Tests
     /// <summary>拼图, 旋转, 图片大师, 寻图大师 and 火星钞票 on the GameCanvas.</summary>
     public class GamesPictureTests
     {
-
         static T[] Board<T>(Session s, string path) where T : Component
         {
             return s.Shown(path).GetComponentsInChildren<T>();

@@ -8,7 +8,6 @@ namespace Program.Tests
     /// <summary>GameView: 洗牌杯, 数字华容道, 记忆路径, 抓字母, and the rules of 黑白棋 / 英国跳棋.</summary>
     public class GamesPuzzleTests
     {
-
         static Transform[] Children(Session s, string path) { return s.Shown(path).transform.Cast<Transform>().ToArray(); }
 
         [Fact]

@@ -17,7 +17,6 @@ namespace Program.Tests
             s.Do("click @" + menu);
         }
 
-
         static List<Transform> Items(Session s, string path)
         {
             return s.Shown(path).transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).ToList();

@@ -21,8 +21,6 @@ namespace Program.Tests
             s.Do("wait 0.5");
         }
 
-
-
         static T[] Board<T>(Session s) where T : Component
         {
             return s.Shown("3DCanvas/Container").GetComponentsInChildren<T>();
