@@ -17,7 +17,7 @@ namespace Player
     {
         public const string Help =
             "commands: click <path> [dx dy] | press <path> down|up | drag <path> dx dy [steps] | type <path> <text> |\n" +
-            "          key <KeyCode> [seconds] | mouse x y [down|up] | wait <seconds> | show [path] | quit";
+            "          key <KeyCode> [seconds] | mouse x y [down|up] | wait <seconds> | show [path] | games | quit";
 
         /// <summary>Runs one command line and returns what it prints (the log goes out on its own).</summary>
         public static string Run(string line)
@@ -80,6 +80,12 @@ namespace Player
                         return string.Empty;
                     case "show":
                         return Show(a.Count > 1 ? Find(a[1]) : null);
+                    case "games":
+                        // GameView has no entry in the program's menus: this opens it, as SceneManage opens a view
+                        if (!Globe.Constans.isloged) return "games: sign in first";
+                        SceneManage.instance().SetMainView(Globe.SceneType.GameView);
+                        Engine.Frame();
+                        return string.Empty;
                     case "quit":
                         Application.Quit();
                         return string.Empty;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace TrainServer
 {
@@ -13,7 +14,7 @@ namespace TrainServer
         public string Password;              // md5 of the plain password
         public string Userid;
         public string Nicename;
-        public string MenuPermissions = "";
+        [JsonIgnore] public string MenuPermissions = "";   // the purchase check: set by Server.Grant only, never kept in the file
         public string About;
         public string ErrorPermissionsNotice;
         public bool Invalid;                 // set by Server.Invalidate: login and the account check fail

@@ -7,12 +7,12 @@ namespace Program.Tests
     /// <summary>GameView: the four groups of games, each game on a GameCanvas with its side panel.</summary>
     public class GameTests
     {
-        /// <summary>Signs in and opens GameView as a caller of the program does (no menu of the program opens it).</summary>
+        /// <summary>Signs in and opens GameView with the Player's games command (no menu of the program opens it).</summary>
         public static void OpenGames(Session s, string permissions)
         {
             s.SelectTrainee("李明");
             s.LogIn(permissions);
-            SceneManage.instance().SetMainView(Globe.SceneType.GameView);
+            s.Do("games");
             s.Do("wait 1");
         }
 

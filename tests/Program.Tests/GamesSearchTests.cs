@@ -36,6 +36,7 @@ namespace Program.Tests
             using (Session s = new Session(true))
             {
                 GameTests.OpenGame(s, 1, "找数字");
+                Assert.True(TimeLeft(s) > 1 - 1f / 180, "the click that opened the game cost no time");
                 Transform picture = s.Shown("GamePandaNumParent/bg/1").transform;
                 ClickAt(s, picture.Find("3"));
                 Assert.Equal("找到数字3", Tip(s, "GamePandaNumParent/magnify"));

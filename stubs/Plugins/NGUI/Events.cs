@@ -154,12 +154,14 @@ public class UICamera : MonoBehaviour
         Input.mousePosition = new Vector3(p.x + offset.x, p.y + offset.y, 0f);
     }
 
-    /// <summary>A full click as NGUI delivers it: OnPress(true), OnPress(false), OnClick.</summary>
+    /// <summary>A full click as NGUI delivers it: OnPress(true), a frame that sees the button go down, then with the
+    /// release OnPress(false), OnClick (the frame after sees no new press).</summary>
     public static void Click(GameObject go)
     {
         mPressed = null;
         Input.SetMouseButton(0, true);
         Notify(go, "OnPress", true);
+        Engine.Frame();
         Input.SetMouseButton(0, false);
         Notify(go, "OnPress", false);
         Notify(go, "OnClick", null);
