@@ -106,6 +106,7 @@ namespace Program.Tests
                 Assert.Equal(1, PlayerPrefs.GetInt(Globe.PlayerPrefsKey.sevenboardlevel));
                 s.Do("wait 60");
                 Assert.Equal("texture/game/SevenBoard/failedresult", s.Shown("result/title").GetComponent<UITexture>().mainTexture.name);
+                Assert.Equal("0s", s.Text("Clock/num"));
                 Assert.Equal(new[] { "退出", "重玩" }, s.Texts("result/failbtns"));
             }
         }

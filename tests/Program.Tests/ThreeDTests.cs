@@ -289,7 +289,9 @@ namespace Program.Tests
                 s.Do("press " + Session.PathOf(ball) + " down");
                 Assert.Equal("001", s.Text("panel/" + counter + "/number"));
                 s.Do("click TS_QQ_Contain/clickbg");
-                s.Do("wait 30");
+                s.Do("wait 3");
+                Assert.True(Board<BallItem>(s).Count(b => !b.isDead) > 1, "balloons keep coming");
+                s.Do("wait 27");
                 Assert.Equal("训练完成，是否重新开始训练？", s.Text("MessageDlg/Label"));
                 TrainServer.CollectRecord r = Assert.Single(s.Server.Data.Records);
                 Assert.Equal(("同时视9", 2, 0.5, 1.0), (r.TrainSubCategory, r.ClickCount, r.AccuracyRate, r.CompletionRate));
@@ -355,8 +357,10 @@ namespace Program.Tests
                 Open3D(s, "三级视功能-立体视", "立体视1", "SjsgnxlLts1");
                 ThreeD_LT_Connect_Item[] items = Board<ThreeD_LT_Connect_Item>(s);
                 s.Do("click " + Session.PathOf(items[0]));
-                s.Do("click " + Session.PathOf(items.First(i => i._id != items[0]._id)));
-                s.Do("click " + Session.PathOf(items[1]));
+                ThreeD_LT_Connect_Item wrong = items.First(i => i._id != items[0]._id);
+                s.Do("click " + Session.PathOf(wrong));
+                foreach (ThreeD_LT_Connect_Item i in items.Where(i => i._id != items[0]._id && i._id != wrong._id)) s.Do("click " + Session.PathOf(i));
+                Assert.Equal(4, Board<ThreeD_LT_Connect_Item>(s).Length);
                 Setting(s, "下一幅图");
                 for (int board = 0; board < 3; board++)
                 {
@@ -367,7 +371,7 @@ namespace Program.Tests
                 }
                 Assert.Equal("训练完成", s.Text("MessageDlg/Label"));
                 TrainServer.CollectRecord r = Assert.Single(s.Server.Data.Records);
-                Assert.Equal(("立体视", "立体视1", 21, 1.0), (r.TrainCategory, r.TrainSubCategory, r.ClickCount, r.CompletionRate));
+                Assert.Equal(("立体视", "立体视1", 22, 1.0), (r.TrainCategory, r.TrainSubCategory, r.ClickCount, r.CompletionRate));
             }
         }
 

@@ -36,7 +36,7 @@ public class Timer
 
     public void Update()
     {
-        Update(false);
+        Update(true);
     }
 
     /// <param name="repeat">到时后是否重新计时</param>
@@ -57,6 +57,9 @@ public class Timer
                 _isrun = false;
             if (_timeover != null)
                 _timeover();
+            //到时后停下的计时器停在终点
+            if (!_isrun)
+                _spendtime = _time;
         }
     }
 
