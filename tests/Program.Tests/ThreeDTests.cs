@@ -376,7 +376,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void SwapsOnTheStereoBoardClearRowsUntilNoMoveIsLeft()
+        public void PiecesWalkedIntoLinesClearAGeneratedStereoBoard()
         {
             using (Session s = new Session(true))
             {
@@ -384,46 +384,122 @@ namespace Program.Tests
                 LT_DDP_Config config = Session.Field<LT_DDP_Config>(s.Shown("3DCanvas").GetComponent<ThreeD_LT_Canvas>(), "lt_ddp_config");
                 int w = config.Horizontal_Numbers;
                 LT_DDPItem[] cells = Board<LT_DDPItem>(s).OrderBy(c => c.Index).ToArray();
+                int[] before = cells.Select(c => c.Type).ToArray();
                 System.Func<int, int, bool> clears = (a, b) =>
                 {
-                    int[] t = cells.Select(c => c.Type).ToArray();
+                    int[] t = (int[])before.Clone();
                     int x = t[a]; t[a] = t[b]; t[b] = x;
-                    return new[] { a, b }.Any(i => t[i] != 0 && (config.FindHSame(i, t).Count >= 3 || config.FindVSame(i, t).Count >= 3));
+                    return new[] { a, b }.Any(i => config.FindHSame(i, t).Count >= 3 || config.FindVSame(i, t).Count >= 3);
                 };
-                System.Func<bool, (int, int)?> swap = right =>
-                    (from a in Enumerable.Range(0, cells.Length) from b in new[] { a + 1, a + w }
-                     where b < cells.Length && (b == a + w || b % w != 0) && cells[a].Type != cells[b].Type && (right || cells[a].Type * cells[b].Type != 0) && clears(a, b) == right
-                     select ((int, int)?)(cells[a].Type != 0 ? (a, b) : (b, a))).FirstOrDefault();
-
-                (int, int) wrong = swap(false).Value;
-                int[] before = cells.Select(c => c.Type).ToArray();
+                (int, int) wrong = (from a in Enumerable.Range(0, cells.Length) from b in new[] { a + 1, a + w }
+                                    where b < cells.Length && (b == a + w || b % w != 0) && before[a] * before[b] != 0 && before[a] != before[b] && !clears(a, b)
+                                    select (a, b)).First();
                 s.Do("click " + Session.PathOf(cells[wrong.Item1]));
                 s.Do("click " + Session.PathOf(cells[wrong.Item2]));
                 Assert.Equal(before, cells.Select(c => c.Type));
-                for ((int, int)? move = swap(true); move != null && !s.IsShown("MessageDlg/Label"); move = swap(true))
-                {
-                    int filled = cells.Count(c => c.Type != 0);
-                    s.Do("click " + Session.PathOf(cells[move.Value.Item1]));
-                    s.Do("click " + Session.PathOf(cells[move.Value.Item2]));
-                    Assert.InRange(cells.Count(c => c.Type != 0), 0, filled - 3);
-                }
-                Assert.Equal("游戏失败是否重新开始?", s.Text("MessageDlg/Label"));
-                s.Do("click EnterBtn");
-                Assert.NotEqual(cells, Board<LT_DDPItem>(s).OrderBy(c => c.Index));
 
-                LT_DDPLogic logic = s.Shown("LT_DDPCanvas").GetComponent<LT_DDPLogic>();
-                ThreeD_LT_Canvas canvas = s.Shown("3DCanvas").GetComponent<ThreeD_LT_Canvas>();
-                int[] three = new int[w * config.Vertical_Numbers];
-                three[0] = three[1] = three[3] = 2;
-                logic.Init(config, three, canvas.OnSuccess, canvas.OnFailed, null);
-                LT_DDPItem[] row = Board<LT_DDPItem>(s).OrderBy(c => c.Index).ToArray();
-                s.Do("click " + Session.PathOf(row[3]));
-                s.Do("click " + Session.PathOf(row[2]));
+                foreach ((int from, int to) in Plan(before, config))
+                {
+                    s.Do("click " + Session.PathOf(cells[from]));
+                    s.Do("click " + Session.PathOf(cells[to]));
+                }
                 Assert.Equal("训练完成", s.Text("MessageDlg/Label"));
                 TrainServer.CollectRecord r = Assert.Single(s.Server.Data.Records);
                 Assert.Equal(("立体视2", 1.0), (r.TrainSubCategory, r.CompletionRate));
                 Assert.InRange(r.AccuracyRate, 0.01, 0.99);
+                s.Do("click EnterBtn");
+                Assert.NotEqual(cells, Board<LT_DDPItem>(s).OrderBy(c => c.Index));
+
+                // a board where no three alike are left after a line fails
+                LT_DDPLogic logic = s.Shown("LT_DDPCanvas").GetComponent<LT_DDPLogic>();
+                ThreeD_LT_Canvas canvas = s.Shown("3DCanvas").GetComponent<ThreeD_LT_Canvas>();
+                int[] three = new int[w * config.Vertical_Numbers];
+                three[0] = three[1] = three[3] = 2;
+                three[5] = three[7] = 1;
+                logic.Init(config, three, canvas.OnSuccess, canvas.OnFailed, null);
+                LT_DDPItem[] row = Board<LT_DDPItem>(s).OrderBy(c => c.Index).ToArray();
+                s.Do("click " + Session.PathOf(row[3]));
+                s.Do("click " + Session.PathOf(row[2]));
+                Assert.Equal("游戏失败是否重新开始?", s.Text("MessageDlg/Label"));
             }
+        }
+
+        /// <summary>The moves (from, to) that clear a 立体视2 board by its rules: a piece steps into an empty neighbour,
+        /// a row or column of three or more alike clears. Each kind goes in lines that leave none of it or three or
+        /// more, each line laid in a row with a gap (k k _ k k) that its last piece closes. Null when it finds none.</summary>
+        static List<(int, int)> Plan(int[] board, LT_DDP_Config config)
+        {
+            int w = config.Horizontal_Numbers, size = w * config.Vertical_Numbers;
+            int[] u = null;
+            List<int> keep = null, line = null;
+            List<(int, int)> steps = null, moves = new List<(int, int)>();
+            IEnumerable<int> Near(int c) => new[] { c - w, c + w, c % w > 0 ? c - 1 : -1, c % w < w - 1 ? c + 1 : -1 }.Where(n => n >= 0 && n < size);
+            int Run(int c) => System.Math.Max(config.FindHSame(c, u).Count, config.FindVSame(c, u).Count);
+            bool Fits(int c, int kind) { int was = u[c]; u[c] = kind; bool fits = Run(c) < 3; u[c] = was; return fits; }
+            void Move(int a, int b) { u[b] = u[a]; u[a] = 0; steps.Add((a, b)); }
+            // the nearest free piece of the kind walks to x through empty cells where it makes no line, or else through
+            // other pieces that step aside first
+            bool Bring(int k, int x)
+            {
+                for (int pass = 0; pass < 2; pass++)
+                {
+                    Dictionary<int, int> next = new Dictionary<int, int> { { x, -1 } };
+                    Queue<int> queue = new Queue<int>(new[] { x });
+                    while (queue.Count > 0)
+                    {
+                        int from = queue.Dequeue();
+                        foreach (int c in Near(from).Where(c => !next.ContainsKey(c)).ToList())
+                        {
+                            next[c] = from;
+                            if (u[c] == k && !keep.Contains(c))
+                            {
+                                List<int> path = new List<int> { c };
+                                while (next[path.Last()] >= 0) path.Add(next[path.Last()]);
+                                for (int i = 1; i < path.Count; i++)
+                                {
+                                    int aside = Near(path[i]).Where(e => u[e] == 0 && !path.Contains(e) && !line.Contains(e) && Fits(e, u[path[i]])).DefaultIfEmpty(-1).First();
+                                    if (u[path[i]] != 0 && aside < 0) return false;
+                                    if (u[path[i]] != 0) Move(path[i], aside);
+                                    Move(path[i - 1], path[i]);
+                                }
+                                return true;
+                            }
+                            if ((u[c] == 0 || pass == 1 && u[c] != k) && Fits(c, k)) queue.Enqueue(c);
+                        }
+                    }
+                }
+                return false;
+            }
+            for (int k = 1; k <= 3; k++)
+                for (int n = board.Count(x => x == k); n > 0; )
+                {
+                    int len = n <= 5 ? n : n == 7 ? 4 : 3;
+                    bool done = false;
+                    for (int start = 0; !done && start < size; start++)
+                    {
+                        if (start % w > w - len) continue;
+                        u = (int[])board.Clone();
+                        keep = new List<int>();
+                        line = Enumerable.Range(start, len).ToList();
+                        steps = new List<(int, int)>();
+                        // the cells of the line, the gap (start + 2) last
+                        foreach (int x in line.Where(x => x != start + 2).Append(start + 2))
+                        {
+                            bool last = x == start + 2;
+                            if (!last && u[x] == k) { keep.Add(x); continue; }
+                            if (u[x] != 0 || !Bring(k, x)) break;
+                            if (!last && Run(x) < 3) keep.Add(x);
+                            else if (last && config.FindHSame(x, u).Count == len && config.FindVSame(x, u).Count < 3) done = true;
+                            else break;
+                        }
+                    }
+                    if (!done) return null;
+                    foreach (int c in line) u[c] = 0;
+                    board = u;
+                    moves.AddRange(steps);
+                    n -= len;
+                }
+            return moves;
         }
 
         [Fact]

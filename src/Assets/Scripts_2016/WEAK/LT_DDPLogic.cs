@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// 立体视2 对对碰：先点一个图案，再点它上下左右相邻的格子交换；交换后同一行或同一列有三个及以上相同图案连在一起就消掉，
-/// 否则换回来。全部消完为成功，再也换不出可消的为失败。
+/// 立体视2 对对碰：先点一个图案，再点它上下左右相邻的格子交换（相邻是空格就移过去）；交换后同一行或同一列有三个及以上
+/// 相同图案连在一起就消掉，两个图案交换后消不掉就换回来。全部消完为成功，再也连不成三个的为失败。
 /// </summary>
 public class LT_DDPLogic : MonoBehaviour
 {
@@ -60,7 +60,7 @@ public class LT_DDPLogic : MonoBehaviour
             foreach (int i in matched)
                 SetCell(i, 0);
         }
-        else
+        else if (_cells[from] != 0 && _cells[index] != 0)
         {
             Swap(from, index);
         }
@@ -144,10 +144,15 @@ public class LT_DDPLogic : MonoBehaviour
     }
 
     /// <summary>
-    /// 是否还有一次交换能消掉图案
+    /// 是否还能消掉图案：有空格时同一图案还剩三个及以上就能移到一起，否则看有没有一次交换能消掉
     /// </summary>
     private bool HasMove()
     {
+        int[] count = new int[4];
+        foreach (int c in _cells)
+            count[c]++;
+        if (count[0] > 0 && (count[1] >= 3 || count[2] >= 3 || count[3] >= 3))
+            return true;
         int w = _config.Horizontal_Numbers;
         for (int a = 0; a < _cells.Length; a++)
         {
