@@ -92,6 +92,7 @@ namespace Program.Tests
                 {
                     Color c = t.GetComponent<UIWidget>().color;
                     Assert.Equal((1f, 0f, 0f), (c.r, c.g, c.b));
+                    Assert.Equal(0.1f, c.a, 3);
                 });
 
                 s.Do("click @重置");

@@ -31,8 +31,10 @@ namespace Program.Tests
                 s.Do("click @数字");
                 s.Do("wait 0.5");
                 Assert.Equal("number_0", s.Shown("TrainCanvas/Container/Graph_Move_Item_number").GetComponent<UISprite>().spriteName);
+                s.Do("click " + s.Control("亮度", "Slider") + " -150 0");
                 s.Do("click TrainCanvas/Container");
                 Assert.Equal("number_1", s.Shown("TrainCanvas/Container/Graph_Move_Item_number").GetComponent<UISprite>().spriteName);
+                Assert.Equal(0.1f, s.Shown("TrainCanvas/Container/Graph_Move_Item_number").GetComponent<UISprite>().alpha, 3);
 
                 s.Do("click @反差光点");
                 s.Do("wait 0.5");
@@ -80,11 +82,13 @@ namespace Program.Tests
                 s.Do("click @E字标");
                 s.Do("wait 0.5");
                 Assert.All(Items(s, "TrainCanvas/Container"), t => Assert.Equal("E_Graph", t.GetComponent<UISprite>().spriteName));
+                s.Do("click " + s.Control("亮度", "Slider") + " -100 0");
                 s.Do("click TrainCanvas/Container");
                 s.Do("wait 0.1");
                 List<Transform> grid = Items(s, "TrainCanvas/Container");
                 Assert.Equal(4, grid.Count);
                 Assert.All(grid, t => Assert.Equal("C_Graph", t.GetComponent<UISprite>().spriteName));
+                Assert.All(grid, t => Assert.Equal(0.25f, t.GetComponent<UISprite>().alpha, 3));
 
                 s.Do("click @开始训练");
                 List<Transform> copies = Items(s, "FullScreenCanvas/Content");

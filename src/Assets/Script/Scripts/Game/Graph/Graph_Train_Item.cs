@@ -72,15 +72,15 @@ public class Graph_Train_Item : MonoBehaviour
         UILabel lab = transform.GetComponent<UILabel>();
         if (tex != null)
         {
-            tex.color = color;
+            tex.color = new Color(color.r, color.g, color.b, tex.alpha);
         }
         if (sprite != null)
         {
-            sprite.color = color;
+            sprite.color = new Color(color.r, color.g, color.b, sprite.alpha);
         }
         if (lab != null)
         {
-            lab.color = color;
+            lab.color = new Color(color.r, color.g, color.b, lab.alpha);
         }
     }
 
@@ -110,19 +110,19 @@ public class Graph_Train_Item : MonoBehaviour
         UITexture tex = transform.GetComponent<UITexture>();
         if (sprite != null)
         {
-            sprite.alpha = alpha;
             sprite.color = color;
+            sprite.alpha = alpha;
            
         }
         if (lab != null)
         {
-            lab.alpha = alpha;
             lab.color = color;
+            lab.alpha = alpha;
         }
         if (tex != null)
         {
-            tex.alpha = alpha;
             tex.color = color;
+            tex.alpha = alpha;
         }
         transform.localScale = new Vector3(scale, scale, 0);
     }
