@@ -246,6 +246,8 @@ namespace Program.Tests
                 Assert.NotSame(before, s.Shown("JingXiItem/cj").GetComponent<UITexture>().mainTexture);
                 s.Do("click " + s.Control("刺激类型", "Popup"));
                 s.Do("click @条纹");
+                s.Do("click " + s.Control("频率", "Slider") + " 60 0");
+                Assert.Equal("7", s.Text(s.Control("频率", "InputBg/InputLabel")));
 
                 s.Do("click @开始训练");
                 Assert.True(s.IsShown("MoveView/FullScreenCanvas/CanvasMaskItem"));

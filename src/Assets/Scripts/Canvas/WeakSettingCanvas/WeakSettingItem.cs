@@ -108,7 +108,7 @@ public class WeakSettingItem : BaseSettingItem
         Button("上一张", _lastFile);
         Button("下一张", _nextFile);
         CreatePopUp("刺激类型", new string[] { "条纹", "扩散圆环", "旋转" }, delegate (int i) { info.BgTypeIndex = i; _cijiType(i); }, info.BgTypeIndex);
-        CreateSlide("频率", delegate (Transform t, float v) { info.SpeedFraqSpeed = v; _frequency(v); }, info.SpeedFraqSpeed,
+        CreateSlide("频率", delegate (Transform t, float v) { info.SpeedFraqSpeed = v; t.parent.Find("InputBg/InputLabel").GetComponent<UILabel>().text = (1 + Mathf.RoundToInt(v * 9)).ToString(); _frequency(v); }, info.SpeedFraqSpeed,
             1 + Mathf.RoundToInt(info.SpeedFraqSpeed * 9));
         CreatePopUp("速度", new string[] { "慢", "中", "快" }, delegate (int i) { info.RotationSpeedIndex = i; _cijiSpeed(i); }, info.RotationSpeedIndex);
         CreateColorWithHead("前景色", OnClickFgColor, info.FogColor);
