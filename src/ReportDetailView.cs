@@ -395,13 +395,7 @@ namespace RalneNex
             }
             else
             {
-                float maxVal = 0f;
-                if (values != null)
-                {
-                    for (int i = 0; i < values.Count; i++)
-                        if (values[i] > maxVal) maxVal = values[i];
-                }
-                UIFactory.Text(card, N("max"), 22f, TableHeadH + 12f, 120, 28, maxVal.ToString("0.#"),
+                UIFactory.Text(card, N("max"), 22f, TableHeadH + 12f, 120, 28, dataMax.ToString("0.#"),
                     20, UIFactory.TextDim, NGUIText.Alignment.Left, 5);
                 UIFactory.Text(card, N("min"), 22f, yLabelY, 120, 28, "0",
                     20, UIFactory.TextDim, NGUIText.Alignment.Left, 5);

@@ -112,6 +112,8 @@ namespace Program.Tests
 
                 ChartHoverTip[] charts = s.Shown("ReportDetailView").GetComponentsInChildren<ChartHoverTip>();
                 Assert.Equal(3, charts.Length);
+                // 训练时长: 6 分钟 in one day, bars scaled to 1.2 × that
+                Assert.Contains("7.2", charts[1].transform.parent.GetComponentsInChildren<UILabel>().Select(l => l.text));
                 foreach (ChartHoverTip chart in charts)
                 {
                     Texture2D tex = (Texture2D)chart.GetComponent<UITexture>().mainTexture;
