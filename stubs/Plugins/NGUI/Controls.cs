@@ -334,6 +334,9 @@ public class UIGrid : UIWidgetContainer
     /// <summary>Leaves inactive children out (true), or keeps their cells (false).</summary>
     public bool hideInactive = true;
 
+    /// <summary>As NGUI's grid does, lays out the children it was given before its first frame.</summary>
+    void Start() { Reposition(); }
+
     /// <summary>The index-th child the grid lays out, in order.</summary>
     public Transform GetChild(int index)
     {
