@@ -44,6 +44,10 @@ namespace Program.Tests
                 Assert.Equal("很遗憾,最终还剩下26颗棋子,继续努力!", s.Text("main/result"));
                 s.Do("click @重玩");
                 Assert.Equal("还剩32颗棋子", s.Text("main/lastchess"));
+                play("13-13"); // a peg chosen before 重玩 is not chosen after it
+                s.Do("click @重玩");
+                s.Do("click \"" + Player.Commands.PathOf(hole('3', '3').gameObject) + "\"");
+                Assert.Equal("还剩32颗棋子", s.Text("main/lastchess"));
             }
         }
 

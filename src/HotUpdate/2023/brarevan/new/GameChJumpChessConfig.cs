@@ -112,6 +112,7 @@ public class GameChJumpChessConfig : MonoBehaviour
         MainTrans.Find("result").gameObject.SetActive(false);
         SetLastChessNum(MainTrans.Find("Board").childCount - 1);
         canTouch = true;
+        _ChooseChess = null;
     }
 
     void ClickChess(GameObject obj)
