@@ -122,6 +122,12 @@ namespace Program.Tests
             Assert.True(logic.isCrown(1, 0));
             Assert.Equal(new[] { new Vector2(-1, 1), new Vector2(1, 1) }, logic.GetCanGoPoint(1, 0));
             Assert.False(logic.CanGo(ChessType.Blue));
+            // a king's plain move crowns nothing: the computer scores it 0 and its undo leaves the crown on
+            JumpChessAI ai = new JumpChessAI();
+            ai.Import(logic._ChessBoardArry, logic._ChessArry);
+            ai.AIMoveChess(ChessType.Yellow, 0);
+            Assert.All(ai.targetchesslist, t => Assert.Equal(0, t.Value));
+            Assert.Equal(logic._ChessBoardArry, ai._ChessBoardArry);
         }
     }
 }

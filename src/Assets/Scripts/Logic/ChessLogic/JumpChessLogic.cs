@@ -53,9 +53,16 @@ public class JumpChessLogic
         return (ChessType)((_ChessBoardArry[row, col] >> 12) & 3);
     }
 
+    /// <summary>
+    /// 刚走到 (x,y) 的普通子到了对方底线就成王，返回这一步是否成王（王再走不算）
+    /// </summary>
     public bool isCrown(int x, int y)
     {
-        return (_ChessBoardArry[y, x] & CrownBit) != 0;
+        int code = _ChessBoardArry[y, x];
+        if (code == 0 || (code & CrownBit) != 0 || y != (GetChessType(y, x) == ChessType.Blue ? 7 : 0))
+            return false;
+        _ChessBoardArry[y, x] = _ChessArry[GetChessid(y, x)] = code | CrownBit;
+        return true;
     }
 
     bool OnBoard(int x, int y)
@@ -72,7 +79,7 @@ public class JumpChessLogic
         int forward = GetChessType(y, x) == ChessType.Blue ? 1 : -1;
         list.Add(new Vector2(-1, forward));
         list.Add(new Vector2(1, forward));
-        if (isCrown(x, y))
+        if ((_ChessBoardArry[y, x] & CrownBit) != 0)
         {
             list.Add(new Vector2(-1, -forward));
             list.Add(new Vector2(1, -forward));
@@ -124,7 +131,7 @@ public class JumpChessLogic
     }
 
     /// <summary>
-    /// 走一步：移动棋子，跳过的敌子拿掉，走到对方底线成王
+    /// 走一步：移动棋子，跳过的敌子拿掉（成王由 isCrown 做）
     /// </summary>
     public void ChangeInfo(Vector2 from, Vector2 to)
     {
@@ -132,8 +139,6 @@ public class JumpChessLogic
         int id = GetChessid(fy, fx);
         ChangeChessPos(fy, fx, tx, ty);
         int code = _ChessBoardArry[fy, fx];
-        if (ty == (GetChessType(fy, fx) == ChessType.Blue ? 7 : 0))
-            code |= CrownBit;
         _ChessBoardArry[fy, fx] = 0;
         _ChessBoardArry[ty, tx] = code;
         _ChessArry[id] = code;

@@ -61,7 +61,7 @@ public class JumpChessBoard : MonoBehaviour
             return;
         int x = (code & 0x3F) % 8, y = (code & 0x3F) / 8;
         ChessType type = _logic.GetChessType(y, x);
-        bool crown = _logic.isCrown(x, y);
+        bool crown = (code & JumpChessLogic.CrownBit) != 0;
         _chessObj[id].transform.localPosition = CellPos(x, y);
         _chessObj[id].GetComponent<UISprite>().spriteName = type + (crown ? "_crown" : "");
         _chessObj[id].GetComponent<JumpChessChessItem>().SetChessInfo(crown ? JumpChessIdentify.crown : JumpChessIdentify.normal, type, new Vector2(x, y), id);
@@ -117,12 +117,12 @@ public class JumpChessBoard : MonoBehaviour
         int id = _logic.GetChessid((int)from.y, (int)from.x);
         bool eat = Mathf.Abs(to.x - from.x) > 1;
         int eaten = eat ? _logic.GetChessid((int)(from.y + to.y) / 2, (int)(from.x + to.x) / 2) : -1;
-        bool wascrown = _logic.isCrown((int)from.x, (int)from.y);
         _logic.ChangeInfo(from, to);
+        bool crown = _logic.isCrown((int)to.x, (int)to.y);
         ShowChess(id);
         if (eaten >= 0)
             ShowChess(eaten);
-        return eat && (wascrown || !_logic.isCrown((int)to.x, (int)to.y)) && _logic.GetCanEeatPoint((int)to.x, (int)to.y).Count > 0;
+        return eat && !crown && _logic.GetCanEeatPoint((int)to.x, (int)to.y).Count > 0;
     }
 
     IEnumerator AIChess()
