@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public class GameSixEdgeConfig : MonoBehaviour
 {
-    const float CellSize = 60f;             //格子中心到顶点的距离
+    const float CellSize = 40f;             //格子中心到顶点的距离
     static readonly int[] BoardRadius = { 2, 3 };    //小、中棋盘的边长-1
     static readonly string[] LevelKey = { Globe.PlayerPrefsKey.sixedgesmalllevel, Globe.PlayerPrefsKey.sixedgemedialevel };
 
@@ -161,7 +161,7 @@ public class GameSixEdgeConfig : MonoBehaviour
     //拼块在右边的摆放位置
     Vector3 TrayPos(int i)
     {
-        return new Vector3(620 + (i % 2) * 300, 360 - (i / 2) * 220, 0);
+        return new Vector3(430 + (i % 3) * 360, 420 - (i / 3) * 260, 0);
     }
 
     void OnPressPiece(GameObject obj, bool press)
