@@ -41,6 +41,7 @@ namespace Program.Tests
                 }
                 int yellow = Shown(s, "Yellow"), blue = Shown(s, "Blue");
                 Assert.Equal((yellow > blue ? "黑棋胜" : yellow < blue ? "白棋胜" : "双方平局") + ",是否重新开局", s.Text("BlackWhiteChessParent/result"));
+                GameTests.AssertLaidOut("黑白棋 结果");
                 s.Do("click result/ReStart");
                 Assert.Equal((2, 2), (Shown(s, "Yellow"), Shown(s, "Blue")));
             }

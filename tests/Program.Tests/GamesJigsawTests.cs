@@ -49,6 +49,7 @@ namespace Program.Tests
                 for (int i = 1; i < level.Length; i++)
                     s.Do(DragTo(s, i, board.GetChild(level[i][0]).localPosition));
                 Assert.Equal("恭喜过关", s.Text("main/result/title"));
+                GameTests.AssertLaidOut("六角拼图 过关");
                 Assert.Equal(2, PlayerPrefs.GetInt(Globe.PlayerPrefsKey.sixedgesmalllevel, 1));
 
                 s.Do("click main/result/backbtn");

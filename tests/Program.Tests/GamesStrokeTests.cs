@@ -102,6 +102,7 @@ namespace Program.Tests
                 Assert.Equal("texture/game/cleanstar/cleanst_pass", PlayOut(s, out score));
                 Assert.True(score >= 1000);
                 Assert.False(s.IsShown("result/failbtns"));
+                GameTests.AssertLaidOut("消消乐 过关");
                 // poor play soon falls behind the target, which grows by 2000 a level
                 string start, shown;
                 int level = 1, target;
@@ -118,6 +119,7 @@ namespace Program.Tests
                 }
                 while (score >= target);
                 Assert.False(s.IsShown("result/okbtns"));
+                GameTests.AssertLaidOut("消消乐 失败");
                 s.Do("click failbtns/replayBtn");
                 s.Do("wait 5");
                 Assert.Equal(start, s.Text("main/NowScore"));
