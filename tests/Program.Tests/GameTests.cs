@@ -46,13 +46,16 @@ namespace Program.Tests
         {
             GameObject[] shown = Object.FindObjectsOfType<BoxCollider>().Select(b => b.gameObject)
                 .Where(g => UICamera.CannotTouch(g) == null && NGUITools.FindInParents<GameCanvas>(g) != null).ToArray();
-            foreach (GameObject g in shown)
+            Vector4[] rects = shown.Select(OnScreen).ToArray();
+            for (int i = 0; i < shown.Length; i++)
             {
-                Vector4 r = OnScreen(g);
+                GameObject g = shown[i];
+                Vector4 r = rects[i];
                 Assert.True(r.x >= 0 && r.y >= 0 && r.z <= 1920 && r.w <= 1080, screen + ": " + Player.Commands.PathOf(g) + " at " + r.x + "," + r.y + " " + r.z + "," + r.w);
-                foreach (GameObject h in shown)
+                for (int j = 0; j < shown.Length; j++)
                 {
-                    Vector4 q = OnScreen(h);
+                    GameObject h = shown[j];
+                    Vector4 q = rects[j];
                     bool apart = r.x >= q.z || q.x >= r.z || r.y >= q.w || q.y >= r.w;
                     Assert.True(apart || h == g || Holds(g, h) || Holds(h, g), screen + ": " + Player.Commands.PathOf(g) + " on " + Player.Commands.PathOf(h));
                 }
