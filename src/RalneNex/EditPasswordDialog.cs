@@ -210,7 +210,7 @@ namespace RalneNex
             }
 
             if (PlayerPrefs.GetInt(Globe.PlayerPrefsKey.isrember, 0) == 1)
-                PlayerPrefs.SetString(Globe.PlayerPrefsKey.password, newPwd);
+                PlayerPrefs.SetString(Globe.PlayerPrefsKey.password, Globe.Constans.md5(newPwd));
 
             Debug.Log("[EditPassword] 修改成功");
             Close();

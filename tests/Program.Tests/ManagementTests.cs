@@ -217,7 +217,7 @@ namespace Program.Tests
 
                 s.Boot();
                 s.Do("wait 3");
-                Assert.Equal("Better#2027", s.Shown("Password").GetComponent<UIInput>().value);
+                Assert.Equal(Globe.Constans.md5("Better#2027"), s.Shown("Password").GetComponent<UIInput>().value);
                 s.Do("click LoginBth");
                 s.Do("wait 2");
                 Assert.True(s.IsShown("UIRoot/SceneManage/ChooseView"));

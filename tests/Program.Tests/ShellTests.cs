@@ -56,12 +56,15 @@ namespace Program.Tests
                 s.Do("click LoginBth");
                 s.Do("wait 2");
 
+                // kept as its md5, not as the password itself, and it signs in as it is
+                Assert.DoesNotContain("Train@2026", System.IO.File.ReadAllText(System.IO.Path.Combine(s.DataPath, "PlayerPrefs.json")));
                 s.Boot();
                 s.Do("wait 3");
-                Assert.Equal("Train@2026", s.Shown("Password").GetComponent<UIInput>().value);
+                Assert.Equal(Globe.Constans.md5("Train@2026"), s.Shown("Password").GetComponent<UIInput>().value);
                 s.Do("click RemberPassTog");
                 s.Do("click LoginBth");
                 s.Do("wait 2");
+                Assert.True(s.IsShown("UIRoot/SceneManage/ChooseView"));
 
                 s.Boot();
                 s.Do("wait 3");

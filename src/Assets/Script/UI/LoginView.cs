@@ -44,6 +44,7 @@ public class LoginView : BaseView
     private UIInput _AccountInput;
     private UIInput _PasswordInput;
     private UIToggle isRemember;
+    private string _RemberPass = string.Empty;   //记住的密码（md5 值，不存明文）
 
     // Use this for initialization
     public override void Init()
@@ -64,17 +65,18 @@ public class LoginView : BaseView
         {
             isRemember.value = true;
             _AccountInput.value = PlayerPrefs.GetString(Globe.PlayerPrefsKey.account, string.Empty);
-            _PasswordInput.value = PlayerPrefs.GetString(Globe.PlayerPrefsKey.password, string.Empty);
+            _RemberPass = PlayerPrefs.GetString(Globe.PlayerPrefsKey.password, string.Empty);
+            _PasswordInput.value = _RemberPass;
         }
     }
 
-    private void SetRemberInfo()
+    private void SetRemberInfo(string password)
     {
         if (isRemember.value)
         {
             PlayerPrefs.SetInt(Globe.PlayerPrefsKey.isrember, 1);
             PlayerPrefs.SetString(Globe.PlayerPrefsKey.account, _AccountInput.value);
-            PlayerPrefs.SetString(Globe.PlayerPrefsKey.password, _PasswordInput.value);
+            PlayerPrefs.SetString(Globe.PlayerPrefsKey.password, password);
         }
         else
         {
@@ -96,7 +98,9 @@ public class LoginView : BaseView
             return;
         }
         LodingDlg.Show("登录中..", null, 20);
-        StartCoroutine(LoginUser(_AccountInput.value, Globe.Constans.md5(_PasswordInput.value)));
+        //输入框里仍是记住的密码时，它已是 md5 值
+        string password = _PasswordInput.value == _RemberPass ? _RemberPass : Globe.Constans.md5(_PasswordInput.value);
+        StartCoroutine(LoginUser(_AccountInput.value, password));
     }
 
     public IEnumerator LoginUser(string account, string password)
@@ -140,7 +144,7 @@ public class LoginView : BaseView
                                                         jsonCT.GetValue("MenuPermissions"),
                                                         about);
                 Globe.Constans.ErrorPermissionsNotice = jsonCT.GetValue("ErrorPermissionsNotice");
-                SetRemberInfo();
+                SetRemberInfo(password);
                 StartCoroutine(ChangeView());
             }
         }
