@@ -58,6 +58,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AReloadedSceneKeepsTheOneMessageDialog()
+        {
+            using (Session s = new Session())
+            {
+                s.Boot();
+                s.Do("wait 3");
+                UnityEngine.SceneManagement.SceneManager.LoadScene("SampleScene");
+                s.Do("wait 1");
+                Assert.Single(Engine.Roots, r => r.name == "MessageDlg");
+                s.Do("click LoginBth");
+                Assert.Equal("请输入账号", s.Text("MessageDlg/Label"));
+            }
+        }
+
+        [Fact]
         public void CloseAsksFirstAndOnlyOkEndsTheProgram()
         {
             using (Session s = new Session())

@@ -24,7 +24,8 @@ public class MessageDlg : MonoBehaviour {
     Vector2 _enterAnchorOffset;
 	public MessageDlg()
 	{
-		MessageDialog = this;
+		if (MessageDialog == null)
+			MessageDialog = this;
 	}
 
 	//return the ShowMessageDlg SingleTonObject
@@ -35,7 +36,12 @@ public class MessageDlg : MonoBehaviour {
 	
 	void Awake()
 	{
-        // Persist across scene reloads before claiming the singleton.
+        // A reloaded scene brings its own copy: the persisting dialog stays the one, the copy goes.
+        if (MessageDialog != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
         DontDestroyOnLoad(gameObject);
         gameObject.transform.localPosition = new Vector3(0, 0, 0);
 		MessageDialog = gameObject.GetComponent<MessageDlg>();
