@@ -67,7 +67,8 @@ namespace RalneNex
             UIFactory.Btn(t, "ok", dx + DlgW - Pad - 140 - 170, by, 160, 54, "保存到此处", UIFactory.BtnGreen, Color.white,
                 24, OnConfirm, 4);
 
-            Enter(startDir);
+            // 起始目录已不存在时从“此电脑”开始
+            Enter(Directory.Exists(startDir) ? startDir : string.Empty);
         }
 
         void Reload()
