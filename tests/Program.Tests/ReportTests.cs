@@ -230,9 +230,14 @@ namespace Program.Tests
         {
             using (Session s = new Session())
             {
+                // files it can't read are kept beside, not saved over
+                string sessions = Path.Combine(s.DataPath, "ralnenex_sessions.json"), reports = Path.Combine(s.DataPath, "bratetor_reports.json");
+                File.WriteAllText(sessions, "{\"items\":[{");
+                File.WriteAllText(reports, "{\"items\":[{");
                 TrainUser user = new TrainUser { id = "9", name = "赵六" };
                 DateTime day = new DateTime(2026, 3, 2);
                 TrainingRecordStore.AddSession("9", "描图", day, 2, 1, 10f, 80f, 500f, 50f);
+                Assert.Equal("{\"items\":[{", File.ReadAllText(sessions + ".bak"));
                 TrainingRecordStore.AddSession("9", "描图", day.AddDays(1), 1, 1, 20f, 90f, 400f, 100f);
                 TrainingRecordStore.AddSession("9", "描图", day.AddDays(30), 5, 5, 60f, 90f, 400f, 100f);
 
@@ -242,6 +247,7 @@ namespace Program.Tests
                 Assert.Equal(30f, r.totalMinutes, 2);
                 Assert.Equal("赵六", r.userName);
                 Assert.Same(r, ReportManager.Get(r.reportNo));
+                Assert.Equal("{\"items\":[{", File.ReadAllText(reports + ".bak"));
                 Assert.Contains(r, ReportManager.QueryByUser("9"));
                 ReportManager.Remove(r.reportNo);
                 Assert.Null(ReportManager.Get(r.reportNo));

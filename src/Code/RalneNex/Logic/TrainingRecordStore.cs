@@ -75,6 +75,9 @@ namespace RalneNex
             catch (Exception ex)
             {
                 Debug.LogWarning("[TrainingRecordStore] 读取训练记录失败: " + ex.Message);
+                // 读不出的文件另存一份，免得下次保存把以前的记录覆盖掉
+                try { File.Copy(FilePath, FilePath + ".bak", true); }
+                catch (Exception) { }
             }
         }
 
