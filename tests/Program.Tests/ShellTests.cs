@@ -169,6 +169,7 @@ namespace Program.Tests
                 s.Do("click DisTrainBtn");
                 s.Do("wait 1");
                 Assert.True(s.IsShown("UIRoot/SceneManage/TrainView/Canvas/GuaidIntrouceItem_problem"));
+                Assert.Equal(new[] { "关于", "返回上一层" }, s.Texts("TrainView/MenueView/Table"));
                 Assert.False(s.IsShown("ChooseView"));
                 s.Do("click @返回上一层");
                 s.Do("wait 1");
@@ -207,6 +208,7 @@ namespace Program.Tests
                 s.Do("click ControlGuidBtn");
                 s.Do("wait 1");
                 Assert.StartsWith("视觉训练系统", s.Text("GuaidIntrouceItem_about/Scroll View/Label"));
+                Assert.Equal(new[] { "关于", "返回上一层" }, s.Texts("GuaidView/MenueView/Table"));
             }
         }
 

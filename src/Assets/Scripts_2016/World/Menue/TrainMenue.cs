@@ -8,6 +8,7 @@ public class TrainMenue : BaseMenu
     public override void InitList(Transform trans)
     {
         MenuChooseItemInfo info = new MenuChooseItemInfo("关于");
+        ParentList.Add(info);
         info = new MenuChooseItemInfo("返回上一层");
         ParentList.Add(info);
     }
