@@ -18,7 +18,8 @@ namespace SF
         {
             try
             {
-                _root = JsonDocument.Parse(json).RootElement;
+                using (JsonDocument doc = JsonDocument.Parse(json))
+                    _root = doc.RootElement.Clone();
                 _isobject = _root.ValueKind == JsonValueKind.Object;
             }
             catch (JsonException)

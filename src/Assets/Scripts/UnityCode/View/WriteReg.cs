@@ -52,9 +52,9 @@ public class WriteReg : MonoBehaviour
         hklm = Registry.CurrentUser;
         try
         {
-            RegistryKey software = hklm.OpenSubKey("SOFTWARE", true);
-            RegistryKey aimdir = software.CreateSubKey(key);
-            aimdir.SetValue(name, tovalue);
+            using (RegistryKey software = hklm.OpenSubKey("SOFTWARE", true))
+            using (RegistryKey aimdir = software.CreateSubKey(key))
+                aimdir.SetValue(name, tovalue);
         }
         catch (System.Security.SecurityException e)
         {
@@ -71,9 +71,11 @@ public class WriteReg : MonoBehaviour
         RegistryKey aimdir;
         RegistryKey hklm;
         string[] subkeyNames;
-        hklm = Registry.LocalMachine;
+        hklm = Registry.CurrentUser;
         software = hklm.OpenSubKey("SOFTWARE", true);
         aimdir = software.OpenSubKey(key, true);
+        if (aimdir == null)
+            return;
 
         subkeyNames = aimdir.GetSubKeyNames();
         foreach (string i in subkeyNames)
@@ -94,9 +96,11 @@ public class WriteReg : MonoBehaviour
     {
         bool _exit = false;
         string[] subkeyNames;
-        RegistryKey hklm = Registry.LocalMachine;
+        RegistryKey hklm = Registry.CurrentUser;
         RegistryKey software = hklm.OpenSubKey("SOFTWARE", true);
         RegistryKey aimdir = software.OpenSubKey(key, true);
+        if (aimdir == null)
+            return false;
         subkeyNames = aimdir.GetSubKeyNames();
         foreach (string keyName in subkeyNames)
         {
