@@ -221,11 +221,11 @@ namespace Program.Tests
         {
             using (Session s = new Session(true))
             {
-                // the art is not here: the test draws the template, a dot in the middle of the picture
+                // the art is not here: the test draws the template, a large patch in the middle of the picture
                 Texture2D template = (Texture2D)Resources.LoadAll("texture/jingxi/dot/1/")[0];
                 Color[] px = new Color[512 * 512];
-                for (int y = 246; y < 266; y++)
-                    for (int x = 246; x < 266; x++)
+                for (int y = 56; y < 336; y++)
+                    for (int x = 56; x < 336; x++)
                         px[y * 512 + x] = Color.black;
                 template.SetPixels(px);
 
@@ -244,6 +244,7 @@ namespace Program.Tests
                 s.Do("click " + s.Control("刺激类型", "Popup"));
                 s.Do("click @扩散圆环");
                 Assert.NotSame(before, s.Shown("JingXiItem/cj").GetComponent<UITexture>().mainTexture);
+                Assert.True(before == null);   // the stripes it replaced are released
                 s.Do("click " + s.Control("刺激类型", "Popup"));
                 s.Do("click @条纹");
                 s.Do("click " + s.Control("频率", "Slider") + " 60 0");

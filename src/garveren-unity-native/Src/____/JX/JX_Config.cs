@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 //////////////////////////////////////////////////////////////
@@ -382,6 +383,9 @@ public class JX_Config : BaseConfig
 
 	public void LoadCijiTex ()
 	{
+		//上一张刺激贴图是这里新建的，换新的之前销毁（扩散圆环每帧都会重建）
+		if (ciji2bg != null)
+			UnityEngine.Object.Destroy (ciji2bg);
 
 		switch ((CijiBgType)_CijiType) {
 
@@ -523,26 +527,32 @@ public class JX_Config : BaseConfig
 
 	public void ChangeLightPoint (Vector2 pos)
 	{
-		int tx = (int)(pos.x);
-		int ty = (int)(pos.y);
+		//待填的点放在栈里，不用递归：大块区域每个像素递归一层会栈溢出
+		Stack<Vector2> points = new Stack<Vector2> ();
+		points.Push (pos);
+		while (points.Count > 0) {
+			pos = points.Pop ();
+			int tx = (int)(pos.x);
+			int ty = (int)(pos.y);
 
-		if (tx < 0 || tx >= texWidth || ty < 0 || ty >= texWidth) {
-			return;
-		}
+			if (tx < 0 || tx >= texWidth || ty < 0 || ty >= texWidth) {
+				continue;
+			}
 
-		if (TexColorArry [ty * texWidth + tx].a >= 0.1f)
-		{
-			return;
-		}
+			if (TexColorArry [ty * texWidth + tx].a >= 0.1f)
+			{
+				continue;
+			}
 
-		if (TexColorBgArry [ty * texWidth + tx].a >= 0.1f) {
-			TexColorArry [ty * texWidth + tx] = Color.green;
-			_currentnumber++;
+			if (TexColorBgArry [ty * texWidth + tx].a >= 0.1f) {
+				TexColorArry [ty * texWidth + tx] = Color.green;
+				_currentnumber++;
 
-			ChangeLightPoint (new Vector2 (tx - 1, ty));
-			ChangeLightPoint (new Vector2 (tx, ty - 1));
-			ChangeLightPoint (new Vector2 (tx + 1, ty));
-			ChangeLightPoint (new Vector2 (tx, ty + 1));
+				points.Push (new Vector2 (tx - 1, ty));
+				points.Push (new Vector2 (tx, ty - 1));
+				points.Push (new Vector2 (tx + 1, ty));
+				points.Push (new Vector2 (tx, ty + 1));
+			}
 		}
 
 	}
