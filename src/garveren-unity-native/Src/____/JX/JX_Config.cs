@@ -571,7 +571,7 @@ public class JX_Config : BaseConfig
 			}
 		}
 
-		if (!limitPos (dragover) || !limitPos(dragStart)) {
+		if (!canTrain || !limitPos (dragover) || !limitPos(dragStart)) {
 			dragStart = Vector2.zero;
 			dragover = Vector2.zero;
 			return;
@@ -624,7 +624,7 @@ public class JX_Config : BaseConfig
 		for (int i = centery - Linewidth; i < centery + Linewidth; i++) {
 			for (int j = centerx - Linewidth; j < centerx + Linewidth; j++) {
 				if (!limitPosD (new Vector2 (i, j)))
-					return;
+					continue;
 				
 				Vector2 center = new Vector2 (centerx, centery);
 				Vector2 others = new Vector2 (j, i);
