@@ -157,6 +157,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheOverlapTurnsBlackOnlyWhileTheShapeLiesOnTheFrame()
+        {
+            using (Session s = new Session(true))
+            {
+                // the art is not here: the test makes the first frame and shape opaque
+                foreach (string art in new[] { "static", "move" })
+                {
+                    Texture2D t = (Texture2D)Resources.Load("texture/TS_Frame/" + art + "/1");
+                    t.SetPixels(Enumerable.Repeat(Color.white, t.width * t.height).ToArray());
+                }
+                Open3D(s, "三级视功能-同时视", "同时视3", "SjsgnxlTss3");
+                UITexture moving = s.Shown("Graph_Item_Frame/moveTex").GetComponent<UITexture>();
+                s.Do(Hold(moving.transform, true));
+                s.Do(Hold(moving.transform, false));
+                Assert.Contains(Color.black, ((Texture2D)moving.mainTexture).GetPixels());
+                s.Do("key UpArrow 2");
+                Assert.DoesNotContain(Color.black, ((Texture2D)moving.mainTexture).GetPixels());
+            }
+        }
+
+        [Fact]
         public void MatchingPairsClearTheBoardAndFinish()
         {
             using (Session s = new Session(true))

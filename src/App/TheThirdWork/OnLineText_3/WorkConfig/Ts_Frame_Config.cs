@@ -146,6 +146,14 @@ public class Ts_Frame_Config : BaseConfig
         int Jue_Edge_PosX;
         int Jue_Edge_PosY;
 
+        //先把上次叠加变黑的像素还原成蓝色，形状移开后不留黑块
+        for (int i = 0; i < colorblue.Length; i++)
+        {
+            colorblue[i] = new Color(0, 0.5f, 1f, colorblue[i].a);
+        }
+        tex2dblue.SetPixels(colorblue);
+        tex2dblue.Apply();
+
         if (w_1 <= 0 && h_1 <= 0)
         {
             w_1 = (int)(EdgeWidth - Mathf.Abs(_moveTex.transform.localPosition.x));
@@ -198,7 +206,7 @@ public class Ts_Frame_Config : BaseConfig
                     #region 叠加颜色
                     if (colorred[_pos_edge].a > 0.1f && colorblue[_pos_Move].a > 0.1f)
                     {
-                        colorblue[_pos_Move] = Color.black;
+                        colorblue[_pos_Move] = new Color(0, 0, 0, colorblue[_pos_Move].a);
                     }
                     else if (colorblue[_pos_Move].a > 0.1f)
                     {
