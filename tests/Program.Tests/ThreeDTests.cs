@@ -64,6 +64,7 @@ namespace Program.Tests
                 List<Line_Info> lines = Session.Field<List<Line_Info>>(config, "LineList").ToList();
                 IList touched = Session.Field<IList>(config, "TouchPointList");
                 List<Vector2> dots = Session.Field<List<Vector2>>(config, "PointList");
+                Texture[] drawn = { s.Shown("TSlineParent/tex").GetComponent<UITexture>().mainTexture, blue.mainTexture };
                 MethodInfo inAnswer = config.GetType().GetMethod("IsInAnswer", BindingFlags.NonPublic | BindingFlags.Instance);
                 Vector2 stray = dots.First(d => d != lines[0].startPos && !(bool)inAnswer.Invoke(config, new object[] { lines[0].startPos, d }));
                 s.Do(at(lines[0].startPos));
@@ -83,6 +84,7 @@ namespace Program.Tests
                     last = line.endPos;
                 }
                 Assert.NotEqual(lines.Select(l => l.Log()), Session.Field<List<Line_Info>>(config, "LineList").Select(l => l.Log()));
+                Assert.All(drawn, t => Assert.True(t == null));   // the finished picture's textures are released
 
                 s.Do("click 3DCanvas/SettingBtn");
                 s.Do("click " + s.Control("难度", "Slider") + " 150 0");

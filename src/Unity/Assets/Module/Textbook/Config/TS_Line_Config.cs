@@ -60,6 +60,12 @@ public class TS_Line_Config : BaseConfig
         int width = uitexureleft.width;
         int height = uitexureleft.height;
         texWidth = width;
+        //上一幅的两张贴图是这里新建的，换新的之前销毁
+        if (tex2dred != null)
+        {
+            UnityEngine.Object.Destroy(tex2dred);
+            UnityEngine.Object.Destroy(tex2dblue);
+        }
         tex2dred = new Texture2D(width, height, TextureFormat.RGBA32, true);
         tex2dblue = new Texture2D(width, height, TextureFormat.RGBA32, true);
 
