@@ -410,7 +410,7 @@ public class TS_Line_Config : BaseConfig
         {
             for (int j = centerx - Linewidth; j < centerx + Linewidth; j++)
             {
-                if (!limitPosD(new Vector2(i,j))) return;
+                if (!limitPosD(new Vector2(j,i))) continue;
                 Vector2 outCenterPos = new Vector2(centerx,centery);
                 Vector2 aroundPos = new Vector2(j, i);
                 float dis = Vector2.Distance(aroundPos, outCenterPos);
