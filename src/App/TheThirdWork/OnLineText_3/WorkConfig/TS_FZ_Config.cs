@@ -33,6 +33,11 @@ public class TS_FZ_Config: BaseConfig
         {
             s_e_posxarry[i] = 120 + i * (tex.width-240) / (Horizontal_Numbers-1);
         }
+        //上一题的贴图是这里新建的，换新的之前销毁
+        if (tex2d != null)
+        {
+            UnityEngine.Object.Destroy(tex2d);
+        }
         tex2d = new Texture2D(maintexure.width,maintexure.height,TextureFormat.RGBA32,true);
         colorArry = new Color[maintexure.width * maintexure.height];
         maintexure.mainTexture = tex2d;
