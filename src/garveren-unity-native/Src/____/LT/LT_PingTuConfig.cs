@@ -11,6 +11,7 @@ public class LT_PingTuConfig : BaseConfig
 	public UITexture[] _UITexArry;
 	 
 	private Color[] _MainColor;
+	private Texture2D[] _PieceTexArry;	//上一题新建的四块贴图
 	private int _PictureIndex;
 	private int width = 1024;
 	private int height = 1024;
@@ -28,6 +29,14 @@ public class LT_PingTuConfig : BaseConfig
 	{
 		_PictureIndex = pindex;
 		Texture2D[] tetarry = new Texture2D[4];
+		//换新的之前销毁上一题的四块贴图
+		if (_PieceTexArry != null) {
+			for (int i = 0; i < _PieceTexArry.Length; i++) {
+				if (_PieceTexArry [i] != null)
+					UnityEngine.Object.Destroy (_PieceTexArry [i]);
+			}
+		}
+		_PieceTexArry = tetarry;
 		_MainColor = new Color[width * height ];
 		Texture2D tex2dcenter = Resources.Load ("texture/LT_PingTu/frame/"+_PictureIndex) as Texture2D;
 
