@@ -12,6 +12,11 @@ public class RH_Cross_Config : BaseConfig
 	{
 		int crossSize = this.CrossSize;
 		int crossSize2 = this.CrossSize;
+		if (this.tex2dred != null)
+		{
+			UnityEngine.Object.Destroy(this.tex2dred);
+			UnityEngine.Object.Destroy(this.tex2dblue);
+		}
 		this.tex2dred = new Texture2D(crossSize, crossSize2, TextureFormat.ARGB32, true);
 		this.tex2dblue = new Texture2D(crossSize, crossSize2, TextureFormat.ARGB32, true);
 		this.colorred = new Color[crossSize * crossSize2];

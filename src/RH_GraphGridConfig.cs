@@ -49,6 +49,11 @@ public class RH_Graph_Config : BaseConfig
 
 	public void DrawTexture()
 	{
+		if (this.tex2dred != null)
+		{
+			UnityEngine.Object.Destroy(this.tex2dred);
+			UnityEngine.Object.Destroy(this.tex2dblue);
+		}
 		this.tex2dred = new Texture2D(512, 512, TextureFormat.ARGB32, true);
 		this.tex2dblue = new Texture2D(512, 512, TextureFormat.ARGB32, true);
 		this.colorred = new Color[262144];
