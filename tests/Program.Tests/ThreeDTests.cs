@@ -64,6 +64,7 @@ namespace Program.Tests
                 List<Line_Info> lines = Session.Field<List<Line_Info>>(config, "LineList").ToList();
                 IList touched = Session.Field<IList>(config, "TouchPointList");
                 List<Vector2> dots = Session.Field<List<Vector2>>(config, "PointList");
+                Texture[] drawn = { s.Shown("TSlineParent/tex").GetComponent<UITexture>().mainTexture, blue.mainTexture };
                 MethodInfo inAnswer = config.GetType().GetMethod("IsInAnswer", BindingFlags.NonPublic | BindingFlags.Instance);
                 Vector2 stray = dots.First(d => d != lines[0].startPos && !(bool)inAnswer.Invoke(config, new object[] { lines[0].startPos, d }));
                 s.Do(at(lines[0].startPos));
@@ -83,6 +84,7 @@ namespace Program.Tests
                     last = line.endPos;
                 }
                 Assert.NotEqual(lines.Select(l => l.Log()), Session.Field<List<Line_Info>>(config, "LineList").Select(l => l.Log()));
+                Assert.All(drawn, t => Assert.True(t == null));   // the finished picture's textures are released
 
                 s.Do("click 3DCanvas/SettingBtn");
                 s.Do("click " + s.Control("难度", "Slider") + " 150 0");
@@ -153,6 +155,27 @@ namespace Program.Tests
                 TrainServer.CollectRecord r = Assert.Single(s.Server.Data.Records);
                 Assert.Equal(("同时视3", 2, 0.0), (r.TrainSubCategory, r.ClickCount, r.AccuracyRate));
                 Assert.Equal(1 / 3.0, r.CompletionRate, 3);
+            }
+        }
+
+        [Fact]
+        public void TheOverlapTurnsBlackOnlyWhileTheShapeLiesOnTheFrame()
+        {
+            using (Session s = new Session(true))
+            {
+                // the art is not here: the test makes the first frame and shape opaque
+                foreach (string art in new[] { "static", "move" })
+                {
+                    Texture2D t = (Texture2D)Resources.Load("texture/TS_Frame/" + art + "/1");
+                    t.SetPixels(Enumerable.Repeat(Color.white, t.width * t.height).ToArray());
+                }
+                Open3D(s, "三级视功能-同时视", "同时视3", "SjsgnxlTss3");
+                UITexture moving = s.Shown("Graph_Item_Frame/moveTex").GetComponent<UITexture>();
+                s.Do(Hold(moving.transform, true));
+                s.Do(Hold(moving.transform, false));
+                Assert.Contains(Color.black, ((Texture2D)moving.mainTexture).GetPixels());
+                s.Do("key UpArrow 2");
+                Assert.DoesNotContain(Color.black, ((Texture2D)moving.mainTexture).GetPixels());
             }
         }
 
