@@ -147,7 +147,7 @@ public class GameVirusConfig : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.N))
+        if (Input.GetKeyDown(KeyCode.N) && _nowLevel < LevelInfo.Count)
         {
             NGUITools.DestroyChildren(_cellparent);
             celllist.Clear();
