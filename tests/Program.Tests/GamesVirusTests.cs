@@ -27,7 +27,17 @@ namespace Program.Tests
                 // press the first own virus, drag over the other two onto the enemy, release: each sends half
                 s.Do("drag itemparent/0 1100 0 22");
                 Assert.Equal(new[] { "50", "50", "50", "100" }, s.Texts("main/itemparent"));
-                s.Do("wait 15");
+                // a tap on an own virus after that sends nothing, not to the dragged-to enemy
+                s.Do("click itemparent/1");
+                Assert.Equal(new[] { "50", "50", "50", "100" }, s.Texts("main/itemparent"));
+                // a cell that reached its target is taken off the list at once, before the pool hands it out again
+                GameVirusConfig virus = s.Shown("GameVirusParent").GetComponent<GameVirusConfig>();
+                for (int frame = 0; frame < 300; frame++)
+                {
+                    s.Do("wait 0.02");
+                    Assert.DoesNotContain(Session.Field<System.Collections.Generic.List<GameVirusCell>>(virus, "celllist"), c => c.canRemove);
+                }
+                s.Do("wait 9");
                 Assert.Equal("texture/game/cleanstar/cleanst_pass cleanst_nextlevel", Result(s));
                 s.Do("click result/nextBtn");
                 Assert.Equal("第2关", s.Text("main/levellabel"));

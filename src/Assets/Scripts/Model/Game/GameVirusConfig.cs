@@ -246,7 +246,7 @@ public class GameVirusConfig : MonoBehaviour
         }
 
         //清除细胞
-        for (int i = 0; i < celllist.Count; i++)
+        for (int i = celllist.Count - 1; i >= 0; i--)
         {
             if (celllist[i].canRemove)
             {
@@ -492,6 +492,7 @@ public class GameVirusConfig : MonoBehaviour
                 }
             }
             AttackTarget(attackobjs,TargetObj);
+            DisActiveTargetTag();       //反激活目标
             choosedObjList.Clear();
             DisActiveLine();
         }
