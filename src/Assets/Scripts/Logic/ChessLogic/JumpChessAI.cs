@@ -148,6 +148,7 @@ public class JumpChessAI : JumpChessLogic
             }
             content = content + "\n";
         }
+        Debug.Log(content);
     }
 
     public void RestCrown(int I , int J)
@@ -159,11 +160,11 @@ public class JumpChessAI : JumpChessLogic
     {
         int oldchessindex = GetChessid((int)oldPoint.y, (int)oldPoint.x);
         ChangeChessPos((int)oldPoint.y, (int)oldPoint.x, (int)newPoint.x, (int)newPoint.y);
-        _ChessArry[oldchessindex] = _ChessBoardArry[(int)oldPoint.y, (int)oldPoint.x];
         if (iscrown)
         {
             RestCrown((int)oldPoint.y, (int)oldPoint.x);
         }
+        _ChessArry[oldchessindex] = _ChessBoardArry[(int)oldPoint.y, (int)oldPoint.x];
         _ChessBoardArry[(int)newPoint.y, (int)newPoint.x] = _ChessBoardArry[(int)oldPoint.y, (int)oldPoint.x];
         _ChessBoardArry[(int)oldPoint.y, (int)oldPoint.x] = 0;
     }
