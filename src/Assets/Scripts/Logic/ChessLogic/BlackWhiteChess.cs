@@ -196,7 +196,10 @@ public class BlackWhiteChessBoard : MonoBehaviour
         currentPosX = (byte)x;
         currentPosY = (byte)y;
         if (ChessArry[currentPosX, currentPosY] != null)
+        {
+            ChessCurse.gameObject.SetActive(false);
             return;
+        }
 
         List<Vector2> reverse = new List<Vector2>();
 
