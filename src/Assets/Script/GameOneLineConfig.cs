@@ -465,17 +465,18 @@ public class GameOneLineConfig : MonoBehaviour
     }
     void AddPoint(Vector2 p)
     {
+        OverLayDeleteLenth = 0;     //画了新点，回退长度重新累计
         linerender.positionCount++;
         linerender.SetPosition(linerender.positionCount - 1, p);
     }
 
     private void Update()
     {
-        if (Input.GetKeyDown(KeyCode.M))
+        if (Input.GetKeyDown(KeyCode.M) && linerender.positionCount > 0)
         {
             linerender.positionCount--;
         }
-        if (Input.GetKeyDown(KeyCode.Z))
+        if (Input.GetKeyDown(KeyCode.Z) && _LevelNum < LevelInfo.Count)
         {
             _LevelNum++;
             isGameOver = false;
