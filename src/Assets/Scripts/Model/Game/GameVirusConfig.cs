@@ -147,7 +147,7 @@ public class GameVirusConfig : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.N))
+        if (Input.GetKeyDown(KeyCode.N) && _nowLevel < LevelInfo.Count)
         {
             NGUITools.DestroyChildren(_cellparent);
             celllist.Clear();
@@ -246,7 +246,7 @@ public class GameVirusConfig : MonoBehaviour
         }
 
         //清除细胞
-        for (int i = 0; i < celllist.Count; i++)
+        for (int i = celllist.Count - 1; i >= 0; i--)
         {
             if (celllist[i].canRemove)
             {
@@ -492,6 +492,7 @@ public class GameVirusConfig : MonoBehaviour
                 }
             }
             AttackTarget(attackobjs,TargetObj);
+            DisActiveTargetTag();       //反激活目标
             choosedObjList.Clear();
             DisActiveLine();
         }
