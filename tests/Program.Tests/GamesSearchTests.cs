@@ -179,6 +179,10 @@ namespace Program.Tests
                 foreach (string n in new[] { "1", "2", "3", "4" })
                     ClickAt(s, spots.Find(n));
                 Assert.Equal("恭喜过关！", Tip(s, "GameFindDiffParent"));
+                Transform fading = s.Shown("GameFindDiffParent/ChangeScene/rightbg").transform;
+                Assert.Equal(5, fading.childCount); // the circles fade out with the finished pictures
+                s.Do("wait 1.5");
+                Assert.Equal(0, fading.childCount);
                 Assert.Equal("texture/game/finddiff/2s", s.Shown("GameFindDiffParent/rightbg").GetComponent<UITexture>().mainTexture.name);
                 Assert.Equal("0/5", s.Text("TargetNumber_Item/Number"));
 

@@ -181,7 +181,7 @@ public class GameFindDiffConfig : BaseConfig
 		if (currentIndex <= 19)
 		{
 			ChangeBg(currentIndex);
-			TweenAlpha.Begin(_ChangeScene.gameObject, 1, 0, 0);
+			TweenAlpha.Begin(_ChangeScene.gameObject, 1, 0, 0).SetTweenFinished(OnSceneChangeOver);
 		}
 		else
 		{
@@ -192,7 +192,7 @@ public class GameFindDiffConfig : BaseConfig
 	}
 	void OnSceneChangeOver(GameObject obj)
 	{
-		CleanCirl();
+		NGUITools.DestroyChildren(_ChangeScene.transform.Find("rightbg"));
 	}
 
 	void OnQuit()
@@ -205,7 +205,7 @@ public class GameFindDiffConfig : BaseConfig
 	{
 		currentIndex = 0;
 		ChangeBg(currentIndex);
-		TweenAlpha.Begin(_ChangeScene.gameObject, 1, 0, 0);
+		TweenAlpha.Begin(_ChangeScene.gameObject, 1, 0, 0).SetTweenFinished(OnSceneChangeOver);
 	}
 	void InistanceCirl(GameObject obj)
 	{
@@ -247,7 +247,6 @@ public class GameFindDiffConfig : BaseConfig
 			NGUITools.DestroyChildren(_RightBg.transform.GetChild(currentIndex).GetChild(i));
 
 		}
-		NGUITools.DestroyChildren(_ChangeScene.transform.Find("rightbg"));
 	}
 	public void ChangeBg(int index)
 	{
