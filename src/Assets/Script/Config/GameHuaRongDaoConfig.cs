@@ -76,6 +76,7 @@ public class GameHuaRongDaoConfig : BaseConfig
 		if (lastlevel != index)
 		{
 			_dimen = index + 3;
+			_parent.Find("Next").gameObject.SetActive(false);
 			NGUITools.DestroyChildren(_BgTex.transform);
 			InitItem();
 			lastlevel = index;
