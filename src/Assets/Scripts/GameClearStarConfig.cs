@@ -61,7 +61,7 @@ public class GameClearStarConfig : MonoBehaviour
     private void Update()
     {
 
-        if (Input.GetKeyDown(KeyCode.A))
+        if (Input.GetKeyDown(KeyCode.A) && (_canTouch || ResultTrans.gameObject.activeSelf))
         {
             DeleteAll();
             StartCoroutine(InitBlock());
