@@ -62,6 +62,8 @@ public class GameCatchBrotherConfig : BaseConfig
                 InstanceGraph(guideArry[i]);
             }
         }
+        spwidth = numberArry[0].trans.GetComponent<UISprite>().width;
+        spheight = numberArry[0].trans.GetComponent<UISprite>().height;
         canTouch = true;
         
     }
@@ -208,6 +210,7 @@ public class GameCatchBrotherConfig : BaseConfig
             else
             {
                 numberArry.Remove(numberArry[i]);
+                i--;
             }
         }
     }
