@@ -248,6 +248,7 @@ public class GameZhuaZiMuConfig : BaseConfig
             else
             {
                 numberArry.Remove(numberArry[i]);
+                i--;
             }
         }
     }
