@@ -118,6 +118,10 @@ public class GameXuanZhuanConfig : BaseConfig
             NextImage();
         }
         this._Gamesetting.InitProgress();
+        for (int i = 0; i < _texarry.Length; i++)//释放上一局生成的小图
+        {
+            UnityEngine.Object.Destroy(_texarry[i].mainTexture);
+        }
 
         CreateTex(this._parent, this._Gamesetting, this._behavior);
 
