@@ -89,6 +89,9 @@ public class GamePTConfig : BaseConfig {
         }
         //如果失败了,继续重新开始
         _Gamesetting.InitProgress();
+        for (int i = 0; i < _texarry.Length; i++) {//释放上一局生成的小图
+            Object.Destroy(_texarry[i].mainTexture);
+        }
         CreateTex(_parent, _Gamesetting); //重新生成
     }
     /// <summary>
@@ -153,7 +156,7 @@ public class GamePTConfig : BaseConfig {
             choosedobj = go;
             go.GetComponent<UITexture>().depth = 20;
         }
-        else
+        else if (choosedobj != null)
         {
             if (Triggle(choosedobj))
             {//如果已经移动到正确的位置
