@@ -137,7 +137,7 @@ public class GameSixEdgeConfig : MonoBehaviour
         List<List<byte>> info = levelinfo[_type][_nowLevel - 1].List;
         for (int i = 0; i < info.Count; i++)
         {
-            GameObject piece = NGUITools.AddChild(PieceParent.gameObject, new GameObject("piece" + i));
+            GameObject piece = NGUITools.AddChildNew(PieceParent.gameObject, new GameObject("piece" + i));
             List<Vector2Int> shape = new List<Vector2Int>();
             Vector2Int first = boardcells[info[i][0]];
             foreach (byte index in info[i])
@@ -189,7 +189,12 @@ public class GameSixEdgeConfig : MonoBehaviour
             int cell = anchor < 0 ? -1 : boardcells.IndexOf(new Vector2Int(boardcells[anchor].x + c.x, boardcells[anchor].y + c.y));
             if (cell < 0 || cellpiece[cell] >= 0)
             {
-                piece.localPosition = TrayPos(index);
+                piece.localPosition = _pressPos;
+                if (_pressPos != TrayPos(index))    //从棋盘上拿起的放回原来的格子，放不下再回右边
+                {
+                    _pressPos = TrayPos(index);
+                    OnPressPiece(obj, false);
+                }
                 return;
             }
             target.Add(cell);
