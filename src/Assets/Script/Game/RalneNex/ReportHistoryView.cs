@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Localization = NGUIText.Alignment;
+using Alignment = NGUIText.Alignment;
 
 namespace RalneNex
 {
@@ -55,17 +55,17 @@ namespace RalneNex
             float headY = 118f;
             UIFactory.Img(_screen, "Head", _listX, headY, _listW, HeadH,
                 new Color(1f, 1f, 1f, 0.12f), 2);
-            UIFactory.TextVC(_screen, "h1", _listX + 30f, headY, 340, HeadH, "报告编号", 27, UIFactory.TextWhite, Localization.Left, 3);
-            UIFactory.TextVC(_screen, "h2", _listX + 390f, headY, 460, HeadH, "训练周期", 27, UIFactory.TextWhite, Localization.Left, 3);
-            UIFactory.TextVC(_screen, "h3", _listX + 870f, headY, 240, HeadH, "生成日期", 27, UIFactory.TextWhite, Localization.Left, 3);
-            UIFactory.TextVC(_screen, "h4", _listX + 1140f, headY, 160, HeadH, "操作", 27, UIFactory.TextWhite, Localization.Left, 3);
+            UIFactory.TextVC(_screen, "h1", _listX + 30f, headY, 340, HeadH, "报告编号", 27, UIFactory.TextWhite, Alignment.Left, 3);
+            UIFactory.TextVC(_screen, "h2", _listX + 390f, headY, 460, HeadH, "训练周期", 27, UIFactory.TextWhite, Alignment.Left, 3);
+            UIFactory.TextVC(_screen, "h3", _listX + 870f, headY, 240, HeadH, "生成日期", 27, UIFactory.TextWhite, Alignment.Left, 3);
+            UIFactory.TextVC(_screen, "h4", _listX + 1140f, headY, 160, HeadH, "操作", 27, UIFactory.TextWhite, Alignment.Left, 3);
 
             float contentY = headY + HeadH + 6f;
             float contentH = _h - contentY - 30f;
             _scroll = UIFactory.Scroll(_screen, "ReportList", _listX, contentY, _listW, contentH, _depth + 5, out _content);
             // 空态 / 加载态提示
             _empty = UIFactory.TextVC(_screen, "Empty", _listX, contentY + 80f, (int)_listW, 60, "",
-                30, UIFactory.TextDim, Localization.Center, 2);
+                30, UIFactory.TextDim, Alignment.Center, 2);
 
             Refresh();
         }
@@ -122,7 +122,6 @@ namespace RalneNex
         /// 行高 RowH=74、隔行底色（0.05/0.01 白）、底线 0.1、字号 27。</summary>
         private void CreateRow(TrainReport r, int index)
         {
-            TrainReport rep = r;      // 闭包捕获当前行的数据
             var row = UIFactory.Node(_content, "ReportRow" + index);
             row.transform.localPosition = new Vector3(0, -index * RowH, 0);
 
@@ -132,10 +131,10 @@ namespace RalneNex
             UIFactory.Img(row.transform, "line", 0, RowH - 1f, _listW, 1f,
                 new Color(1f, 1f, 1f, 0.10f), 2);
 
-            UIFactory.TextVC(row.transform, "v1", 30, 0, 340, (int)RowH, r.reportNo, 27, UIFactory.TextWhite, Localization.Left, 3);
-            UIFactory.TextVC(row.transform, "v2", 390, 0, 460, (int)RowH, r.PeriodText, 27, UIFactory.TextWhite, Localization.Left, 3);
-            UIFactory.TextVC(row.transform, "v3", 870, 0, 240, (int)RowH, r.createDate, 27, UIFactory.TextWhite, Localization.Left, 3);
-            UIFactory.Btn(row.transform, "view", 1140, 13, 120, HeadH, "查看", UIFactory.BtnBlue, Color.white, 24, delegate { OnView(rep); }, 3);
+            UIFactory.TextVC(row.transform, "v1", 30, 0, 340, (int)RowH, r.reportNo, 27, UIFactory.TextWhite, Alignment.Left, 3);
+            UIFactory.TextVC(row.transform, "v2", 390, 0, 460, (int)RowH, r.PeriodText, 27, UIFactory.TextWhite, Alignment.Left, 3);
+            UIFactory.TextVC(row.transform, "v3", 870, 0, 240, (int)RowH, r.createDate, 27, UIFactory.TextWhite, Alignment.Left, 3);
+            UIFactory.Btn(row.transform, "view", 1140, 13, 120, HeadH, "查看", UIFactory.BtnBlue, Color.white, 24, delegate { OnView(r); }, 3);
         }
 
         /// <summary>点「查看」：弹「报告加载中..」→ 按 reportNo 拉详情 → 打开 ReportDetailView 详情页。
