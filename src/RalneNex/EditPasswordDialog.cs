@@ -53,16 +53,16 @@ namespace RalneNex
             _panel.depth = _depth;
             _panel.showInPanelTool = false;
 
-            Vector2 winBlock;
+            Vector2 topLeft;
             Vector2 size;
-            UIFactory.GetScreenRect(transform, out winBlock, out size);
+            UIFactory.GetScreenRect(transform, out topLeft, out size);
             float screenScale = Mathf.Min(size.x / 1920f, size.y / 1080f);
             if (screenScale < 0.2f) screenScale = 0.2f;
             _w = size.x / screenScale;
             _h = size.y / screenScale;
 
             _screen = UIFactory.Node(transform, "Screen").transform;
-            _screen.localPosition = new Vector3(winBlock.x, winBlock.y, 0);
+            _screen.localPosition = new Vector3(topLeft.x, topLeft.y, 0);
             _screen.localScale = new Vector3(screenScale, screenScale, 1);
 
             var mask = UIFactory.Img(_screen, "Mask", -1200f, -1200f, _w + 2400f, _h + 2400f,

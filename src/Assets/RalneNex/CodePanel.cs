@@ -85,18 +85,18 @@ namespace RalneNex
             _panel.showInPanelTool = false;
 
             // 屏幕左上角坐标 + 以 1920x1080 为基准等比缩放的页面尺寸。
-            Vector2 tr, bl;
-            UIFactory.GetScreenRect(transform, out tr, out bl);
-            float scale = Mathf.Min(bl.x / 1920f, bl.y / 1080f);
+            Vector2 topLeft, size;
+            UIFactory.GetScreenRect(transform, out topLeft, out size);
+            float scale = Mathf.Min(size.x / 1920f, size.y / 1080f);
             if (scale < 0.2f) scale = 0.2f;          // 避免极端缩放
-            _w = bl.x / scale;
-            _h = bl.y / scale;
-            _tl = tr;
+            _w = size.x / scale;
+            _h = size.y / scale;
+            _tl = topLeft;
             _uiScale = scale;
 
             // 左上角节点：位于屏幕顶端，等比例缩放；所有控件坐标均相对它展开（x 向右、y 向下）。
             _screen = UIFactory.Node(transform, "Screen").transform;
-            _screen.localPosition = new Vector3(tr.x, tr.y, 0);
+            _screen.localPosition = new Vector3(topLeft.x, topLeft.y, 0);
             _screen.localScale = new Vector3(scale, scale, 1f);
 
             // 视口级深色总覆盖层（铺满全屏 + 超大留白，挡住底层 HUD）
