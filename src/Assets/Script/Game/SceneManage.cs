@@ -14,7 +14,7 @@ public class SceneManage : MonoBehaviour
     int currentindex = -1;
 
     Timer checkaccount = new Timer(60f);
-    Stack<int> SceneQueue = new Stack<int>();
+    Stack<int> SceneStack = new Stack<int>();
 
     public SceneManage()
     {
@@ -85,22 +85,22 @@ public class SceneManage : MonoBehaviour
     {
         if (currentindex != (int)type)
         {
-            SceneQueue.Push(currentindex);
+            SceneStack.Push(currentindex);
             GameObject go = NGUITools.AddChild(gameObject, PoolManager.Pools["ViewPool"].prefabs[SceneTagArry[(int)type]].gameObject);
             go.transform.localPosition = new Vector3(0, ViewHeight, 0);
             TweenPosition.Begin(go, 0.5f, new Vector3(0, 0, 0), false).SetTweenFinished(OnNextTweenFinish).method = UITweener.Method.EaseInOut;
             TweenPosition.Begin(_ThisView, 0.5f, new Vector3(0, -ViewHeight, 0), false).SetTweenFinished(OnLastTweenFinish).method = UITweener.Method.EaseInOut;
             currentindex = (int)type;
         }
-        if ((int)type == (int)SceneType.LoginView)
-            SceneQueue.Clear();
+        if (type == SceneType.LoginView)
+            SceneStack.Clear();
     }
 
     public void BackLastView()
     {
-        if (SceneQueue.Count > 0)
+        if (SceneStack.Count > 0)
         {
-            currentindex = SceneQueue.Pop();
+            currentindex = SceneStack.Pop();
             GameObject go = NGUITools.AddChild(gameObject, PoolManager.Pools["ViewPool"].prefabs[SceneTagArry[currentindex]].gameObject);
             go.transform.localPosition = new Vector3(0, -ViewHeight, 0);
             TweenPosition.Begin(go, 0.4f, new Vector3(0, 0, 0), false).SetTweenFinished(OnNextTweenFinish).method = UITweener.Method.EaseOut;
