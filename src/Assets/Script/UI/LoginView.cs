@@ -158,7 +158,7 @@ public class LoginView : BaseView
 		Globe.Constans.isloged = true;
     }
 
-    public IEnumerator LoginUser(string userid)
+    public IEnumerator FetchGameList(string userid)
     {
         WWWForm form = new WWWForm();
         form.AddField("userid", userid);
