@@ -4,7 +4,7 @@ public class ViewManage:MonoBehaviour  {
 
 	// Use this for initialization
 	void Start () {
-        var v = NGUITools.AddChild(this.gameObject, PathologicalGames.PoolManager.Pools["ViewPool"].prefabs["LoginView"].gameObject);
+        NGUITools.AddChild(this.gameObject, PathologicalGames.PoolManager.Pools["ViewPool"].prefabs["LoginView"].gameObject);
     }
 
 	// Update is called once per frame
