@@ -36,7 +36,7 @@ public class ChooseView : BaseView {
         ThreeDTrainBtn.onClick.Add(new EventDelegate(ClickThreeDTrain));
 
         GameBtn = transform.Find("grid/PageOne/grid/GameBtn").GetComponent<UIButtonWithText>();
-        GameBtn.onClick.Add(new EventDelegate(ClickGameTrain));
+        GameBtn.onClick.Add(new EventDelegate(ClickUserManage));
 
         EyeInfoBtn = transform.Find("grid/PageOne/grid/EyeInfoBtn").GetComponent<UIButtonWithText>();
         EyeInfoBtn.onClick.Add(new EventDelegate(ClickEyeInfoTrain));
@@ -124,7 +124,7 @@ public class ChooseView : BaseView {
                 _traineeNameLabel.depth = userLabel.depth + 1;
                 _traineeNameLabel.fontSize = userLabel.fontSize;
 
-                float x = userTr.localPosition.x - (float)userLabel.width * 0.5f;
+                float x = userTr.localPosition.x - userLabel.width * 0.5f;
                 float y = userTr.localPosition.y - (userLabel.fontSize + 6);
                 traineeObj.transform.localPosition = new Vector3(x, y, 0f);
             }
@@ -286,7 +286,7 @@ public class ChooseView : BaseView {
             MessageDlg.ShowMessage(Globe.Constans.ErrorPermissionsNotice);
         }
     }
-    void ClickGameTrain()
+    void ClickUserManage()
     {
         RalneNex.CodePanel.Open<RalneNex.UserManageView>(null);
     }
