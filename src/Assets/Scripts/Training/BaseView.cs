@@ -123,7 +123,7 @@ public class BaseView : MonoBehaviour
     private static MessageDlg.OnEnterHandler il;
     public void ClickCloseApplication(GameObject obj)
     {
-        MessageDlg.ShowMessage("是否退出训练程序?", (MessageDlg.OnCloseHandler)null, (MessageDlg.OnEnterHandler)Application.Quit);
+        MessageDlg.ShowMessage("是否退出训练程序?", null, Application.Quit);
     }
 
     public void ClickMin(GameObject obj)
@@ -198,17 +198,17 @@ public class BaseView : MonoBehaviour
     public void ClickTipBtn(GameObject obj)
     {
         // 提示框实例未注册时，在场景中查找一次；仍找不到则记录警告。
-        TrainText tex = TrainText._instance;
-        if (tex == null)
+        TrainText trainText = TrainText._instance;
+        if (trainText == null)
         {
-            tex = UnityEngine.Object.FindObjectOfType<TrainText>();
+            trainText = UnityEngine.Object.FindObjectOfType<TrainText>();
         }
-        if (tex == null)
+        if (trainText == null)
         {
             Debug.LogWarning("[Tip] 场景里找不到提示框(TrainText)，无法显示: " + _tiptype);
             return;
         }
-        tex.ShowText(_tiptype);
+        trainText.ShowText(_tiptype);
     }
 
 
@@ -224,8 +224,8 @@ public class BaseView : MonoBehaviour
 
                 Transform topbg = NGUITools.AddChild(this.gameObject, PathologicalGames.PoolManager.Pools["Graph_Group1"].prefabs["topbg"].gameObject).transform.Find("bg");
 
-                Transform Statu = transform.Find("static");
-                topbg.GetComponent<UIAnchor>().container = Statu.gameObject;
+                Transform staticRoot = transform.Find("static");
+                topbg.GetComponent<UIAnchor>().container = staticRoot.gameObject;
                 topbg.GetComponent<UIAnchor>().enabled = true;
                 topbg.transform.Find("LeftGroup").gameObject.SetActive(type == TopType.WithName);
                 break;
