@@ -95,9 +95,9 @@ namespace RalneNex
 				}
 			}
 
-			UITexture dlgPending = UIFactory.Img(_screen, "dlg", x0, y0, dw, dh, new Color(0.11f, 0.18f, 0.28f, 1f), 2);
-			if (dlgPending != null)
-				dlgPending.mainTexture = Texture2D.whiteTexture;
+			UITexture dlgBg = UIFactory.Img(_screen, "dlg", x0, y0, dw, dh, new Color(0.11f, 0.18f, 0.28f, 1f), 2);
+			if (dlgBg != null)
+				dlgBg.mainTexture = Texture2D.whiteTexture;
 			Color bdrColor = new Color(0.55f, 1f, 0.75f, 0.6f);
 			UITexture bdrL = UIFactory.Img(_screen, "dlgBdrL", x0 - 2f, y0, 3f, dh, bdrColor, 3);
 			UITexture bdrR = UIFactory.Img(_screen, "dlgBdrR", x0 + dw - 1f, y0, 3f, dh, bdrColor, 3);
@@ -184,8 +184,8 @@ namespace RalneNex
 		{
 			_yearRows.Clear();
 			if (_yearContent != null) NGUITools.DestroyChildren(_yearContent);
-			int today = DateTime.Today.Year;
-			int count = today - _yearStart + 1;
+			int thisYear = DateTime.Today.Year;
+			int count = thisYear - _yearStart + 1;
 			for (int i = 0; i < count; i++)
 			{
 				int idx = i;
