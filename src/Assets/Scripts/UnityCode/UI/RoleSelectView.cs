@@ -173,9 +173,8 @@ namespace RalneNex
         }
 
         /// <summary>创建一行用户（斑马纹 + 内容 + 操作按钮）</summary>
-        private void CreateRow(TrainUser user, int index)
+        private void CreateRow(TrainUser u, int index)
         {
-            TrainUser u = user;
             GameObject row = UIFactory.Node(_listContent, "Row" + index);
             row.transform.localPosition = new Vector3(0f, -index * RowH, 0f);
 
