@@ -26,8 +26,8 @@ namespace RalneNex
 
             const float cardW = 920f, cardH = 486f;
             float cardX = (_w - cardW) * 0.5f, cardY = (_h - cardH) * 0.5f;
-            UILabel tmp;
-            Transform card = UIFactory.Card(_screen, "CreateCard", cardX, cardY, cardW, cardH, string.Empty, 0f, 2, out tmp);
+            UILabel titleLabel;
+            Transform card = UIFactory.Card(_screen, "CreateCard", cardX, cardY, cardW, cardH, string.Empty, 0f, 2, out titleLabel);
 
             UIFactory.TextVC(card, "user", 40f, 20f, (int)cardW - 80, 56, "受训者：" + (_user != null ? _user.name : "-"),
                 30, UIFactory.TextWhite, NGUIText.Alignment.Left, 3);
