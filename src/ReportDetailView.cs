@@ -11,7 +11,7 @@ namespace RalneNex
         private TrainReport _report;
         private Transform _body;          // 可滚动内容容器
         private UIInput _conclusionInput;
-        private int _uid;
+        private int _nameSeq;
         private bool _saving;
         private bool _exporting;
         private GameObject _btnSaveConclusion;
@@ -27,7 +27,7 @@ namespace RalneNex
             return Open<ReportDetailView>(opener, report);
         }
 
-        private string N(string b) { _uid++; return b + _uid; }
+        private string N(string prefix) { _nameSeq++; return prefix + _nameSeq; }
         private const float TableHeadH = 56f;
         private const float TableRowH = 62f;
         // ==================================================================
@@ -420,8 +420,8 @@ namespace RalneNex
             if (n <= 0) return;
 
             // 须与 ChartTexture 的 Line/Bar 绘图区一致（chartW-64 -> 绘图区对齐）
-            float left = chartX + 48f;   // 折线图留白
-            float right = chartX + chartW - 16f;
+            float left = chartX + ChartTexture.PadLeft;   // 折线图留白
+            float right = chartX + chartW - ChartTexture.PadRight;
             float span = Mathf.Max(1f, right - left);
             float slot = span / n;                 // 每格宽（条形图用）
             float pointSpace = n > 1 ? span / (n - 1) : 0f;   // 折线点间距
