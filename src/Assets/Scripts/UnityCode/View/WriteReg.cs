@@ -24,12 +24,12 @@ public class WriteReg : MonoBehaviour
     string GetRegistData(string name)
     {
         string registData;
-        RegistryKey hklm;
+        RegistryKey hkcu;
 
-        hklm = Registry.CurrentUser;
+        hkcu = Registry.CurrentUser;
         try
         {
-            RegistryKey software = hklm.OpenSubKey("SOFTWARE", true);
+            RegistryKey software = hkcu.OpenSubKey("SOFTWARE", true);
             RegistryKey aimdir = software.OpenSubKey(key, true);//SOFTWARE下的本程序项
             if (aimdir == null)
                 return string.Empty;
@@ -48,11 +48,11 @@ public class WriteReg : MonoBehaviour
 
     void WTRegedit(string name,string tovalue)
     {
-        RegistryKey hklm;
-        hklm = Registry.CurrentUser;
+        RegistryKey hkcu;
+        hkcu = Registry.CurrentUser;
         try
         {
-            using (RegistryKey software = hklm.OpenSubKey("SOFTWARE", true))
+            using (RegistryKey software = hkcu.OpenSubKey("SOFTWARE", true))
             using (RegistryKey aimdir = software.CreateSubKey(key))
                 aimdir.SetValue(name, tovalue);
         }
@@ -69,10 +69,10 @@ public class WriteReg : MonoBehaviour
     {
         RegistryKey software;
         RegistryKey aimdir;
-        RegistryKey hklm;
+        RegistryKey hkcu;
         string[] subkeyNames;
-        hklm = Registry.CurrentUser;
-        software = hklm.OpenSubKey("SOFTWARE", true);
+        hkcu = Registry.CurrentUser;
+        software = hkcu.OpenSubKey("SOFTWARE", true);
         aimdir = software.OpenSubKey(key, true);
         if (aimdir == null)
             return;
@@ -96,8 +96,8 @@ public class WriteReg : MonoBehaviour
     {
         bool _exit = false;
         string[] subkeyNames;
-        RegistryKey hklm = Registry.CurrentUser;
-        RegistryKey software = hklm.OpenSubKey("SOFTWARE", true);
+        RegistryKey hkcu = Registry.CurrentUser;
+        RegistryKey software = hkcu.OpenSubKey("SOFTWARE", true);
         RegistryKey aimdir = software.OpenSubKey(key, true);
         if (aimdir == null)
             return false;
