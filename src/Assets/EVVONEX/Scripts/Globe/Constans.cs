@@ -111,9 +111,6 @@ namespace Globe
         public static readonly float[] RotationArry = new float[] { 0f, 90f, 180f, 270f };
 
         #region 工具
-        /// <summary>
-        /// 打印数组
-        /// </summary>
         public static void SwapInt(ref int a, ref int b)
         {
             int t = a;
@@ -121,6 +118,9 @@ namespace Globe
             b = t;
         }
 
+        /// <summary>
+        /// 打印数组
+        /// </summary>
         public static void LogArry(int[] arry)
         {
             Debug.Log(string.Join(",", arry));
