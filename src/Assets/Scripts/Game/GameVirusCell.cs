@@ -26,7 +26,7 @@ public class GameVirusCell : MonoBehaviour
 
     private float vel;
 
-    private Vector2 ov;
+    private Vector2 heading;
 
     private float scaleTime = 0.3f;
 
@@ -46,9 +46,9 @@ public class GameVirusCell : MonoBehaviour
     {
     }
 
-    public void SetSpeed(bool iss)
+    public void SetSpeed(bool fast)
     {
-        speed = ((!iss) ? 300 : 600);
+        speed = ((!fast) ? 300 : 600);
     }
 
     public void Init(GameVirusItem fromitem, GameVirusItem toitem)
@@ -61,9 +61,9 @@ public class GameVirusCell : MonoBehaviour
         float x = 0.8f + 1.5f * Random.Range(0f, 1f);
         float y = 1.2f - 0.8f * Random.Range(0f, 1f);
         sp.transform.localScale = new Vector3(x, y, 0f);
-        _offect = Random.insideUnitCircle * ((float)toitem.SizeCircle / 3f);
+        _offect = Random.insideUnitCircle * (toitem.SizeCircle / 3f);
         Vector2 vector = _toCell.transform.localPosition + _offect - base.transform.localPosition;
-        ov = new Vector2(vector.x, vector.y).normalized;
+        heading = new Vector2(vector.x, vector.y).normalized;
         angVel = 0f;
         _fromVirusCamp = _fromCell.viruscamp;
         _fromVirusType = _fromCell.virustype;
@@ -93,9 +93,9 @@ public class GameVirusCell : MonoBehaviour
 
     public Vector2 AngleTodir(float angle, Vector2 dir)
     {
-        float num = Mathf.Sqrt(dir.x * dir.x + dir.y * dir.y);
-        float f = angle * ((float)Mathf.PI / 180f);
-        return new Vector2(Mathf.Cos(f) * num, Mathf.Sin(f) * num);
+        float length = Mathf.Sqrt(dir.x * dir.x + dir.y * dir.y);
+        float f = angle * (Mathf.PI / 180f);
+        return new Vector2(Mathf.Cos(f) * length, Mathf.Sin(f) * length);
     }
 
     public void updateMove(float delatime)
@@ -106,49 +106,49 @@ public class GameVirusCell : MonoBehaviour
         }
         scaleXStep = delatime / scaleTime * 1.5f;
         scaleYStep = delatime / scaleTime * 0.8f;
-        float num = sp.transform.localScale.x;
-        float num2 = sp.transform.localScale.y;
+        float scaleX = sp.transform.localScale.x;
+        float scaleY = sp.transform.localScale.y;
         if (_scalingOut)
         {
-            num += scaleXStep;
-            num2 -= scaleYStep;
-            if (num >= 2.3f)
+            scaleX += scaleXStep;
+            scaleY -= scaleYStep;
+            if (scaleX >= 2.3f)
             {
                 _scalingOut = false;
-                num = 2.3f;
-                num2 = 0.4f;
+                scaleX = 2.3f;
+                scaleY = 0.4f;
             }
-            vel = (num - 0.8f) / 1.5f * speed;
+            vel = (scaleX - 0.8f) / 1.5f * speed;
         }
         else
         {
-            num -= scaleXStep;
-            num2 += scaleYStep;
-            if (num <= 0.8f)
+            scaleX -= scaleXStep;
+            scaleY += scaleYStep;
+            if (scaleX <= 0.8f)
             {
                 _scalingOut = true;
-                num = 0.8f;
-                num2 = 1.2f;
+                scaleX = 0.8f;
+                scaleY = 1.2f;
             }
-            vel = (num - 0.8f) / 1.5f * speed / 2f;
+            vel = (scaleX - 0.8f) / 1.5f * speed / 2f;
         }
-        sp.transform.localScale = new Vector3(num, num2, 0f);
+        sp.transform.localScale = new Vector3(scaleX, scaleY, 0f);
         Vector2 vector = _toCell.transform.localPosition + _offect - base.transform.localPosition;
-        angVel = Vector2.Dot(normalR(ov), vector);
+        angVel = Vector2.Dot(normalR(heading), vector);
     }
 
     public void updatePos(float delatime)
     {
-        ov = AngleTodir(dirToAngle(ov) + angVel * delatime, ov);
-        base.transform.localEulerAngles = new Vector3(0f, 0f, dirToAngle(ov));
-        Vector2 vector = ov * vel;
+        heading = AngleTodir(dirToAngle(heading) + angVel * delatime, heading);
+        base.transform.localEulerAngles = new Vector3(0f, 0f, dirToAngle(heading));
+        Vector2 vector = heading * vel;
         Vector2 vector2 = _toCell.transform.localPosition + _offect - base.transform.localPosition;
         base.transform.localPosition += new Vector3(vector.x, vector.y, 0f) * delatime;
     }
 
-    public void veerFrom(Vector2 dirToTarget, int RadiusSquare)
+    public void veerFrom(Vector2 dirToTarget, int radius)
     {
         float magnitude = dirToTarget.magnitude;
-        angVel += ((!isLeft(ov, dirToTarget)) ? 1 : (-1)) * speed * ((float)RadiusSquare + 200f) / magnitude;
+        angVel += ((!isLeft(heading, dirToTarget)) ? 1 : (-1)) * speed * (radius + 200f) / magnitude;
     }
 }
