@@ -209,7 +209,7 @@ public class GameVirusConfig : MonoBehaviour
         {
             int id= (int)itemList[i].viruscamp;
             AIVirusList[id].Add(itemList[i]);
-            if ((int)itemList[i].viruscamp > 1)
+            if (itemList[i].viruscamp > VirusCamp.Self)
             { issuccess = false; }
             itemList[i].UpdateProduction(Time.deltaTime);
         }
@@ -219,7 +219,7 @@ public class GameVirusConfig : MonoBehaviour
             AIVirusList[i].Sort((GameVirusItem A,GameVirusItem B)=>CompareVirusNum(A,B));
         }
         //胜负标准：我和AI都没有，则胜利，我们有AI没有，为胜利
-        if (AIVirusList[1].Count <= 0||issuccess)
+        if (AIVirusList[(int)VirusCamp.Self].Count <= 0||issuccess)
         {
             EndGame(issuccess);
             _isOver = true;
@@ -229,7 +229,7 @@ public class GameVirusConfig : MonoBehaviour
         //更新AI操作
         for (int i = 0; i < AIUpdateTimer.Length; i++)
         {
-            if (i == 0 || i == 1)
+            if (i == (int)VirusCamp.normal || i == (int)VirusCamp.Self)
                 continue;
             AIUpdateTimer[i] += Time.deltaTime;
             if (AIVirusList[i].Count > 0 && AIUpdateTimer[i] >= 3)
@@ -269,14 +269,14 @@ public class GameVirusConfig : MonoBehaviour
         GameVirusItem Attackobj = null;
         GameVirusItem Attackenmy = null;
 
-        if (AIVirusList[0].Count > 0)             //若中立阵营有数量
+        if (AIVirusList[(int)VirusCamp.normal].Count > 0)             //若中立阵营有数量
         {
             for (int j = 0; j < AIVirusList[enmyid].Count; j++)         //按距离设置
             {
-                for (int i = 0; i < AIVirusList[0].Count; i++)
+                for (int i = 0; i < AIVirusList[(int)VirusCamp.normal].Count; i++)
                 {
-                    float newdistance = Vector3.Distance(AIVirusList[enmyid][j].transform.localPosition, AIVirusList[0][i].transform.localPosition) * AttackNomalFac[(int)AIVirusList[0][i].virustype];
-                    int nid = AIVirusList[0][i].virusid;
+                    float newdistance = Vector3.Distance(AIVirusList[enmyid][j].transform.localPosition, AIVirusList[(int)VirusCamp.normal][i].transform.localPosition) * AttackNomalFac[(int)AIVirusList[(int)VirusCamp.normal][i].virustype];
+                    int nid = AIVirusList[(int)VirusCamp.normal][i].virusid;
                     if (newdistance < minDisTance && AIVirusList[enmyid][j].AttackRecord[nid]==0)
                     {
                         bool hasattack = false;
@@ -290,7 +290,7 @@ public class GameVirusConfig : MonoBehaviour
                         }
                         if (!hasattack)
                         {
-                            Attackobj = AIVirusList[0][i];
+                            Attackobj = AIVirusList[(int)VirusCamp.normal][i];
                             Attackenmy = AIVirusList[enmyid][j];
                             minDisTance = newdistance;
                         }
@@ -474,8 +474,8 @@ public class GameVirusConfig : MonoBehaviour
     {
         if (state)
         {
-            VirusCamp vampstate = obj.GetComponent<GameVirusItem>().viruscamp;
-            if (choosedObjList.Count == 0 && vampstate == VirusCamp.Self)
+            VirusCamp camp = obj.GetComponent<GameVirusItem>().viruscamp;
+            if (choosedObjList.Count == 0 && camp == VirusCamp.Self)
             {
                 choosedObjList.Add(obj);        //添加对象
                 obj.GetComponent<GameVirusItem>().ShowCircle(true);
@@ -544,25 +544,25 @@ public class GameVirusConfig : MonoBehaviour
             }
             Vector3 vec = targetpoint - choosedObjList[i].transform.localPosition;
             float degree = Mathf.Atan2(vec.y, vec.x) * 180 / Mathf.PI;
-            Transform parvrtsTrans = null;
+            Transform lineTrans = null;
             if (i > LineObjList.Count - 1)
             {
-                parvrtsTrans = NGUITools.AddChild(_lineparent.gameObject, PoolManager.Pools["GamePool"].prefabs["VirusGame_Line"].gameObject).transform;
-                LineObjList.Add(parvrtsTrans.gameObject);
+                lineTrans = NGUITools.AddChild(_lineparent.gameObject, PoolManager.Pools["GamePool"].prefabs["VirusGame_Line"].gameObject).transform;
+                LineObjList.Add(lineTrans.gameObject);
             }
             else
             {
-                parvrtsTrans = LineObjList[i].transform;
-                parvrtsTrans.gameObject.SetActive(true);
+                lineTrans = LineObjList[i].transform;
+                lineTrans.gameObject.SetActive(true);
             }
 
             GameVirusItem tempitem= choosedObjList[i].GetComponent<GameVirusItem>();
-            parvrtsTrans.localPosition = choosedObjList[i].transform.localPosition + new Vector3(Mathf.Cos(degree * Mathf.PI / 180) * tempitem.SizeCircle/2, Mathf.Sin(degree * Mathf.PI / 180) * tempitem.SizeCircle / 2, 0);
-            parvrtsTrans.localEulerAngles = new Vector3(0, 0, degree);
+            lineTrans.localPosition = choosedObjList[i].transform.localPosition + new Vector3(Mathf.Cos(degree * Mathf.PI / 180) * tempitem.SizeCircle/2, Mathf.Sin(degree * Mathf.PI / 180) * tempitem.SizeCircle / 2, 0);
+            lineTrans.localEulerAngles = new Vector3(0, 0, degree);
             int distance = Mathf.RoundToInt(vec.magnitude) - tempitem.SizeCircle/2;
             if (TargetObj != null)
                 distance -= TargetObj.SizeCircle / 2;
-            parvrtsTrans.GetComponent<UIWidget>().width = distance;
+            lineTrans.GetComponent<UIWidget>().width = distance;
         }
     }
 
@@ -616,13 +616,13 @@ public class GameVirusConfig : MonoBehaviour
                         string[] pos = poslist[k].Split(',');           //分割位置X、Y
                         if (size.Length == 2 && pos.Length == 2)
                         {
-                            Vector2Int aa = new Vector2Int(int.Parse(size[0]), int.Parse(size[1]));                         //病毒大小
-                            Vector2 bb = new Vector2(int.Parse(pos[0]), int.Parse(pos[1]));                                 //病毒位置
+                            Vector2Int virusSize = new Vector2Int(int.Parse(size[0]), int.Parse(size[1]));                         //病毒大小
+                            Vector2 virusPos = new Vector2(int.Parse(pos[0]), int.Parse(pos[1]));                                 //病毒位置
                             GameVirusinfo newinfo;
-                            float dd = (float)Screen.width / 1920f;
+                            float scale = Screen.width / 1920f;
 
-                            newinfo.size = new Vector2Int((int)(aa.x * dd), (int)(aa.y * dd));
-                            newinfo.pos = new Vector2((int)(bb.x * dd), (int)(bb.y * dd));
+                            newinfo.size = new Vector2Int((int)(virusSize.x * scale), (int)(virusSize.y * scale));
+                            newinfo.pos = new Vector2((int)(virusPos.x * scale), (int)(virusPos.y * scale));
                             newinfo.vcamp = (VirusCamp)int.Parse(textlist[k]);                      //病毒阵营
                             newinfo.vtype = (VirusType)int.Parse(typelist[k]);                     //病毒类型
                             infolist.Add(newinfo);

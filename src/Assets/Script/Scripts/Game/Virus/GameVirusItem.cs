@@ -50,7 +50,7 @@ public class GameVirusItem : MonoBehaviour
 
 
         VirusColor = sp.color = campColor[(int)viruscamp];
-        if ((int)viruscamp != 0 && virustype == VirusType.Speed)
+        if (viruscamp != VirusCamp.normal && virustype == VirusType.Speed)
         {
             sp.color = Color.white;
         }
@@ -139,10 +139,10 @@ public class GameVirusItem : MonoBehaviour
             cell._fromCell.CutAttactRecord(virusid);
         }
         float fac = cellvirtype == VirusType.Attack ? 2 : 1;
-        float fenf = fac - DefenseFac;
+        float advantage = fac - DefenseFac;
         if (cellcamp != viruscamp)
         {
-            if (fenf < 0)
+            if (advantage < 0)
             {
                 if (defenseCout++ % 2 == 0)
                 {
@@ -150,7 +150,7 @@ public class GameVirusItem : MonoBehaviour
                 }
             }
 
-            if (fenf > 0)
+            if (advantage > 0)
                 virusNum -= 2;  //攻击系
             else
                 virusNum--;
@@ -216,22 +216,22 @@ public class GameVirusItem : MonoBehaviour
         tex.width = width*2 + 5;
         tex.height = width * 2 + 5;
         tex.depth = 19;
-        int moni = 6;
-        Texture2D zanshiTexture = new Texture2D(tex.width, tex.width, TextureFormat.RGBA32, true);
-        Color[] pixcolor = new Color[zanshiTexture.width * zanshiTexture.height];
+        int ringWidth = 6;
+        Texture2D circleTexture = new Texture2D(tex.width, tex.width, TextureFormat.RGBA32, true);
+        Color[] pixcolor = new Color[circleTexture.width * circleTexture.height];
     
-        for (int y = 0; y < zanshiTexture.height; y++)
+        for (int y = 0; y < circleTexture.height; y++)
         {
-            for (int x = 0; x < zanshiTexture.width; x++)
+            for (int x = 0; x < circleTexture.width; x++)
             {
-                float f = Vector2.Distance(new Vector2(x, y), new Vector2(zanshiTexture.width / 2f, zanshiTexture.height / 2f));
-                float alpha = f > (width - moni) && f < width ? 1 : 0;
-                pixcolor[y * zanshiTexture.width + x] = new Color(1, 1, 1, alpha);
+                float f = Vector2.Distance(new Vector2(x, y), new Vector2(circleTexture.width / 2f, circleTexture.height / 2f));
+                float alpha = f > (width - ringWidth) && f < width ? 1 : 0;
+                pixcolor[y * circleTexture.width + x] = new Color(1, 1, 1, alpha);
             }
         }
-        zanshiTexture.SetPixels(pixcolor);
-        zanshiTexture.Apply();
-        tex.mainTexture = zanshiTexture;
+        circleTexture.SetPixels(pixcolor);
+        circleTexture.Apply();
+        tex.mainTexture = circleTexture;
 
     }
 
