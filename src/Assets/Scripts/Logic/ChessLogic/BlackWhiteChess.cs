@@ -184,10 +184,8 @@ public class BlackWhiteChessBoard : MonoBehaviour
 
     public void MoveCurse(Vector3 vec)
     {
-        var F_X = vec.x;
-        var F_Y = vec.y;
-        var x = limitePos((int)Mathf.Round((F_X - StartPos.x) / (BoardSize / 8)), m_Grid - 1, 0);
-        var y = limitePos(m_Grid - 1 - (int)Mathf.Round((F_Y - EndPos.y) / (BoardSize / 8)), m_Grid - 1, 0);
+        var x = limitePos((int)Mathf.Round((vec.x - StartPos.x) / (BoardSize / 8)), m_Grid - 1, 0);
+        var y = limitePos(m_Grid - 1 - (int)Mathf.Round((vec.y - EndPos.y) / (BoardSize / 8)), m_Grid - 1, 0);
         if (currentPosX == x && currentPosY == y) return;
         if (ChessCurse != null && ChessPoint != null)
             ChessCurse.localPosition = new Vector3(StartPos.x + x* BoardSize / 8, StartPos.y - y* BoardSize / 8, 0);

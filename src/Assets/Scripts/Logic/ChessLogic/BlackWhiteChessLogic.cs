@@ -18,7 +18,7 @@ public class BlackWhiteChessLogic
     /// <summary>
     /// 当前能下棋的点
     /// </summary>
-    private Vector2 _currentValue = new Vector2(-1, -1);
+    private Vector2 _bestPoint = new Vector2(-1, -1);
 
     int[,] g_Weight = new int[,] {  {16777216, 1, 1048576, 1048576, 1048576, 1048576, 1, 16777216},
                                     {       1, 1,   65536,      16 ,      16,   65536, 1,        1 },
@@ -188,7 +188,6 @@ public class BlackWhiteChessLogic
     {
         byte type = (byte)chesstype;
         bool cangochess = false;
-        List<int> list2 = new List<int>();
         for (int i = 0; i < 8; i++)
         {
             //循环查看八个方向
@@ -226,9 +225,9 @@ public class BlackWhiteChessLogic
     {
         var info = (byte[,])ChessInfo.Clone();
 
-        _currentValue = new Vector2(-1, -1);
+        _bestPoint = new Vector2(-1, -1);
         CountWhereCanChess(info, ChessType.Blue, 0);
-        return _currentValue;
+        return _bestPoint;
     }
 
     public bool Cango(ChessType chesstype)
@@ -307,7 +306,7 @@ public class BlackWhiteChessLogic
                     if (findvalue >= currentMaxValue)
                     {
                         currentMaxValue = findvalue;
-                        _currentValue = Item;
+                        _bestPoint = Item;
                     }
                 }
                 else currentMaxValue = Mathf.Max(findvalue, currentMaxValue);

@@ -13,13 +13,13 @@ public class BlackWhiteChessItem : MonoBehaviour
     {
         if (type != ChessType.grey)
         {
-            Transform graytrans = transform.Find(type.ToString());
-            Transform graytrans1 = transform.Find(((ChessType)(3 - (int)type)).ToString());
+            Transform face = transform.Find(type.ToString());
+            Transform otherFace = transform.Find(((ChessType)(3 - (int)type)).ToString());
 
-            graytrans.gameObject.SetActive(true);
-            graytrans1.gameObject.SetActive(true);
-            graytrans.localEulerAngles = new Vector3(0, 0, 0);
-            graytrans1.localEulerAngles = new Vector3(0, 90, 0);
+            face.gameObject.SetActive(true);
+            otherFace.gameObject.SetActive(true);
+            face.localEulerAngles = new Vector3(0, 0, 0);
+            otherFace.localEulerAngles = new Vector3(0, 90, 0);
             transform.Find("Grey").gameObject.SetActive(false);
         }
         else
@@ -32,11 +32,11 @@ public class BlackWhiteChessItem : MonoBehaviour
 
     public void ChangeColor(ChessType type)
     {
-        Transform graytrans = transform.Find(type.ToString());
-        Transform graytrans1 = transform.Find(((ChessType)(3 - (int)type)).ToString());
+        Transform face = transform.Find(type.ToString());
+        Transform otherFace = transform.Find(((ChessType)(3 - (int)type)).ToString());
         float time = 0.2f;
-        TweenRotation.Begin(graytrans.gameObject, time, Quaternion.Euler(0, 0, 0), 0.2f);
-        TweenRotation.Begin(graytrans1.gameObject, time, Quaternion.Euler(0, 90, 0), 0f);
+        TweenRotation.Begin(face.gameObject, time, Quaternion.Euler(0, 0, 0), 0.2f);
+        TweenRotation.Begin(otherFace.gameObject, time, Quaternion.Euler(0, 90, 0), 0f);
 
     }
 
