@@ -169,9 +169,9 @@ public class JumpChessAI : JumpChessLogic
         _ChessBoardArry[(int)oldPoint.y, (int)oldPoint.x] = 0;
     }
 
-    public int AIMoveChess(ChessType type, int ceng)
+    public int AIMoveChess(ChessType type, int depth)
     {
-        if (ceng >= 6)
+        if (depth >= 6)
         {
             return 0;
         }
@@ -191,9 +191,9 @@ public class JumpChessAI : JumpChessLogic
             return 0;
         }
 
-        int currentMaxValue = ceng % 2 == 0 ? -9999 : 9999;//自己的回合，选择能获得最多的
+        int currentMaxValue = depth % 2 == 0 ? -9999 : 9999;//自己的回合，选择能获得最多的
         int factor = 1;
-        if (ceng % 2 == 1)
+        if (depth % 2 == 1)
         {
             factor = -1;
         }
@@ -207,7 +207,7 @@ public class JumpChessAI : JumpChessLogic
             for (int arryindex = 0; arryindex < arry.Count; arryindex++)
             {
                 Vector2Int Oldcurpoint = oldvec;
-                Vector2 currentpoint = (Vector2)oldvec + arry[arryindex];
+                Vector2 currentpoint = oldvec + arry[arryindex];
                 int value = 0;
                 List<int> chessinfo = new List<int>();
 
@@ -225,13 +225,13 @@ public class JumpChessAI : JumpChessLogic
                         {
                             value++;
                         }
-                        ChangeInfo((Vector2)Oldcurpoint, currentpoint);
+                        ChangeInfo(Oldcurpoint, currentpoint);
 
                         Oldcurpoint = new Vector2Int((int)currentpoint.x, (int)currentpoint.y);
                         childchess = GetCanEeatPoint(Oldcurpoint.x, Oldcurpoint.y);
                         if (childchess.Count > 0)
                         {
-                            currentpoint = (Vector2)Oldcurpoint + childchess[0];
+                            currentpoint = Oldcurpoint + childchess[0];
                         }
                     }
                     while (childchess.Count > 0);
@@ -240,9 +240,9 @@ public class JumpChessAI : JumpChessLogic
                     {
                         value+=2;
                     }
-                    value = factor * value + AIMoveChess((ChessType)(3 - ctype), ceng + 1);
+                    value = factor * value + AIMoveChess((ChessType)(3 - ctype), depth + 1);
 
-                    ResetInfo(currentpoint , (Vector2)(oldvec) , crown);
+                    ResetInfo(currentpoint , oldvec , crown);
 
                     foreach (var item in chessinfo)
                     {
@@ -254,26 +254,26 @@ public class JumpChessAI : JumpChessLogic
                 else
                 {
                     //不可吃
-                    ChangeInfo((Vector2)Oldcurpoint, currentpoint);//1.更新棋子和棋盘
+                    ChangeInfo(Oldcurpoint, currentpoint);//1.更新棋子和棋盘
                     bool crown = isCrown((int)currentpoint.x, (int)currentpoint.y);
                     if (crown)
                     {
                         value += 2;
-                        if (ceng == 0)
+                        if (depth == 0)
                         {
                             Debug.Log("iscrown " + value);
                         }
                     }
-                    value = factor*value + AIMoveChess((ChessType)(3 - ctype), ceng + 1);
+                    value = factor*value + AIMoveChess((ChessType)(3 - ctype), depth + 1);
                     
-                    ResetInfo(currentpoint, (Vector2)(oldvec), crown);
+                    ResetInfo(currentpoint, oldvec, crown);
                 }
 
-                if (ceng % 2 == 0)
+                if (depth % 2 == 0)
                 {
                     if (value > currentMaxValue)
                     {
-                        if (ceng == 0)
+                        if (depth == 0)
                         {
                             TargetPoint = oldvec + arry[arryindex];
                             ThisPoint = oldvec;
@@ -285,7 +285,7 @@ public class JumpChessAI : JumpChessLogic
                     }
                     else if(value == currentMaxValue)
                     {
-                        if (ceng == 0)
+                        if (depth == 0)
                         {
                             targetchesslist.Add(new TargetChessJump(value, oldvec, oldvec + arry[arryindex]));
                         }
