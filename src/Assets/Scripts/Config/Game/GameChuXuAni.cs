@@ -7,9 +7,9 @@ public class GameChuXuAni:MonoBehaviour
     Color[] colorArry;
     Texture2D t;
     float speed = 1f;
-    float aa;
-    int ff =1;
-    float dd;
+    float wave;
+    int direction =1;
+    float halfTime;
     void Start()
     {
         uitex = GetComponent<UITexture>();
@@ -26,9 +26,9 @@ public class GameChuXuAni:MonoBehaviour
             for (int j = centerx - Linewidth; j < centerx + Linewidth; j++)
             {
                 if (!limitPosD(new Vector2(j, i))) continue;
-                Vector2 cc = new Vector2(centerx, centery);
-                Vector2 ss = new Vector2(j, i);
-                float distance = Vector2.Distance(ss, cc);
+                Vector2 center = new Vector2(centerx, centery);
+                Vector2 point = new Vector2(j, i);
+                float distance = Vector2.Distance(point, center);
                 if (distance <= Linewidth)
                 {
                     if(colorArry[i * TexSize.x + j]!=color)colorArry[i * TexSize.x + j] = color;
@@ -55,9 +55,9 @@ public class GameChuXuAni:MonoBehaviour
 
     void LineTo(Vector2 st, Vector2 ed, Color color,float fac)
     {
-        int jj = (int)(ed - st).magnitude;
+        int length = (int)(ed - st).magnitude;
         Vector2 dirction = (ed - st).normalized;
-        for (float i = 0; i < jj; i += 2)
+        for (float i = 0; i < length; i += 2)
         {
             float mappingy = (st + i * dirction).y;
             int changeypos = Mathf.RoundToInt(mappingy * Mathf.Pow(fac, i));
@@ -67,13 +67,13 @@ public class GameChuXuAni:MonoBehaviour
 
     void Update()
     {
-        aa += Time.deltaTime *ff *speed;
-        dd += Time.deltaTime * speed;
-        Render(1f+Mathf.Lerp(0.005f,-0.005f, aa));
-        if (dd >= 1)
+        wave += Time.deltaTime *direction *speed;
+        halfTime += Time.deltaTime * speed;
+        Render(1f+Mathf.Lerp(0.005f,-0.005f, wave));
+        if (halfTime >= 1)
         {
-            ff *= -1;
-            dd = 0;
+            direction *= -1;
+            halfTime = 0;
         }
     }
 
