@@ -235,10 +235,10 @@ public class GameSevenBoardConfig : MonoBehaviour
         {
             var boardlist = boardinfolist[_nowLevel - 1];
             string name = _TargetChoosedObj.name;
-            Vector2 beizaioubian = _ItemParent.InverseTransformPoint(Camera.main.ScreenToWorldPoint(Input.mousePosition));
+            Vector2 mousePos = _ItemParent.InverseTransformPoint(Camera.main.ScreenToWorldPoint(Input.mousePosition));
             if (name.StartsWith("zj"))//zj1 zj2 zj3 zj4
             {
-                var zhongxinsp = _TargetChoosedObj.GetComponent<UISprite>();
+                var chosenSprite = _TargetChoosedObj.GetComponent<UISprite>();
                 Vector2[] arry = {
                         new Vector2(-1, 1),
                         new Vector2(-1, -1),
@@ -246,14 +246,14 @@ public class GameSevenBoardConfig : MonoBehaviour
                         new Vector2(1, 1)
                     };
                 int n = name[name.Length - 1] - 48; //字符减去字符"0",得出int值
-                beizaioubian -= arry[n - 1] * new Vector2(zhongxinsp.width / 4f, zhongxinsp.height / 4f);
+                mousePos -= arry[n - 1] * new Vector2(chosenSprite.width / 4f, chosenSprite.height / 4f);
             }
             
             //计算每个棋子的坐标 由于棋子之间只有3种距离 所以将坐标x 和 y 都转到以20为基准 x=20a+offset
             int targetindex = _TargetChoosedObj.GetSiblingIndex();
             Vector2 offesetpos = boardlist[targetindex].pos;
-            int x = (int)(Mathf.Round((beizaioubian.x - offesetpos.x)/ frameSpace)* frameSpace + offesetpos.x);
-            int y = (int)(Mathf.Round((beizaioubian.y - offesetpos.y) / frameSpace) * frameSpace + offesetpos.y);
+            int x = (int)(Mathf.Round((mousePos.x - offesetpos.x)/ frameSpace)* frameSpace + offesetpos.x);
+            int y = (int)(Mathf.Round((mousePos.y - offesetpos.y) / frameSpace) * frameSpace + offesetpos.y);
             _TargetChoosedObj.transform.localPosition = new Vector3(x, y);
         }
     }
@@ -263,7 +263,7 @@ public class GameSevenBoardConfig : MonoBehaviour
     /// </summary>
     void justifyRight()
     {
-        bool flag = true;
+        bool allInPlace = true;
         var boardlist = boardinfolist[_nowLevel - 1];
         for (int i = 0; i < _ItemParent.childCount; i++)
         {
@@ -273,11 +273,11 @@ public class GameSevenBoardConfig : MonoBehaviour
             }
             else
             {
-                flag = false;
+                allInPlace = false;
                 break;
             }
         }
-        if(flag)
+        if(allInPlace)
         {
             if(_nowLevel < 10)
             {
@@ -361,15 +361,15 @@ public class GameSevenBoardConfig : MonoBehaviour
                         string[] tempstr2 = startposarry[i].Split(new char[] { ',' });
                         if (tempstr.Length == 2 && tempstr1.Length == 2)
                         {
-                            Vector2Int t1 = new Vector2Int(int.Parse(tempstr[0]), int.Parse(tempstr[1]));
-                            Vector2 t2 = new Vector2(int.Parse(tempstr1[0]), int.Parse(tempstr1[1]));
-                            Vector2 t4 = new Vector2(int.Parse(tempstr2[0]), int.Parse(tempstr2[1]));
+                            Vector2Int pieceSize = new Vector2Int(int.Parse(tempstr[0]), int.Parse(tempstr[1]));
+                            Vector2 targetPos = new Vector2(int.Parse(tempstr1[0]), int.Parse(tempstr1[1]));
+                            Vector2 startPos = new Vector2(int.Parse(tempstr2[0]), int.Parse(tempstr2[1]));
                             sevenboardinfo info = new sevenboardinfo();
                             info.spname = stylearry[i];
                             var mysacle = (float)Screen.width / 1920;
-                            info.size = new Vector2Int((int)(t1.x * mysacle), (int)(t1.y * mysacle));
-                            info.pos = new Vector2((int)(t2.x * mysacle), (int)(t2.y * mysacle));
-                            info.startpos = new Vector2((int)(t4.x * mysacle), (int)(t4.y * mysacle));
+                            info.size = new Vector2Int((int)(pieceSize.x * mysacle), (int)(pieceSize.y * mysacle));
+                            info.pos = new Vector2((int)(targetPos.x * mysacle), (int)(targetPos.y * mysacle));
+                            info.startpos = new Vector2((int)(startPos.x * mysacle), (int)(startPos.y * mysacle));
                             infolist.Add(info);
                         }
                     }
