@@ -22,7 +22,7 @@ public class GameSZLRConfig : BaseConfig
 
     private int spheight;
 
-    private int numberHe;
+    private int numberSum;
 
     private Transform _parent;
 
@@ -66,7 +66,7 @@ public class GameSZLRConfig : BaseConfig
         {
             _gamesetttingitem.InitProgress();
         }
-        numberHe = 0;
+        numberSum = 0;
         NumberSpeed = new Vector2[CurrentLevel + 2];
         numberArry = new Transform[CurrentLevel + 2];
         NGUITools.DestroyChildren(_bg);
@@ -77,34 +77,34 @@ public class GameSZLRConfig : BaseConfig
             numberArry[i] = NGUITools.AddChild(_bg.gameObject, PathologicalGames.PoolManager.Pools["Graph_Group1"].prefabs["Graph_Item_Number"].gameObject).transform;
             numberArry[i].transform.localPosition = new Vector3(Random.Range(-bgwidth / 2 + 100, bgwidth / 2 - 100), Random.Range(-bgheight / 2 + 50, bgheight / 2 - 50));
             NumberSpeed[i] = new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f));
-            UISprite component = numberArry[i].GetComponent<UISprite>();
-            component.color = colorArry[i % colorArry.Length];
+            UISprite sprite = numberArry[i].GetComponent<UISprite>();
+            sprite.color = colorArry[i % colorArry.Length];
             int num = Random.Range(1, 10);
-            numberHe += num;
-            component.spriteName = "number_" + num;
-            component.MakePixelPerfect();
-            component.width = Mathf.RoundToInt(80f * (float)Screen.width / 1920f);
+            numberSum += num;
+            sprite.spriteName = "number_" + num;
+            sprite.MakePixelPerfect();
+            sprite.width = Mathf.RoundToInt(80f * Screen.width / 1920f);
         }
         spwidth = numberArry[0].GetComponent<UISprite>().width;
         spheight = numberArry[0].GetComponent<UISprite>().height;
-        Debug.Log("numberhe" + numberHe);
+        Debug.Log("numberhe" + numberSum);
     }
 
     private void MoveUpdate()
     {
         for (int i = 0; i < numberArry.Length; i++)
         {
-            float num = numberArry[i].localPosition.x + NumberSpeed[i].x * Time.deltaTime * 100f;
-            float num2 = numberArry[i].localPosition.y + NumberSpeed[i].y * Time.deltaTime * 100f;
-            if (num - (float)(spwidth / 2) < (float)(-bgwidth / 2) || num + (float)(spwidth / 2) > (float)(bgwidth / 2))
+            float x = numberArry[i].localPosition.x + NumberSpeed[i].x * Time.deltaTime * 100f;
+            float y = numberArry[i].localPosition.y + NumberSpeed[i].y * Time.deltaTime * 100f;
+            if (x - spwidth / 2 < -bgwidth / 2 || x + spwidth / 2 > bgwidth / 2)
             {
                 NumberSpeed[i].x *= -1f;
             }
-            if (num2 - (float)(spheight / 2) < (float)(-bgheight / 2) || num2 + (float)(spheight / 2) > (float)(bgheight / 2))
+            if (y - spheight / 2 < -bgheight / 2 || y + spheight / 2 > bgheight / 2)
             {
                 NumberSpeed[i].y *= -1f;
             }
-            numberArry[i].localPosition = new Vector3(num, num2);
+            numberArry[i].localPosition = new Vector3(x, y);
         }
     }
 
@@ -138,7 +138,7 @@ public class GameSZLRConfig : BaseConfig
     {
         if (_gamesetttingitem.GameStart)
         {
-            ShowTip(numberHe.ToString().CompareTo(_inputall.text) == 0);
+            ShowTip(numberSum.ToString().CompareTo(_inputall.text) == 0);
             _inputall.text = string.Empty;
         }
     }
