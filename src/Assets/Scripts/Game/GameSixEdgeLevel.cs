@@ -22,32 +22,32 @@ public class GameSixEdgeLevel : MonoBehaviour
     {
         NGUITools.DestroyChildren(parent);
         yield return new WaitForSeconds(0.1f);
-        float fac = (float)Screen.width / 1920f;
+        float fac = Screen.width / 1920f;
         scrollView = parent.GetComponent<UIScrollView>();
         UIEventListener.Get(base.transform.gameObject).onDrag = Drag;
         UIEventListener.Get(base.transform.gameObject).onDragEnd = DragEnd;
         UIEventListener.Get(base.transform.gameObject).onDragStart = DragStart;
         Vector2Int itemsize = new Vector2Int(Mathf.FloorToInt(fac * 234f), Mathf.FloorToInt(fac * 225f));
         int width = Screen.width + Mathf.FloorToInt(fac * 800f);
-        int dex = 1;
+        int side = 1;
         int spacex = (int)(0f * fac);
         int spacey = (int)(2f * fac);
         int itemNum = width / itemsize.x;
         for (int i = 0; i < levelnum; i++)
         {
-            GameObject gameObject = NGUITools.AddChild(parent.gameObject, PathologicalGames.PoolManager.Pools["GamePool"].prefabs["GameSixEdgeLevelItem"].gameObject);
-            gameObject.GetComponent<UISprite>().width = itemsize.x;
-            gameObject.GetComponent<UISprite>().height = itemsize.y;
-            gameObject.transform.Find("Label").GetComponent<UILabel>().text = (i + 1).ToString();
-            gameObject.transform.localPosition = new Vector3((float)(-Screen.width / 2) + (0.5f + (float)i) * (float)itemsize.x + (float)i * (float)spacex, dex * (itemsize.y / 2 + spacey));
-            gameObject.transform.name = (i + 1).ToString();
-            gameObject.GetComponent<UISprite>().spriteName = ((i >= nowlevel) ? "sixedge_lock" : "sixedge_ppp");
-            gameObject.transform.Find("Label").gameObject.SetActive(i < nowlevel);
+            GameObject item = NGUITools.AddChild(parent.gameObject, PathologicalGames.PoolManager.Pools["GamePool"].prefabs["GameSixEdgeLevelItem"].gameObject);
+            item.GetComponent<UISprite>().width = itemsize.x;
+            item.GetComponent<UISprite>().height = itemsize.y;
+            item.transform.Find("Label").GetComponent<UILabel>().text = (i + 1).ToString();
+            item.transform.localPosition = new Vector3(-Screen.width / 2 + (0.5f + i) * itemsize.x + i * spacex, side * (itemsize.y / 2 + spacey));
+            item.transform.name = (i + 1).ToString();
+            item.GetComponent<UISprite>().spriteName = ((i >= nowlevel) ? "sixedge_lock" : "sixedge_ppp");
+            item.transform.Find("Label").gameObject.SetActive(i < nowlevel);
             if (i < nowlevel)
             {
-                UIEventListener.Get(gameObject).onClick = clicklisten;
+                UIEventListener.Get(item).onClick = clicklisten;
             }
-            dex *= -1;
+            side *= -1;
         }
         parent.localScale = Vector3.zero;
         TweenScale.Begin(parent.gameObject, 0.3f, Vector3.one).method = UITweener.Method.EaseInOut;
@@ -66,7 +66,7 @@ public class GameSixEdgeLevel : MonoBehaviour
 
     private void Drag(GameObject obj, Vector2 dela)
     {
-        if ((bool)scrollView && NGUITools.GetActive(this))
+        if (scrollView && NGUITools.GetActive(this))
         {
             scrollView.Drag();
         }
@@ -83,7 +83,7 @@ public class GameSixEdgeLevel : MonoBehaviour
 
     private void MoveLevel(int level)
     {
-        float fac = (float)Screen.width / 1920f;
+        float fac = Screen.width / 1920f;
         int itemWidth = Mathf.FloorToInt(fac * 234f);
         SetScrollView(new Vector3(-itemWidth * (level - 1), 0f, 0f));
     }
