@@ -33,21 +33,20 @@ public class GameTPDSConfig : BaseConfig
         _GameSetting = gamesettingitem;
         successNum = 0;
         _behaviour = behaviour;
-        itemInfo[] componentsInChildren = _parent.transform.Find("Grid").GetComponentsInChildren<itemInfo>();
-        int[] array = Enumerable.Range(1, 79).ToArray().OrderBy((int x) => Guid.NewGuid()).Take(10)
+        itemInfo[] items = _parent.transform.Find("Grid").GetComponentsInChildren<itemInfo>();
+        int[] imageIds = Enumerable.Range(1, 79).ToArray().OrderBy((int x) => Guid.NewGuid()).Take(10)
             .ToArray();
-        int[] array2 = Enumerable.Range(0, 20).ToArray().OrderBy(delegate(int x)
+        int[] order = Enumerable.Range(0, 20).ToArray().OrderBy(delegate(int x)
         {
-            Guid guid = Guid.NewGuid();
-            return guid;
+            return Guid.NewGuid();
         })
             .ToArray();
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        for (int i = 0; i < items.Length; i++)
         {
-            componentsInChildren[i]._id = array[array2[i] / 2];
-            Texture texture = Resources.Load("texture/game/tupiandashi/" + componentsInChildren[i]._id) as Texture;
-            componentsInChildren[i].transform.Find("Tex").GetComponent<UITexture>().mainTexture = texture;
-            UIEventListener.Get(componentsInChildren[i].gameObject).onClick = OnClickImage;
+            items[i]._id = imageIds[order[i] / 2];
+            Texture texture = Resources.Load("texture/game/tupiandashi/" + items[i]._id) as Texture;
+            items[i].transform.Find("Tex").GetComponent<UITexture>().mainTexture = texture;
+            UIEventListener.Get(items[i].gameObject).onClick = OnClickImage;
         }
         UIEventListener.Get(_parent.transform.Find("Next/btn").gameObject).onClick = nextclick;
     }
@@ -65,23 +64,23 @@ public class GameTPDSConfig : BaseConfig
         {
             return;
         }
-        itemInfo component = obj.GetComponent<itemInfo>();
-        if (component == null || (ImageInfoChooseOne != null && ImageInfoChooseTwo != null))
+        itemInfo info = obj.GetComponent<itemInfo>();
+        if (info == null || (ImageInfoChooseOne != null && ImageInfoChooseTwo != null))
         {
             return;
         }
-        if (!component.isShow)
+        if (!info.isShow)
         {
             TweenRotation.Begin(obj.transform.Find("Tex").gameObject, 0.2f, Quaternion.Euler(0f, 0f, 0f), 0.2f);
             TweenRotation.Begin(obj.transform.Find("bg").gameObject, 0.2f, Quaternion.Euler(0f, 90f, 0f), 0f);
-            component.isShow = true;
+            info.isShow = true;
             if (ImageInfoChooseOne == null)
             {
-                ImageInfoChooseOne = component;
+                ImageInfoChooseOne = info;
             }
             else
             {
-                ImageInfoChooseTwo = component;
+                ImageInfoChooseTwo = info;
             }
         }
         if (ImageInfoChooseOne != null && ImageInfoChooseTwo != null)
