@@ -38,10 +38,10 @@ public class GamePTConfig : BaseConfig {
             UIEventListener.Get(_texarry[i].gameObject).onDrag = OnTexDrag;
             UIEventListener.Get(_texarry[i].gameObject).onPress = OnPress;
             Texture2D tex = new Texture2D(_smallWidth, _smallHeight, TextureFormat.RGB24, true);
-            int lie = _disturbarry[i] / 4;//计算起始位置
-            int hang = _disturbarry[i] % 4;//计算起始位置
-            Color[] chilarry = textureimage.GetPixels(hang * _smallWidth, _Texheight - (lie + 1) * _smallHeight, _smallWidth, _smallHeight);
-            tex.SetPixels(chilarry);
+            int row = _disturbarry[i] / 4;//计算起始位置
+            int col = _disturbarry[i] % 4;//计算起始位置
+            Color[] pixels = textureimage.GetPixels(col * _smallWidth, _Texheight - (row + 1) * _smallHeight, _smallWidth, _smallHeight);
+            tex.SetPixels(pixels);
             tex.Apply();
             _texarry[i].mainTexture = tex;
 
