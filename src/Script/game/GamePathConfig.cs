@@ -44,7 +44,7 @@ public class GamePathConfig : BaseConfig
     /// 游戏提示文本
     /// </summary>
     private UILabel TipLabel;
-    private Coroutine m_c;//当前正在运动的协成
+    private Coroutine _demoCoroutine;//当前正在运动的协成
 
     public override void Clear()
     {
@@ -56,9 +56,9 @@ public class GamePathConfig : BaseConfig
         levelLabel = null;
         TipLabel = null;
         _bgTex = null;
-        if (m_c != null)
+        if (_demoCoroutine != null)
         {
-            _Mono.StopCoroutine(m_c);
+            _Mono.StopCoroutine(_demoCoroutine);
         }
     }
 
@@ -79,9 +79,9 @@ public class GamePathConfig : BaseConfig
 
     public void CreateInnerCompont(UIRelativeGrid grid)
     {
-        GameObject timerTitleTimer = NGUITools.AddChild(grid.gameObject, PoolManager.Pools["MenuePool"].prefabs["Number_Item"].gameObject);
-        timerTitleTimer.transform.Find("Title").GetComponent<UILabel>().text = "当前关卡：";
-        levelLabel = timerTitleTimer.transform.Find("Number").GetComponent<UILabel>();
+        GameObject levelItem = NGUITools.AddChild(grid.gameObject, PoolManager.Pools["MenuePool"].prefabs["Number_Item"].gameObject);
+        levelItem.transform.Find("Title").GetComponent<UILabel>().text = "当前关卡：";
+        levelLabel = levelItem.transform.Find("Number").GetComponent<UILabel>();
 
         grid.repositionNow = true;
         grid.Reposition();
@@ -145,8 +145,8 @@ public class GamePathConfig : BaseConfig
         canTouch = false;
         OneTrans = null;
         currentTouchIndex = 0;
-        m_c = null;
-        m_c = _Mono.StartCoroutine(ShowDemonstration());
+        _demoCoroutine = null;
+        _demoCoroutine = _Mono.StartCoroutine(ShowDemonstration());
     }
 
     IEnumerator ShowDemonstration()
@@ -203,14 +203,14 @@ public class GamePathConfig : BaseConfig
         int touchIndex = int.Parse(obj.name);
         if (isTouched[touchIndex] || !canTouch)
             return;
-        bool HasPrime = (touchIndex) == OrderQueen[currentTouchIndex];//是否按顺序点击连线
+        bool isRight = touchIndex == OrderQueen[currentTouchIndex];//是否按顺序点击连线
 
-        ShowResult(obj, HasPrime);
+        ShowResult(obj, isRight);
 
-        if (!HasPrime)
+        if (!isRight)
         {
             Transform errotrans = _bgTex.transform.Find(OrderQueen[currentTouchIndex].ToString());
-            ShowResult(errotrans.gameObject, !HasPrime);
+            ShowResult(errotrans.gameObject, !isRight);
         }
 
         if (OneTrans == null)
@@ -225,7 +225,7 @@ public class GamePathConfig : BaseConfig
         }
         currentTouchIndex++;
         isTouched[touchIndex] = true;
-        if (!HasPrime)//点击错误录入数据，切换关卡
+        if (!isRight)//点击错误录入数据，切换关卡
         {
             canTouch = false;
             Debug.Log("HasError");
