@@ -203,7 +203,7 @@ public class GameClearStarConfig : MonoBehaviour
         _canTouch = true;
     }
 
-    List<ClearStarItem> GetObjWithMouth()
+    List<ClearStarItem> GetObjWithMouse()
     {
         UIWidget uiparent = _BlockParent.GetComponent<UIWidget>();
         Vector3 startPos = new Vector3(-uiparent.width / 2, -uiparent.height / 2, 0);
@@ -249,7 +249,7 @@ public class GameClearStarConfig : MonoBehaviour
         //按下获取
         if (state)
         {
-            LastChoosedList = GetObjWithMouth();
+            LastChoosedList = GetObjWithMouse();
             if (LastChoosedList!=null)
             {
                 foreach (var item in LastChoosedList)
@@ -288,7 +288,7 @@ public class GameClearStarConfig : MonoBehaviour
                 item.GetComponent<UISprite>().color = Color.white;
             }
         }
-        LastChoosedList = GetObjWithMouth();
+        LastChoosedList = GetObjWithMouse();
         //判定是否为可消除
         if (LastChoosedList != null)
         {
@@ -402,7 +402,7 @@ public class GameClearStarConfig : MonoBehaviour
         {
             int lastscore = Mathf.Max(0, 2000 - allNum * allNum * 20);
             string tip = $"剩余{allNum}个奖励分:{lastscore}";
-            LastScoreTips.GetComponent<UILabel>().text = tip.ToString();
+            LastScoreTips.GetComponent<UILabel>().text = tip;
             LastScoreTips.GetComponent<UILabel>().alpha = 0;
             LastScoreTips.gameObject.SetActive(true);
             TweenAlpha.Begin(LastScoreTips.gameObject, 0.5f, 1);
@@ -448,26 +448,26 @@ public class GameClearStarConfig : MonoBehaviour
     List<ClearStarItem> GetDeleteList(ClearStarItem item)
     {
         List<ClearStarItem> list = new List<ClearStarItem>();
-        int[,] biao = new int[10,10];
-        FindAllRound(list, biao, item.PosX, item.PosY, item.ColorIndex);
+        int[,] visited = new int[10,10];
+        FindAllRound(list, visited, item.PosX, item.PosY, item.ColorIndex);
         return list;
     }
 
     //深搜实现
-    void FindAllRound(List<ClearStarItem> list, int[,] biao,int x, int y, int colorindex)
+    void FindAllRound(List<ClearStarItem> list, int[,] visited,int x, int y, int colorindex)
     {
-        if (x >= 10 || y >= 10 || x < 0 || y < 0 || biao[y,x] == 1)
+        if (x >= 10 || y >= 10 || x < 0 || y < 0 || visited[y,x] == 1)
         {
             return;
         }
         if (_arry[y, x] != null && _arry[y, x].ColorIndex == colorindex)
         {
             list.Add(_arry[y, x]);
-            biao[y, x] = 1;
-            FindAllRound(list, biao, x + 1, y, colorindex);
-            FindAllRound(list, biao, x - 1, y, colorindex);
-            FindAllRound(list, biao, x, y + 1, colorindex);
-            FindAllRound(list, biao, x, y - 1, colorindex);
+            visited[y, x] = 1;
+            FindAllRound(list, visited, x + 1, y, colorindex);
+            FindAllRound(list, visited, x - 1, y, colorindex);
+            FindAllRound(list, visited, x, y + 1, colorindex);
+            FindAllRound(list, visited, x, y - 1, colorindex);
  
         }
 
