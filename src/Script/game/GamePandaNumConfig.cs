@@ -261,8 +261,8 @@ public class GamePandaNumConfig : BaseConfig {
 
 		int width = 1500;
 		int height = 844;
-		float rate = (float)_Bg.width / (float)width;
-		float rate2 = (float)_Bg.height / (float)height;
+		float rate = (float)_Bg.width / width;
+		float rate2 = (float)_Bg.height / height;
 		Texture2D mytex = Resources.Load ("texture/game/pandanum/" + (index + 1)) as Texture2D;
 		_Bg.mainTexture = mytex;
 		for (int i  = 0; i < _Bg.transform.childCount; i++) {
@@ -304,7 +304,7 @@ public class GamePandaNumConfig : BaseConfig {
 	}
 
 	private void InistanceTip(int num) {
-		bool isFind = num != -1 ? true : false;
+		bool isFind = num != -1;
 		Transform tipTrans = NGUITools.AddChild (_Magnify.gameObject, PoolManager.Pools ["Graph_Group1"].prefabs ["GameZimu_TipLabel"].gameObject).transform;
 		UILabel label = tipTrans.GetComponent<UILabel>();
 		label.text = isFind ? "找到数字" + (num + 1) : "未找到 -2s";
@@ -373,7 +373,7 @@ public class GamePandaNumConfig : BaseConfig {
 		return true;
 	}
 
-	private void Changess() {
+	private void StartChangeScene() {
 		_mono.StartCoroutine (ChangeScene ());
 	}
 
