@@ -138,13 +138,13 @@ public class GameZhuaZiMuConfig : BaseConfig
 
 
         int comparneed = 0;
-        var xx = Enumerable.ToList(Enumerable.OrderBy(Enumerable.ToArray(Enumerable.Range(0, 26)), x => Guid.NewGuid()));
-        xx.RemoveRange(10, 16);
-        xx.Sort();
+        var letters = Enumerable.ToList(Enumerable.OrderBy(Enumerable.ToArray(Enumerable.Range(0, 26)), x => Guid.NewGuid()));
+        letters.RemoveRange(10, 16);
+        letters.Sort();
 
         for (int i = 0; i < 26; i++)
         {
-            if (comparneed < 1 && i == xx[comparneed])
+            if (comparneed < 1 && i == letters[comparneed])
             {
                 comparneed++;
                 _LivedList.Add(i);
@@ -162,7 +162,7 @@ public class GameZhuaZiMuConfig : BaseConfig
         spwidth = numberArry[0].trans.GetComponent<UISprite>().width;
         spheight = numberArry[0].trans.GetComponent<UISprite>().height;
 
-        UpdateCurrentNeedTouchGraph(xx[UnityEngine.Random.Range(0, 1)]);
+        UpdateCurrentNeedTouchGraph(letters[UnityEngine.Random.Range(0, 1)]);
         jifen = 0;
         jifenLabel.text = jifen.ToString();
     }
@@ -212,9 +212,7 @@ public class GameZhuaZiMuConfig : BaseConfig
     {
         if (_DeadList.Count > 0)
         {
-            int k = _DeadList[UnityEngine.Random.Range(0, _DeadList.Count)];
-
-            return k;
+            return _DeadList[UnityEngine.Random.Range(0, _DeadList.Count)];
         }
         return -1;
     }
