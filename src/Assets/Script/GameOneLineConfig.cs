@@ -301,7 +301,7 @@ public class GameOneLineConfig : MonoBehaviour
             int count = len - 1;
             Vector2 point1 = linerender.GetPosition(linerender.positionCount - 1);
             Vector2 point2 = linerender.GetPosition(linerender.positionCount - 2);
-            if (intersect2(poses[count - 1], poses[count], poses[count], end))
+            if (turnsBack(poses[count - 1], poses[count], poses[count], end))
             {
                 lenth = (point1 - point2).magnitude;
                 deletelenth = (new Vector3(dela.x, dela.y, 0)).magnitude+ OverLayDeleteLenth;
@@ -326,7 +326,7 @@ public class GameOneLineConfig : MonoBehaviour
 
             for (int i = 1; i < poses.Length-1; i++)
             {
-                if (intersect3(pre, poses[i], poses[poses.Length - 1], end+ toucheffect))
+                if (intersect(pre, poses[i], poses[poses.Length - 1], end+ toucheffect))
                 {
                     return;
                 }
@@ -343,10 +343,8 @@ public class GameOneLineConfig : MonoBehaviour
 
     }
 
-   private bool intersect2(Vector3 aa, Vector3 bb, Vector3 cc, Vector3 dd)
+   private bool turnsBack(Vector3 aa, Vector3 bb, Vector3 cc, Vector3 dd)
     {
-        double delta = determinant(bb.x - aa.x, dd.x - cc.x, dd.y - cc.y, bb.y - aa.y);
-
         Vector3 result1 = bb - aa;
         Vector3 result2 = dd - cc;
         if (Vector3.Dot(result1, result2) <= 0)
@@ -361,9 +359,9 @@ public class GameOneLineConfig : MonoBehaviour
 
     float determinant(float v1, float v2, float v3, float v4)  // 行列式
     {
-        return (float)(v1 * v3 - v2 * v4);
+        return v1 * v3 - v2 * v4;
     }
-    bool intersect3(Vector3 aa, Vector3 bb, Vector3 cc, Vector3 dd)
+    bool intersect(Vector3 aa, Vector3 bb, Vector3 cc, Vector3 dd)
     {
         double delta = determinant(bb.x - aa.x, dd.x - cc.x, dd.y - cc.y, bb.y - aa.y);
         if (delta <= 1e-6 && delta >= -1e-6)
@@ -417,7 +415,7 @@ public class GameOneLineConfig : MonoBehaviour
         bool isgameover = true;
         for (int i = 0; i < liners.Length; i++)
         {
-            if (intersect3(liners[i].GetPosition(0), liners[i].GetPosition(1), posone, postwo))
+            if (intersect(liners[i].GetPosition(0), liners[i].GetPosition(1), posone, postwo))
             {
                 liners[i].transform.GetComponent<OneLineGame_Static>().UpdateLine(foward);
             }
