@@ -48,7 +48,7 @@ public class GameFindDiffConfig : BaseConfig
 		ChangeBg(currentIndex);
 	}
 
-	public int CoutInRect()
+	public int SpotUnderMouse()
 	{
 		Vector3 pos = Input.mousePosition;
 		Vector3 result = Camera.main.ScreenToWorldPoint(pos);
@@ -102,7 +102,7 @@ public class GameFindDiffConfig : BaseConfig
 		if (!canTouch)
 			return;
 		int result = -1;
-		if ((result = CoutInRect()) != -1)
+		if ((result = SpotUnderMouse()) != -1)
 		{
 			if (!FoundedArry[result])
 			{

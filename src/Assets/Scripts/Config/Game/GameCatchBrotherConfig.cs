@@ -135,7 +135,7 @@ public class GameCatchBrotherConfig : BaseConfig
         numberArry.Clear();
     }
 
-    public GameObject CoutInRect()
+    public GameObject GraphUnderMouse()
     {
         Vector3 mousepos = Input.mousePosition;
         Vector3 globalpos = Camera.main.ScreenToWorldPoint(mousepos);
@@ -153,7 +153,7 @@ public class GameCatchBrotherConfig : BaseConfig
     void ClickGraph()
     {
         if (!canTouch) return;
-        GameObject obj = CoutInRect();
+        GameObject obj = GraphUnderMouse();
         if (obj == null) return;
         if (OneTrans == null)
         {
