@@ -494,15 +494,14 @@ public class GameOneLineConfig : MonoBehaviour
 
     void UpdateLine(Vector2 point)
     {
-        LineRenderer lineR = linerender;
-        if (lineR.positionCount == 0)
+        if (linerender.positionCount == 0)
         {
             AddPoint(point);
         }
         else
         {
-            Vector2 pre = lineR.GetPosition(lineR.positionCount - 1);
-            float disance = Vector2.Distance(point, lineR.GetPosition(lineR.positionCount - 1));
+            Vector2 pre = linerender.GetPosition(linerender.positionCount - 1);
+            float disance = Vector2.Distance(point, linerender.GetPosition(linerender.positionCount - 1));
             Vector2 dir = point - pre;
             if (disance > 0.15f)
             {
@@ -513,7 +512,7 @@ public class GameOneLineConfig : MonoBehaviour
                     {
                         return;
                     }
-                    this.JustifyLine(lineR.GetPosition(lineR.positionCount - 1), pre,true);
+                    this.JustifyLine(linerender.GetPosition(linerender.positionCount - 1), pre,true);
                     AddPoint(pre);
                 }
 
@@ -524,7 +523,7 @@ public class GameOneLineConfig : MonoBehaviour
                     {
                         return;
                     }
-                    this.JustifyLine(lineR.GetPosition(lineR.positionCount - 1), pre,true);
+                    this.JustifyLine(linerender.GetPosition(linerender.positionCount - 1), pre,true);
                     AddPoint(pre);
                 }
             }
