@@ -122,8 +122,8 @@ public class GameSDConfig : BaseConfig {
         if (ShuDuArry[hangindex, lieindex] == 0) {
             for (int i = 0; i < 9; i++) {
                 //维护横排存在的数字             //维护竖排存在的数字             //维护9宫格存在的数字
-                bool flag = ExistH[lieindex, RandomArry[i]] || ExistV[hangindex, RandomArry[i]] || ExistPiece[hangindex / 3, lieindex / 3, RandomArry[i]];
-                if (!flag) {//当横排 竖排 和九宫格中都不存在这个数字时，才可以向里面填充这个数字
+                bool exists = ExistH[lieindex, RandomArry[i]] || ExistV[hangindex, RandomArry[i]] || ExistPiece[hangindex / 3, lieindex / 3, RandomArry[i]];
+                if (!exists) {//当横排 竖排 和九宫格中都不存在这个数字时，才可以向里面填充这个数字
                     ShuDuArry[hangindex, lieindex] = (byte)(RandomArry[i]);
                     ExistH[lieindex, RandomArry[i]] = true;
                     ExistV[hangindex, RandomArry[i]] = true;
@@ -153,8 +153,8 @@ public class GameSDConfig : BaseConfig {
         //先填写已有的位置
         for (int hang = 0; hang < 9; hang++) {
             for (int lie = 0; lie < 9; lie++) {
-                bool flag = ExistH[lie, ShuDuArry[hang, lie]] || ExistV[hang, ShuDuArry[hang, lie]] || ExistPiece[hang / 3, lie / 3, ShuDuArry[hang, lie]];
-                if (!flag&&!itemArry[lie,hang].canChange ) {//当横排 竖排 和九宫格中都不存在这个数字时，才可以向里面填充这个数字
+                bool exists = ExistH[lie, ShuDuArry[hang, lie]] || ExistV[hang, ShuDuArry[hang, lie]] || ExistPiece[hang / 3, lie / 3, ShuDuArry[hang, lie]];
+                if (!exists&&!itemArry[lie,hang].canChange ) {//当横排 竖排 和九宫格中都不存在这个数字时，才可以向里面填充这个数字
                     ExistH[lie, ShuDuArry[hang, lie]] = true;
                     ExistV[hang, ShuDuArry[hang, lie]] = true;
                     ExistPiece[hang / 3, lie / 3, ShuDuArry[hang, lie]] = true;
@@ -174,8 +174,8 @@ public class GameSDConfig : BaseConfig {
                     right = false;
                 }
                 else {
-                    bool flag = ExistH[lie, ShuDuArry[hang, lie]] || ExistV[hang, ShuDuArry[hang, lie]] || ExistPiece[hang / 3, lie / 3, ShuDuArry[hang, lie]];
-                    if (flag) {
+                    bool exists = ExistH[lie, ShuDuArry[hang, lie]] || ExistV[hang, ShuDuArry[hang, lie]] || ExistPiece[hang / 3, lie / 3, ShuDuArry[hang, lie]];
+                    if (exists) {
                         GameObject _error = NGUITools.AddChild(itemArry[lie, hang].gameObject, PoolManager.Pools["Graph_Group1"].prefabs["resultItem"].gameObject);
                         _error.transform.GetComponent<UISprite>().spriteName = "icon_error";
                         _error.transform.GetComponent<UISprite>().alpha = 0.5f;

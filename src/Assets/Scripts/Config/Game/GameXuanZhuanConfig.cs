@@ -40,9 +40,9 @@ public class GameXuanZhuanConfig : BaseConfig
         {
             Texture2D tex2d = new Texture2D(this._smallWidth, this._smallHeight, TextureFormat.RGB24, true);
             
-            int yo = i / 8;
-            int xo = i % 8;
-            Color[] colors = texture2d.GetPixels(xo * this._smallWidth, this._Texheight - (yo + 1) * this._smallHeight, this._smallWidth, this._smallHeight);
+            int row = i / 8;
+            int col = i % 8;
+            Color[] colors = texture2d.GetPixels(col * this._smallWidth, this._Texheight - (row + 1) * this._smallHeight, this._smallWidth, this._smallHeight);
 
             tex2d.SetPixels(colors);
             tex2d.Apply();

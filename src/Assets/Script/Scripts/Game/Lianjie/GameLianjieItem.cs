@@ -11,10 +11,10 @@ public class GameLianjieItem : MonoBehaviour
     {
         if (name.Length > 0)
         {
-            string mn = ConvertName(name[0]);
-            if (mn.Length > 0)
+            string spriteName = ConvertName(name[0]);
+            if (spriteName.Length > 0)
             {
-                transform.Find("sp").GetComponent<UISprite>().spriteName = mn;
+                transform.Find("sp").GetComponent<UISprite>().spriteName = spriteName;
                 transform.Find("sp").localEulerAngles = new Vector3(0, 0, ConverNameToAngle(name[1]));
             }
             else
