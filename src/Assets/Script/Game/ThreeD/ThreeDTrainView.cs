@@ -1,4 +1,3 @@
-using Localization = NGUIText.Alignment;
 using System;
 using UnityEngine;
 
@@ -76,7 +75,7 @@ public class ThreeDTrainView : BaseView
         GameObject subcanvas = NGUITools.AddChild(fullcanvas, PathologicalGames.PoolManager.Pools["CanvasPool"].prefabs["3DCanvas"].gameObject);
         ThreeD_TS_Canvas canvas = subcanvas.AddComponent<ThreeD_TS_Canvas>();
         canvas.Init();
-        _tiptype = (Globe.TipType)(4 + index);
+        _tiptype = Globe.TipType.ts1 + index;
 
         InstanceTipView(subcanvas);
         canvas.SetCanvas(index);
@@ -100,7 +99,7 @@ public class ThreeDTrainView : BaseView
         ThreeD_LT_Canvas canvas = subcanvas.AddComponent<ThreeD_LT_Canvas>();
         canvas.Init();
         canvas.SetCanvas(index);
-        _tiptype = (Globe.TipType)(15 + index);
+        _tiptype = Globe.TipType.lt1 + index;
 
         InstanceTipView(subcanvas);
     }
@@ -124,7 +123,7 @@ public class ThreeDTrainView : BaseView
         ThreeD_RH_Canvas canvas = subcanvas.AddComponent<ThreeD_RH_Canvas>();
         canvas.Init();
         canvas.SetCanvas(index);
-        _tiptype = (Globe.TipType)(13 + index);
+        _tiptype = Globe.TipType.rh1 + index;
 
         InstanceTipView(subcanvas);
     }
