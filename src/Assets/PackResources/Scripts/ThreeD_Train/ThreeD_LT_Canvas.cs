@@ -14,7 +14,7 @@ public class ThreeD_LT_Canvas : BaseThreeDCanvas
     private const string LT_Sub_PingTu      = "立体视3";
     private const int    LT_Round_Target    = 3;
     #endregion
-    LT_ConnectConfig ts_connectconfig = new LT_ConnectConfig();
+    LT_ConnectConfig lt_connect_config = new LT_ConnectConfig();
     LT_DDP_Config lt_ddp_config = new LT_DDP_Config();
     LT_PingTuConfig lt_pingtu_config = new LT_PingTuConfig();
 
@@ -81,7 +81,7 @@ public class ThreeD_LT_Canvas : BaseThreeDCanvas
     {
         LastChooseId = -1;
         LastChooseIndex = -1;
-        ts_connectconfig.NextTrain();
+        lt_connect_config.NextTrain();
         OnCreateLTConnect();
     }
     /// <summary>
@@ -93,8 +93,8 @@ public class ThreeD_LT_Canvas : BaseThreeDCanvas
         NGUITools.DestroyChildren(Container);
         LT_EnsureSession(LT_Sub_Connect);
 
-        ts_connectconfig.SetSpace(4, Screen.width, Screen.height);
-        LT_ConnectConfig config = ts_connectconfig;
+        lt_connect_config.SetSpace(4, Screen.width, Screen.height);
+        LT_ConnectConfig config = lt_connect_config;
 
         GameObject tempchild = null;
 
@@ -242,7 +242,7 @@ public class ThreeD_LT_Canvas : BaseThreeDCanvas
 
         int totalCount = config.Vertical_Numbers * config.Horizontal_Numbers;
         int[] numarr = new int[totalCount];   
-        int emptyCount = 0;
+        int filledCount = 0;
         // 随机生成 1-3 或 0，保证至少 9 个非 0
         for (int i = 0; i < totalCount; i++)
         {
@@ -257,10 +257,10 @@ public class ThreeD_LT_Canvas : BaseThreeDCanvas
                 if (row >= 2 && numarr[i - config.Horizontal_Numbers] == n && numarr[i - 2 * config.Horizontal_Numbers] == n)
                     n = (n % 3) + 1;
                 numarr[i] = n;
-                emptyCount++;
+                filledCount++;
             }
         }
-        if (emptyCount < 9)
+        if (filledCount < 9)
         {
             // 兜底：至少放 9 个 1~3
             for (int i = 0; i < 9 && i < totalCount; i++)
@@ -422,7 +422,7 @@ public class ThreeD_LT_Canvas : BaseThreeDCanvas
                 }
                 return 0f;
             case Globe.Train3D_LT_Type.LT_PingTu:
-                return Mathf.Clamp01((float)_lt_rounds / 1f);
+                return Mathf.Clamp01(_lt_rounds / 1f);
         }
         return 0f;
     }
