@@ -192,7 +192,6 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
         number_3d_config.Init();
         number_3d_config.SetSpace(ednum, Screen.width, Screen.height);
 
-        var srcarry = Enumerable.Range(1, 100).ToArray();
         var arry = Enumerable.Range(1, 100).ToArray().OrderBy(x => Guid.NewGuid()).ToArray();
 
         int[] finalArry = new int[number_3d_config.EdgeNum * number_3d_config.EdgeNum];
@@ -209,9 +208,9 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
                 UIEventListener.Get(obj).onClick = OnTS_NumberClick;
                 finalArry[i * number_3d_config.EdgeNum + j] = arry[i * number_3d_config.EdgeNum + j];
 
-                int randomx = UnityEngine.Random.Range(-number_3d_config.fontSize / 3, number_3d_config.fontSize / 3);
-                int randomy = UnityEngine.Random.Range(-number_3d_config.fontSize / 3, number_3d_config.fontSize / 3);
-                obj.transform.localPosition = new Vector3((j - (number_3d_config.EdgeNum - 1) / 2.0f) * number_3d_config.Horizontal_Space + randomy, ((number_3d_config.EdgeNum - 1) / 2.0f - i) * number_3d_config.Vertical_Space + randomx, 0);
+                int offsetY = UnityEngine.Random.Range(-number_3d_config.fontSize / 3, number_3d_config.fontSize / 3);
+                int offsetX = UnityEngine.Random.Range(-number_3d_config.fontSize / 3, number_3d_config.fontSize / 3);
+                obj.transform.localPosition = new Vector3((j - (number_3d_config.EdgeNum - 1) / 2.0f) * number_3d_config.Horizontal_Space + offsetX, ((number_3d_config.EdgeNum - 1) / 2.0f - i) * number_3d_config.Vertical_Space + offsetY, 0);
             }
         }
         Array.Sort(finalArry);
@@ -418,10 +417,10 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
         int Spacing = (Screen.width - 300 - gridWidth) / 3;
         int px = -(Screen.width - 300 - gridWidth) / 2;
         int py = (Screen.height - gridWidth - 100) / 2;
-        int pexitypt = (py - gridWidth / 3) * 2;
+        int textureHeight = (py - gridWidth / 3) * 2;
         int textureWidth = Screen.width - 200;
         obj.transform.Find("Texture").GetComponent<UITexture>().width = textureWidth;
-        obj.transform.Find("Texture").GetComponent<UITexture>().height = pexitypt;
+        obj.transform.Find("Texture").GetComponent<UITexture>().height = textureHeight;
         fzgroup.localPosition = new Vector3(0, py, 0);
         for (int i = 0; i < fzgroup.childCount; i++)
         {
@@ -434,7 +433,6 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
     {
         TS_EnsureSession(TS_Sub_FZ);
         Transform fzgroup = obj.transform.Find("fzgroup");
-        var Arry = Enumerable.Range(1, 5).ToArray();
         var randomarry = Enumerable.Range(1, 5).ToArray().OrderBy(x => Guid.NewGuid()).ToArray();
         for (int i = 0; i < fzgroup.childCount; i++)
         {
@@ -464,10 +462,8 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
         Tv.Find("mainTex").gameObject.SetActive(false);
         ts_find_config.CanTouchAnswer = false;
         yield return new WaitForSeconds(1.0f);
-        var Arry = Enumerable.Range(1, 22).ToArray();
         var randomarry = Enumerable.Range(1, 22).ToArray().OrderBy(x => Guid.NewGuid()).ToArray();
         Transform grid = obj.transform.Find("Grid");
-        int cout = grid.childCount;
         ts_find_config.CurrentValue = UnityEngine.Random.Range(0, 7);
         NGUITools.DestroyChildren(grid);
         for (int i = 0; i < 7; i++)
@@ -487,21 +483,21 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
     {
         if (!ts_find_config.CanTouchAnswer) return;
         int index = obj.transform.GetSiblingIndex();
-        GameObject wrong = NGUITools.AddChild(obj, PoolManager.Pools["Graph_Group1"].prefabs["resultItem"].gameObject);
+        GameObject resultIcon = NGUITools.AddChild(obj, PoolManager.Pools["Graph_Group1"].prefabs["resultItem"].gameObject);
         bool result = index == ts_find_config.CurrentValue;
         TS_AddClick(result);
         if (result) TS_RoundDone(TS_Sub_Find);
         Debug.Log(index + " " + ts_find_config.CurrentValue);
         if (result)
         {
-            wrong.GetComponent<UISprite>().spriteName = "icon_ok";
-            var tw = TweenAlpha.Begin(wrong.gameObject, 0.5f, 0, 0);
+            resultIcon.GetComponent<UISprite>().spriteName = "icon_ok";
+            var tw = TweenAlpha.Begin(resultIcon.gameObject, 0.5f, 0, 0);
             tw.style = UITweener.Style.Loop;
         }
         else
         {
-            wrong.GetComponent<UISprite>().spriteName = "icon_error";
-            var tw = TweenAlpha.Begin(wrong.gameObject, 0.5f, 0, 0);
+            resultIcon.GetComponent<UISprite>().spriteName = "icon_error";
+            var tw = TweenAlpha.Begin(resultIcon.gameObject, 0.5f, 0, 0);
             tw.style = UITweener.Style.Loop;
         }
         StartCoroutine(TsFindReTrain(Graph_list[0]));
@@ -537,26 +533,24 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
         ts_move_config.Init();
         Transform gz = obj.transform.Find("guizi");
         Transform fl = obj.transform.Find("floor");
-        var arry = Enumerable.Range(0, 12).ToArray();
         var randomarry = Enumerable.Range(0, 12).ToArray().OrderBy(x => Guid.NewGuid()).ToArray();
-        var pxarry = Enumerable.Range(1, 30).ToArray();
         var pxrandom = Enumerable.Range(1, 30).ToArray().OrderBy(x => Guid.NewGuid()).ToArray();
-        int[] gwfw = new int[12];
-        for (int k = 0; k < gwfw.Length; k++)
+        int[] colorIndexes = new int[12];
+        for (int k = 0; k < colorIndexes.Length; k++)
         {
-            gwfw[k] = UnityEngine.Random.Range(0, 2);
+            colorIndexes[k] = UnityEngine.Random.Range(0, 2);
             fl.GetChild(k).gameObject.SetActive(true);
         }
-        for (int s = 0; s < gwfw.Length; s++)
+        for (int s = 0; s < colorIndexes.Length; s++)
         {
-            UITexture fltexture = gz.GetChild(s).GetComponent<UITexture>();
-            UITexture gwtexture = fl.GetChild(s).GetComponent<UITexture>();
-            fltexture.GetComponent<itemInfo>().SetInfo(s, pxrandom[s]);
-            gwtexture.GetComponent<itemInfo>().SetInfo(randomarry[s], pxrandom[randomarry[s]]);
-            ts_move_config.SetTex(fltexture, gwfw[s], pxrandom[s]);
-            ts_move_config.SetTex(gwtexture, 1 - gwfw[randomarry[s]], pxrandom[randomarry[s]]);
-            UIEventListener.Get(gwtexture.gameObject).onDrag = ts_move_config.OnDrag;
-            UIEventListener.Get(gwtexture.gameObject).onPress = ts_move_config.OnPress;
+            UITexture guiziTexture = gz.GetChild(s).GetComponent<UITexture>();
+            UITexture floorTexture = fl.GetChild(s).GetComponent<UITexture>();
+            guiziTexture.GetComponent<itemInfo>().SetInfo(s, pxrandom[s]);
+            floorTexture.GetComponent<itemInfo>().SetInfo(randomarry[s], pxrandom[randomarry[s]]);
+            ts_move_config.SetTex(guiziTexture, colorIndexes[s], pxrandom[s]);
+            ts_move_config.SetTex(floorTexture, 1 - colorIndexes[randomarry[s]], pxrandom[randomarry[s]]);
+            UIEventListener.Get(floorTexture.gameObject).onDrag = ts_move_config.OnDrag;
+            UIEventListener.Get(floorTexture.gameObject).onPress = ts_move_config.OnPress;
         }
     }
     void OnCreateTSBall()
@@ -636,7 +630,7 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
         if (duration < 0f) duration = 0f;
         if (completion < 0f) completion = 0f;
         if (completion > 1f) completion = 1f;
-        float accuracy = _ts_clicks > 0 ? (float)_ts_correct / (float)_ts_clicks : 0f;
+        float accuracy = _ts_clicks > 0 ? (float)_ts_correct / _ts_clicks : 0f;
         TrainCollect.Report(TS_Category, _ts_sub, _ts_clicks, duration, accuracy, completion);
     }
 
@@ -653,11 +647,11 @@ public class ThreeD_TS_Canvas : BaseThreeDCanvas
                 return _ts_rounds / (float)TS_Round_Target;
             case Globe.Train3D_TS_Type.TS_Connect:
                 if (_ts_connect_total <= 0) return 0f;
-                return Mathf.Clamp01(1f - (float)_ts_connect_left / (float)_ts_connect_total);
+                return Mathf.Clamp01(1f - (float)_ts_connect_left / _ts_connect_total);
             case Globe.Train3D_TS_Type.TS_Move:
                 Transform gz = ts_move_config.GuiZi_Trans;
                 if (gz == null || gz.childCount <= 0) return 0f;
-                return Mathf.Clamp01((float)ts_move_config.successNumber / (float)gz.childCount);
+                return Mathf.Clamp01((float)ts_move_config.successNumber / gz.childCount);
             case Globe.Train3D_TS_Type.TS_Ball:
                 if (Graph_list.Count > 0 && Graph_list[0] != null)
                 {
