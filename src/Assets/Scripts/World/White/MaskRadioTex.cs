@@ -6,7 +6,7 @@ public class MaskRadioTex : MonoBehaviour {
 
     UITexture tex;
     OnClose closefull;
-    float radio = 40;
+    float radius = 40;
     float thickness = 3;
 
     public void SetCloseDelege(OnClose close)
@@ -35,7 +35,7 @@ public class MaskRadioTex : MonoBehaviour {
         tex.height = Screen.height;
 
 
-        radio = 46 * Screen.height / 1080f;
+        radius = 46 * Screen.height / 1080f;
         Texture2D texture = new Texture2D(Screen.width / 10, Screen.height / 10, TextureFormat.RGBA32, true);
         Color[] colors = new Color[texture.width * texture.height];
 
@@ -46,11 +46,11 @@ public class MaskRadioTex : MonoBehaviour {
             {
                 float al = 1;
                 float radius_pixel = Vector2.Distance(new Vector2(x, y), new Vector2(texture.width / 2f - 0.02f * texture.width, texture.height / 2f - 0.041f * texture.height));
-                if (radius_pixel < radio)
+                if (radius_pixel < radius)
                 {
-                    if (radius_pixel > radio - thickness)
+                    if (radius_pixel > radius - thickness)
                     {
-                        al = 1 - (radio - radius_pixel) / thickness;
+                        al = 1 - (radius - radius_pixel) / thickness;
                     }
                     else
                     {
