@@ -131,8 +131,8 @@ public class WeakCanvas : BaseCanvas
         var a = Number_config;
         a.SetConfig(edgenum);
         Debug.Log(a.AllNum + "ddd");
-        int[] aar = Enumerable.Range(1, a.AllNum).ToArray();
-        int[] regatt = aar.OrderBy((int x) => { return Guid.NewGuid(); }).ToArray();
+        int[] numbers = Enumerable.Range(1, a.AllNum).ToArray();
+        int[] shuffledNumbers = numbers.OrderBy((int x) => { return Guid.NewGuid(); }).ToArray();
         var gameobject = NGUITools.AddChildNew(this.Container.gameObject, new GameObject());
         TweenShowContainer();
         this.Graph_list.Add(gameobject);
@@ -149,12 +149,12 @@ public class WeakCanvas : BaseCanvas
                 var itemobj = NGUITools.AddChild(gameobject, PoolManager.Pools["Graph_Group1"].prefabs["weak_number_item"].gameObject);
                 itemobj.transform.localPosition = new Vector3((h - (a.EdgeNum + j) / 2f) * a.EdgeWidth + (a.EdgeWidth / 2), (a.EdgeNum - j - 1) * a.EdgeWidth * 0.86f, 0);
                 int index = a.GetColorIndex(j, h);
-                itemobj.GetComponent<WeakNumberItem>().SetNumberItem(a.EdgeWidth, a.LabelSize, index, regatt[k++], showText);
+                itemobj.GetComponent<WeakNumberItem>().SetNumberItem(a.EdgeWidth, a.LabelSize, index, shuffledNumbers[k++], showText);
                 if (j < a.EdgeNum - 1)
                 {
                     itemobj = NGUITools.AddChild(gameobject, PoolManager.Pools["Graph_Group1"].prefabs["weak_number_item"].gameObject);
                     itemobj.transform.localPosition = new Vector3((h - (a.EdgeNum + j) / 2f) * a.EdgeWidth + (a.EdgeWidth / 2), -(a.EdgeNum - j - 1) * a.EdgeWidth * 0.86f, 0);
-                    itemobj.GetComponent<WeakNumberItem>().SetNumberItem(a.EdgeWidth, a.LabelSize, index, regatt[k++], showText);
+                    itemobj.GetComponent<WeakNumberItem>().SetNumberItem(a.EdgeWidth, a.LabelSize, index, shuffledNumbers[k++], showText);
                 }
             }
         }
@@ -355,8 +355,8 @@ public class WeakCanvas : BaseCanvas
 
         var item = NGUITools.AddChild(Container.gameObject, PoolManager.Pools["Graph_Group1"].prefabs["BgItem"].gameObject);
         this.Graph_list.Add(item);
-        UISprite spr =(UISprite) item.GetComponent<UISprite>();
-        UIWidget wiget = (UIWidget)this.Container.GetComponent<UIWidget>();
+        UISprite spr = item.GetComponent<UISprite>();
+        UIWidget wiget = this.Container.GetComponent<UIWidget>();
         spr.width = wiget.width-100;
         spr.height = wiget.height - 50;
         spr.color = new Color(255/255f, 248 / 255f, 214 / 255f);
