@@ -138,12 +138,12 @@ public class TS_Line_Config : BaseConfig
             Vector2 start = TouchPointList[0];
             Vector2 end = TouchPointList[1];
             TouchPointList.RemoveAt(0);
-             bool falg = IsInAnswer(start, end);
+             bool inAnswer = IsInAnswer(start, end);
             if (_onClick != null)
             {
-                _onClick.Invoke(falg);
+                _onClick.Invoke(inAnswer);
             }
-            if (falg)
+            if (inAnswer)
             {
                 LineTo(start, end, new Color(0, 0.5f, 1), colorblue);
                 AddLine(start, end, TouchLineList, "blue");
@@ -225,7 +225,7 @@ public class TS_Line_Config : BaseConfig
         {
             Vector2 start = LineList[i].startPos;
             Vector2 end = LineList[i].endPos;
-            bool flag = false;
+            bool connected = false;
             for (int j = 0; j < TouchLineList.Count; j++)
             {
                 Vector2 startj = TouchLineList[j].startPos;
@@ -234,12 +234,12 @@ public class TS_Line_Config : BaseConfig
                 {
                     if (CompareTo(startj, start) <= 0 && CompareTo(end, endj) <= 0)
                     {
-                        flag = true;
+                        connected = true;
                         break;
                     }
                 }
             }
-            if (!flag)//如有一条没连接
+            if (!connected)//如有一条没连接
                 return false;
         }
         return true;
