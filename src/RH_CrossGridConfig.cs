@@ -10,32 +10,32 @@ public class RH_Cross_Config : BaseConfig
 
 	public void DrawTexture()
 	{
-		int crossSize = this.CrossSize;
-		int crossSize2 = this.CrossSize;
+		int width = this.CrossSize;
+		int height = this.CrossSize;
 		if (this.tex2dred != null)
 		{
 			UnityEngine.Object.Destroy(this.tex2dred);
 			UnityEngine.Object.Destroy(this.tex2dblue);
 		}
-		this.tex2dred = new Texture2D(crossSize, crossSize2, TextureFormat.ARGB32, true);
-		this.tex2dblue = new Texture2D(crossSize, crossSize2, TextureFormat.ARGB32, true);
-		this.colorred = new Color[crossSize * crossSize2];
-		this.colorblue = new Color[crossSize * crossSize2];
-		bool flag = UnityEngine.Random.Range(0, 2) == 1;
-		for (int i = 0; i < crossSize2; i += 10)
+		this.tex2dred = new Texture2D(width, height, TextureFormat.ARGB32, true);
+		this.tex2dblue = new Texture2D(width, height, TextureFormat.ARGB32, true);
+		this.colorred = new Color[width * height];
+		this.colorblue = new Color[width * height];
+		bool fillSquare = UnityEngine.Random.Range(0, 2) == 1;
+		for (int i = 0; i < height; i += 10)
 		{
-			for (int j = 0; j < crossSize; j += 10)
+			for (int j = 0; j < width; j += 10)
 			{
-				if (flag || (float)((int)Vector2.Distance(new Vector2((float)i, (float)j), new Vector2((float)(crossSize / 2), (float)(crossSize / 2)))) < (float)(crossSize / 2))
+				if (fillSquare || (int)Vector2.Distance(new Vector2(i, j), new Vector2(width / 2, width / 2)) < width / 2)
 				{
 					if (UnityEngine.Random.Range(0, 3) % 3 == 0)
 					{
-						this.CopyDotToTex(this.colorred, j, i, crossSize, crossSize2);
+						this.CopyDotToTex(this.colorred, j, i, width, height);
 					}
 				}
 			}
 		}
-		this.CreateBlueTex(this.colorred, this.colorblue, crossSize, crossSize2);
+		this.CreateBlueTex(this.colorred, this.colorblue, width, height);
 		if (this.offect > 0)
 		{
 			this.HebingPosition();
@@ -77,21 +77,21 @@ public class RH_Cross_Config : BaseConfig
 
 	public void CopyDotToTex(Color[] colorarry, int startx, int starty, int width, int height)
 	{
-		int num = width / 30;
-		int num2 = (startx + num >= width) ? width : (startx + num);
-		int num3 = (starty + num >= height) ? height : (starty + num);
-		float num4 = (float)num / 2f;
-		for (int i = starty; i < num3; i++)
+		int dw = width / 30;
+		int endx = (startx + dw >= width) ? width : (startx + dw);
+		int endy = (starty + dw >= height) ? height : (starty + dw);
+		float radius = dw / 2f;
+		for (int i = starty; i < endy; i++)
 		{
-			for (int j = startx; j < num2; j++)
+			for (int j = startx; j < endx; j++)
 			{
 				if (colorarry[i * width + j].a <= 0f)
 				{
-					Vector2 rhs = new Vector2((float)(startx + num / 2), (float)(starty + num / 2));
-					Vector2 lhs = new Vector2((float)j, (float)i);
-					float num5 = Vector2.Distance(lhs, rhs);
-					float a = (num5 <= num4) ? 1f : 0f;
-					colorarry[i * width + j] = new Color(1f, 0f, 0f, colorarry[i * width + j].a + a);
+					Vector2 center = new Vector2(startx + dw / 2, starty + dw / 2);
+					Vector2 others = new Vector2(j, i);
+					float distanceToC = Vector2.Distance(others, center);
+					float percent = (distanceToC <= radius) ? 1f : 0f;
+					colorarry[i * width + j] = new Color(1f, 0f, 0f, colorarry[i * width + j].a + percent);
 				}
 			}
 		}
@@ -99,22 +99,22 @@ public class RH_Cross_Config : BaseConfig
 
 	public void CreateBlueTex(Color[] colorarry, Color[] colorarry2, int width, int height)
 	{
-		int num = 2;
-		int num2 = 2;
-		float b = (float)height / 2f;
-		for (int i = num; i < height; i++)
+		int heightstar = 2;
+		int widthstar = 2;
+		float center = height / 2f;
+		for (int i = heightstar; i < height; i++)
 		{
-			for (int j = num2; j < width; j++)
+			for (int j = widthstar; j < width; j++)
 			{
-				float num3 = Vector2.Distance(new Vector2((float)i, (float)j), new Vector2(b, b));
-				if (num3 > (float)(width / 3))
+				float distance = Vector2.Distance(new Vector2(i, j), new Vector2(center, center));
+				if (distance > width / 3)
 				{
-					if (colorarry[(i - num) * width + (j - num2)].a > 0f)
+					if (colorarry[(i - heightstar) * width + (j - widthstar)].a > 0f)
 					{
 						colorarry2[i * width + j] = new Color(0f, 128f / 255f, 1f, 1f);
 					}
 				}
-				else if ((i - num - 4) * width + (j - num2 - 4) >= 0 && colorarry[(i - num - 4) * width + (j - num2 - 4)].a > 0f)
+				else if ((i - heightstar - 4) * width + (j - widthstar - 4) >= 0 && colorarry[(i - heightstar - 4) * width + (j - widthstar - 4)].a > 0f)
 				{
 					colorarry2[i * width + j] = new Color(0f, 128f / 255f, 1f, 1f);
 				}
@@ -129,8 +129,8 @@ public class RH_Cross_Config : BaseConfig
 			return;
 		}
 		int crossSize = this.CrossSize;
-		this.uitexureleft.transform.localPosition = new Vector3((float)(-(float)this.offect), 0f, 0f);
-		this.uitextureright.transform.localPosition = new Vector3((float)this.offect, 0f, 0f);
+		this.uitexureleft.transform.localPosition = new Vector3(-(float)this.offect, 0f, 0f);
+		this.uitextureright.transform.localPosition = new Vector3(this.offect, 0f, 0f);
 		int num = Mathf.Abs(this.offect);
 		for (int i = 0; i < crossSize; i++)
 		{
@@ -171,8 +171,8 @@ public class RH_Cross_Config : BaseConfig
 			return;
 		}
 		int crossSize = this.CrossSize;
-		this.uitexureleft.transform.localPosition = new Vector3((float)(-(float)this.offect), 0f, 0f);
-		this.uitextureright.transform.localPosition = new Vector3((float)this.offect, 0f, 0f);
+		this.uitexureleft.transform.localPosition = new Vector3(-(float)this.offect, 0f, 0f);
+		this.uitextureright.transform.localPosition = new Vector3(this.offect, 0f, 0f);
 		for (int i = 0; i < crossSize; i++)
 		{
 			for (int j = 0; j < crossSize; j++)
