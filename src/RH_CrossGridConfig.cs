@@ -131,7 +131,7 @@ public class RH_Cross_Config : BaseConfig
 		int crossSize = this.CrossSize;
 		this.uitexureleft.transform.localPosition = new Vector3(-(float)this.offect, 0f, 0f);
 		this.uitextureright.transform.localPosition = new Vector3(this.offect, 0f, 0f);
-		int num = Mathf.Abs(this.offect);
+		int shift = Mathf.Abs(this.offect);
 		for (int i = 0; i < crossSize; i++)
 		{
 			for (int j = 0; j < crossSize; j++)
@@ -139,7 +139,7 @@ public class RH_Cross_Config : BaseConfig
 				int index = i * crossSize + j;
 				this.colorhered[index] = new Color(0f, 0f, 0f, 0f);
 				this.colorheblue[index] = new Color(0f, 0f, 0f, 0f);
-				if (j >= num * 2 && this.colorblue[index].b > 0f && this.colorblue[index].a > 0f && this.colorred[index - num * 2].r > 0f && this.colorred[index - num * 2].a > 0f)
+				if (j >= shift * 2 && this.colorblue[index].b > 0f && this.colorblue[index].a > 0f && this.colorred[index - shift * 2].r > 0f && this.colorred[index - shift * 2].a > 0f)
 				{
 					this.colorheblue[index] = Color.black;
 				}
@@ -147,7 +147,7 @@ public class RH_Cross_Config : BaseConfig
 				{
 					this.colorheblue[index] = this.colorblue[index];
 				}
-				if (j >= this.uitexureleft.width - num * 2 || this.colorred[index].r <= 0f || this.colorred[index].a <= 0f || this.colorblue[index + num * 2].b <= 0f || this.colorblue[index + num * 2].a <= 0f)
+				if (j >= this.uitexureleft.width - shift * 2 || this.colorred[index].r <= 0f || this.colorred[index].a <= 0f || this.colorblue[index + shift * 2].b <= 0f || this.colorblue[index + shift * 2].a <= 0f)
 				{
 					if (this.colorred[index].r > 0f && this.colorred[index].a > 0f)
 					{

@@ -19,8 +19,8 @@ public class RH_Graph_Config : BaseConfig
 		OnKeyBoardToggle._instance.rightArrowDown = new OnKeyBoardToggle.KeyDownDelege(this.OnRH_Cross_RightArrowDown);
 		OnKeyBoardToggle._instance.SetSuccessDelehe(new OnKeyBoardToggle.SuccessDelege(this.TimeUpdate));
 		this.movetime.SetTimeOverEvent(new Timer.EventHandler(this.MoveOffect));
-		this.colorhered = new Color[262144];
-		this.colorheblue = new Color[262144];
+		this.colorhered = new Color[TexSize * TexSize];
+		this.colorheblue = new Color[TexSize * TexSize];
 	}
 
 	private void OnRH_Cross_LeftArrowDown()
@@ -54,14 +54,14 @@ public class RH_Graph_Config : BaseConfig
 			UnityEngine.Object.Destroy(this.tex2dred);
 			UnityEngine.Object.Destroy(this.tex2dblue);
 		}
-		this.tex2dred = new Texture2D(512, 512, TextureFormat.ARGB32, true);
-		this.tex2dblue = new Texture2D(512, 512, TextureFormat.ARGB32, true);
-		this.colorred = new Color[262144];
-		this.colorblue = new Color[262144];
-		Texture2D texture2D = Resources.Load("texture/RH_Graph/left/" + (this.GraphIndex + 1)) as Texture2D;
-		Texture2D texture2D2 = Resources.Load("texture/RH_Graph/right/" + (this.GraphIndex + 1)) as Texture2D;
-		this.colorred = texture2D.GetPixels();
-		this.colorblue = texture2D2.GetPixels();
+		this.tex2dred = new Texture2D(TexSize, TexSize, TextureFormat.ARGB32, true);
+		this.tex2dblue = new Texture2D(TexSize, TexSize, TextureFormat.ARGB32, true);
+		this.colorred = new Color[TexSize * TexSize];
+		this.colorblue = new Color[TexSize * TexSize];
+		Texture2D leftTexture = Resources.Load("texture/RH_Graph/left/" + (this.GraphIndex + 1)) as Texture2D;
+		Texture2D rightTexture = Resources.Load("texture/RH_Graph/right/" + (this.GraphIndex + 1)) as Texture2D;
+		this.colorred = leftTexture.GetPixels();
+		this.colorblue = rightTexture.GetPixels();
 		this.Hebing();
 	}
 
@@ -100,10 +100,10 @@ public class RH_Graph_Config : BaseConfig
 		{
 			return;
 		}
-		int height = 512;
-		this.uitexureleft.transform.localPosition = new Vector3((float)(-(float)this.offect), 0f, 0f);
-		this.uitextureright.transform.localPosition = new Vector3((float)this.offect, 0f, 0f);
-		int num = Mathf.RoundToInt((float)this.offect * (512f / (float)this.CrossSize));
+		int height = TexSize;
+		this.uitexureleft.transform.localPosition = new Vector3(-(float)this.offect, 0f, 0f);
+		this.uitextureright.transform.localPosition = new Vector3(this.offect, 0f, 0f);
+		int shift = Mathf.RoundToInt(this.offect * (TexSize / (float)this.CrossSize));
 		for (int i = 0; i < height; i++)
 		{
 			for (int j = 0; j < height; j++)
@@ -111,18 +111,18 @@ public class RH_Graph_Config : BaseConfig
 				int index = i * height + j;
 				this.colorhered[index] = new Color(0f, 0f, 0f, 0f);
 				this.colorheblue[index] = new Color(0f, 0f, 0f, 0f);
-				if (j >= num * 2 && this.colorred[index].r > 0f && this.colorred[index].a > 0f && this.colorblue[index - num * 2].b > 0f && this.colorblue[index - num * 2].a > 0f)
+				if (j >= shift * 2 && this.colorred[index].r > 0f && this.colorred[index].a > 0f && this.colorblue[index - shift * 2].b > 0f && this.colorblue[index - shift * 2].a > 0f)
 				{
 					this.colorhered[index] = Color.black;
-					this.colorheblue[index - num * 2] = Color.black;
+					this.colorheblue[index - shift * 2] = Color.black;
 				}
 				else if (this.colorred[index].r > 0f && this.colorred[index].a > 0f)
 				{
 					this.colorhered[index] = this.colorred[index];
 				}
-				if (j < this.uitexureleft.width - num * 2 && this.colorblue[index].r > 0f && this.colorblue[index].a > 0f && this.colorred[index + num * 2].b > 0f && this.colorred[index + num * 2].a > 0f)
+				if (j < this.uitexureleft.width - shift * 2 && this.colorblue[index].r > 0f && this.colorblue[index].a > 0f && this.colorred[index + shift * 2].b > 0f && this.colorred[index + shift * 2].a > 0f)
 				{
-					this.colorheblue[index - num * 2] = Color.black;
+					this.colorheblue[index - shift * 2] = Color.black;
 				}
 				else if (this.colorblue[index].b > 0f && this.colorblue[index].a > 0f)
 				{
@@ -144,10 +144,10 @@ public class RH_Graph_Config : BaseConfig
 		{
 			return;
 		}
-		int height = 512;
-		this.uitexureleft.transform.localPosition = new Vector3((float)(-(float)this.offect), 0f, 0f);
-		this.uitextureright.transform.localPosition = new Vector3((float)this.offect, 0f, 0f);
-		int num = Mathf.RoundToInt((float)Mathf.Abs(this.offect) * (512f / (float)this.CrossSize));
+		int height = TexSize;
+		this.uitexureleft.transform.localPosition = new Vector3(-(float)this.offect, 0f, 0f);
+		this.uitextureright.transform.localPosition = new Vector3(this.offect, 0f, 0f);
+		int shift = Mathf.RoundToInt(Mathf.Abs(this.offect) * (TexSize / (float)this.CrossSize));
 		for (int i = 0; i < height; i++)
 		{
 			for (int j = 0; j < height; j++)
@@ -155,7 +155,7 @@ public class RH_Graph_Config : BaseConfig
 				int index = i * height + j;
 				this.colorhered[index] = new Color(0f, 0f, 0f, 0f);
 				this.colorheblue[index] = new Color(0f, 0f, 0f, 0f);
-				if (j >= num * 2 && this.colorblue[index].b > 0f && this.colorblue[index].a > 0f && this.colorred[index - num * 2].r > 0f && this.colorred[index - num * 2].a > 0f)
+				if (j >= shift * 2 && this.colorblue[index].b > 0f && this.colorblue[index].a > 0f && this.colorred[index - shift * 2].r > 0f && this.colorred[index - shift * 2].a > 0f)
 				{
 					this.colorheblue[index] = Color.black;
 				}
@@ -163,7 +163,7 @@ public class RH_Graph_Config : BaseConfig
 				{
 					this.colorheblue[index] = this.colorblue[index];
 				}
-				if (j >= height - num * 2 || this.colorred[index].r <= 0f || this.colorred[index].a <= 0f || this.colorblue[index + num * 2].b <= 0f || this.colorblue[index + num * 2].a <= 0f)
+				if (j >= height - shift * 2 || this.colorred[index].r <= 0f || this.colorred[index].a <= 0f || this.colorblue[index + shift * 2].b <= 0f || this.colorblue[index + shift * 2].a <= 0f)
 				{
 					if (this.colorred[index].r > 0f && this.colorred[index].a > 0f)
 					{
