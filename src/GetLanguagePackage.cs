@@ -5,7 +5,7 @@ public class NumberConfig : BaseConfig
 {
 	public void SetConfig(int edgenum)
 	{
-		this.EdgeWidth = Mathf.RoundToInt(512f / (float)edgenum * (float)Screen.width / 1920f);
+		this.EdgeWidth = Mathf.RoundToInt(512f / edgenum * Screen.width / 1920f);
 		this.LabelSize = 240 / edgenum;
 		this.EdgeNum = edgenum;
 		this.AllNum = 0;

@@ -208,7 +208,7 @@ public class BaseSettingItem : MonoBehaviour {
             
             if(findTex.height > height)
             {
-                float scale = (float)(height - 20) / (float)findTex.height;
+                float scale = (float)(height - 20) / findTex.height;
 
                 findTex.width = (int)(findTex.width * scale);
                 findTex.height = height - 20;

@@ -94,7 +94,6 @@ public class TS_FZ_Config: BaseConfig
         int stepH = (maintexure.height-(int)startOffectPos.y)/ Vertical_Numbers;
         PosList.Insert(0,startPos);
         PosList.Add(endPos);
-        Vector2 temp = PosList[0];
         float randx = UnityEngine.Random.Range(-150f,150f);
         float randy = UnityEngine.Random.Range(-40f, 40f);
         for(int i = 1; i < PosList.Count; i++)
@@ -118,7 +117,7 @@ public class TS_FZ_Config: BaseConfig
         while (i <= 1)
         {
             i += 0.001f;
-            Vector3 pos = (Vector2)BezierN.bezier_interpolation_func(i,points);
+            Vector3 pos = BezierN.bezier_interpolation_func(i,points);
             CopyDotToTex((int)pos.x,(int)pos.y, color);
         }
     }

@@ -31,8 +31,8 @@ public class ThreeD_LT_Connect_Item : MonoBehaviour
         Color[] color2 = rawTex2.GetPixels();
         
 
-        Color[] zanshicolor = new Color[256 * 256];
-        Color[] zananshi2 = new Color[256 * 256];
+        Color[] zanshicolor = new Color[IMAGE_Width * IMAGE_Width];
+        Color[] zananshi2 = new Color[IMAGE_Width * IMAGE_Width];
         int distance = (id + 1) * 8;
         int imageWidth = IMAGE_Width;
         texture_1.transform.localPosition = new Vector3(distance, 0, 0);
