@@ -108,7 +108,6 @@ public class SettingItem : MonoBehaviour
     }
     public void LoadMoveSingle_DefaultSetting(int index)
     {
-        Globe.Train_Move_Single_Type _Train_Move_Single_Type = (Globe.Train_Move_Single_Type)index;
         settinginfo.Big = 12.3f;
        
         settinginfo.Speed =  8.2f;

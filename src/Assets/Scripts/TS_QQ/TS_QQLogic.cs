@@ -176,14 +176,13 @@ public class TS_QQLogic : MonoBehaviour
 
     public void instanceUpBall()
     {
-        BallItem batitem = AddBall();
+        AddBall();
     }
 
     public void instanceDownBall()
     {
         BallItem batitem = AddBall();
         if (batitem != null) {
-            UISprite titem = batitem.GetComponent<UISprite>();
             batitem.SetStPos(new Vector3(-w / 2,  h / 2 +100, 0));
             batitem.MotionType = Globe.MotionType.DownWard;
         }

@@ -101,8 +101,6 @@ public class TS_Move_Config : BaseConfig
     /// <param name="delta"></param>
     public void OnDrag(GameObject go, Vector2 delta)
     {
-        Vector3 ap = Input.mousePosition;
-
         Vector3 p2 = UICamera.mainCamera.ScreenToWorldPoint(Input.mousePosition);
         Vector3 LocalPostion = go.transform.parent.InverseTransformPoint(p2);
         go.transform.localPosition = LocalPostion;
@@ -114,7 +112,6 @@ public class TS_Move_Config : BaseConfig
     /// <returns></returns>
     public bool Triggle(GameObject obj)
     {
-        Vector3 ap = Input.mousePosition;
         Vector3 p2 = UICamera.mainCamera.ScreenToWorldPoint(Input.mousePosition);
         Vector3 LocalPostion = GuiZi_Trans.transform.InverseTransformPoint(p2);
         int _id = obj.GetComponent<itemInfo>()._id;

@@ -103,7 +103,6 @@ public class WeakFindPictureConfig : BaseConfig
             UIEventListener.Get(bg.gameObject).onClick = clickbg;
         }
         int picturenum = currentIndex + 1;
-        string path = "texture/" + picturenum + "/bg_" + picturenum;
         Texture bgsrc = Resources.Load("texture/FindPicture/" + picturenum + "/bg_" + picturenum) as Texture;
         Texture fgsrc = Resources.Load("texture/FindPicture/" + picturenum + "/fg_" + picturenum) as Texture;
         Texture itemsrc = Resources.Load("texture/FindPicture/" + picturenum + "/item_" + picturenum) as Texture;

@@ -517,11 +517,9 @@ public class JX_Config : BaseConfig
 			
 		Vector3 pos = obj.transform.InverseTransformPoint (mousepos);
 
-		Vector2 ClickPos = new Vector2 (
+		return new Vector2 (
 			pos.x + texWidth / 2f, 
 			pos.y + texWidth / 2f);
-
-		return ClickPos;
 
 	}
 
