@@ -4,32 +4,32 @@ public class TestConfig : BaseConfig
 {
 	public float[] GetSizeFactRate()
 	{
-		float[] array = new float[this.sizefactArry.Length];
+		float[] rates = new float[this.sizefactArry.Length];
 		for (int i = 0; i < this.sizefactArry.Length; i++)
 		{
-			array[i] = this.sizefactArry[i] / this.sizefactArry[0];
+			rates[i] = this.sizefactArry[i] / this.sizefactArry[0];
 		}
-		return array;
+		return rates;
 	}
 
 	public float[] GetVertical_SpaceRate()
 	{
-		float[] array = new float[this.Vertical_SpaceArry.Length];
+		float[] rates = new float[this.Vertical_SpaceArry.Length];
 		for (int i = 0; i < this.Vertical_SpaceArry.Length; i++)
 		{
-			array[i] = this.Vertical_SpaceArry[i] / this.Vertical_SpaceArry[0];
+			rates[i] = this.Vertical_SpaceArry[i] / this.Vertical_SpaceArry[0];
 		}
-		return array;
+		return rates;
 	}
 
 	public float[] GetHortral_SpaceRate()
 	{
-		float[] array = new float[this.Hortral_SpaceArry.Length];
+		float[] rates = new float[this.Hortral_SpaceArry.Length];
 		for (int i = 0; i < this.Hortral_SpaceArry.Length; i++)
 		{
-			array[i] = this.Hortral_SpaceArry[i] / this.Hortral_SpaceArry[0];
+			rates[i] = this.Hortral_SpaceArry[i] / this.Hortral_SpaceArry[0];
 		}
-		return array;
+		return rates;
 	}
 
 	public float[] sizefactArry = new float[]
