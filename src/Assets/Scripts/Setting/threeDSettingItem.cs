@@ -33,7 +33,7 @@ public class threeDSettingItem : BaseSettingItem {
         {
             StartTrain();
         }
-        OnDestory();
+        DestroySelf();
     }
     void OnQuitTrain(GameObject obj)
     {
@@ -44,9 +44,9 @@ public class threeDSettingItem : BaseSettingItem {
     }
     void OnContinueTrain(GameObject obj)
     {
-        OnDestory();
+        DestroySelf();
     }
-    void OnDestory()
+    void DestroySelf()
     {
         NGUITools.Destroy(this.gameObject);
     }
@@ -56,7 +56,7 @@ public class threeDSettingItem : BaseSettingItem {
         {
             NextTrain();
         }
-        OnDestory();
+        DestroySelf();
     }
     void OnAutoTrain(GameObject obj)
     {
@@ -64,7 +64,7 @@ public class threeDSettingItem : BaseSettingItem {
         {
             AutoTrain();
         }
-        OnDestory();
+        DestroySelf();
     }
 
     void OnSliderLevelChange(Transform transform, float value)

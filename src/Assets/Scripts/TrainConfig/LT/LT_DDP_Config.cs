@@ -34,12 +34,12 @@ public class LT_DDP_Config : BaseConfig
 		list.Add (index);
 		for(var t=i+1;t<Vertical_Numbers;t++)
 		{
-			if (!FindSameDigui (t, j, arry [i * Horizontal_Numbers + j], arry, list))
+			if (!AddIfSame (t, j, arry [i * Horizontal_Numbers + j], arry, list))
 				break;
 		}
 		for(var t=i-1;t>=0;t--)
 		{
-			if (!FindSameDigui (t, j, arry [i * Horizontal_Numbers + j], arry, list))
+			if (!AddIfSame (t, j, arry [i * Horizontal_Numbers + j], arry, list))
 				break;
 		}
 
@@ -58,19 +58,19 @@ public class LT_DDP_Config : BaseConfig
 		//遍历横向
 		for(var t=j-1;t>=0;t--)
 		{
-			if (!FindSameDigui (i , t, arry [i * Horizontal_Numbers + j], arry, list))
+			if (!AddIfSame (i , t, arry [i * Horizontal_Numbers + j], arry, list))
 				break;
 		}
 		for(var t = j + 1; t < Horizontal_Numbers; t++)
 		{
-			if (!FindSameDigui (i,t, arry [i * Horizontal_Numbers + j], arry, list))
+			if (!AddIfSame (i,t, arry [i * Horizontal_Numbers + j], arry, list))
 				break;
 		}
 
 		return list;
 	}
 
-	private bool FindSameDigui(int i,int j,int value,int[] arry,List<int> list)
+	private bool AddIfSame(int i,int j,int value,int[] arry,List<int> list)
 	{
 		if (arry [i * Horizontal_Numbers + j] == value) {
 			list.Add (i * Horizontal_Numbers + j);
