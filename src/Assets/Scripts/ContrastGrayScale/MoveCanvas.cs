@@ -28,7 +28,7 @@ public class MoveCanvas : MonoBehaviour
 	private float _collect_starttime;
 
 	private MoveConfig config = new MoveConfig();
-	private MoveDoubleConfig config2 = new MoveDoubleConfig();
+	private MoveDoubleConfig doubleConfig = new MoveDoubleConfig();
 
 	public void SetSingleMoveCanvas(int index)
 	{
@@ -65,7 +65,7 @@ public class MoveCanvas : MonoBehaviour
 		settingitem.GetComponent<UIPanel>().alpha = 0;
 		TweenAlpha.Begin(Container.gameObject, 0.3f, 1, 0);
 		TweenAlpha.Begin(settingitem.gameObject, 0.3f, 1, 0);
-		config2.Init();
+		doubleConfig.Init();
 
 		settingitem.LoadMoveDouble_DefaultSetting(index);
 		settingitem.SetRestTrain(OnRestDoubleMoveTrain);
@@ -280,20 +280,20 @@ public class MoveCanvas : MonoBehaviour
 	public void Create_Double_Move_Text()
 	{
 		DestoryItem();
-		config2.Vertical_Numbers = 2;
-		config2.Horizontal_Numbers = 5;
-		for (int i = 0; i < config2.Vertical_Numbers; i++)
+		doubleConfig.Vertical_Numbers = 2;
+		doubleConfig.Horizontal_Numbers = 5;
+		for (int i = 0; i < doubleConfig.Vertical_Numbers; i++)
 		{
-			for (int j = 0; j < config2.Horizontal_Numbers; j++)
+			for (int j = 0; j < doubleConfig.Horizontal_Numbers; j++)
 			{
 				GameObject obj = NGUITools.AddChild(Container.gameObject, PathologicalGames.PoolManager.Pools["Graph_Group1"].prefabs["Graph_Item_Number"].gameObject);
-				obj.transform.localPosition = new Vector3((j - (config2.Horizontal_Numbers - 1) / 2f) * config2.Horizontal_Space, ((config2.Vertical_Numbers - 1) / 2f - i) * config2.Vertical_Space, 0);
-				obj.GetComponent<Graph_Train_Item>().SetValue("number_" + (i * config2.Horizontal_Numbers + j));
+				obj.transform.localPosition = new Vector3((j - (doubleConfig.Horizontal_Numbers - 1) / 2f) * doubleConfig.Horizontal_Space, ((doubleConfig.Vertical_Numbers - 1) / 2f - i) * doubleConfig.Vertical_Space, 0);
+				obj.GetComponent<Graph_Train_Item>().SetValue("number_" + (i * doubleConfig.Horizontal_Numbers + j));
 				obj.GetComponent<Graph_Train_Item>().SetCAS(settingitem.settinginfo.FogColor, settingitem.settinginfo.Bright);
 				Graph_list.Add(obj);
 			}
 		}
-		config2.ChangeIndex = (config2.ChangeIndex + 1) % 1;
+		doubleConfig.ChangeIndex = (doubleConfig.ChangeIndex + 1) % 1;
 	}
 
 	/// <summary>
@@ -302,20 +302,20 @@ public class MoveCanvas : MonoBehaviour
 	public void Create_Double_Move_China()
 	{
 		DestoryItem();
-		config2.Vertical_Numbers = 2;
-		config2.Horizontal_Numbers = 4;
-		for (int i = 0; i < config2.Vertical_Numbers; i++)
+		doubleConfig.Vertical_Numbers = 2;
+		doubleConfig.Horizontal_Numbers = 4;
+		for (int i = 0; i < doubleConfig.Vertical_Numbers; i++)
 		{
-			for (int j = 0; j < config2.Horizontal_Numbers; j++)
+			for (int j = 0; j < doubleConfig.Horizontal_Numbers; j++)
 			{
 				GameObject obj = NGUITools.AddChild(Container.gameObject, PathologicalGames.PoolManager.Pools["Graph_Group1"].prefabs["Graph_Item_Number"].gameObject);
-				obj.transform.localPosition = new Vector3((j - (config2.Horizontal_Numbers - 1) / 2f) * config2.Horizontal_Space, ((config2.Vertical_Numbers - 1) / 2f - i) * config2.Vertical_Space, 0);
-				obj.GetComponent<Graph_Train_Item>().SetValue("text" + config2.ChangeIndex + "_" + ((i * config2.Horizontal_Numbers + j))); 
+				obj.transform.localPosition = new Vector3((j - (doubleConfig.Horizontal_Numbers - 1) / 2f) * doubleConfig.Horizontal_Space, ((doubleConfig.Vertical_Numbers - 1) / 2f - i) * doubleConfig.Vertical_Space, 0);
+				obj.GetComponent<Graph_Train_Item>().SetValue("text" + doubleConfig.ChangeIndex + "_" + ((i * doubleConfig.Horizontal_Numbers + j))); 
 				obj.GetComponent<Graph_Train_Item>().SetCAS(settingitem.settinginfo.FogColor, settingitem.settinginfo.Bright);
 				Graph_list.Add(obj);
 			}
 		}
-		config2.ChangeIndex = (config2.ChangeIndex + 1) % 5;
+		doubleConfig.ChangeIndex = (doubleConfig.ChangeIndex + 1) % 5;
 	}
 
 	// ----------------------------------------------------------------
